@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Game.ApiModels
+{
+    public class AvatarsRequestModel
+    {
+    }
+}

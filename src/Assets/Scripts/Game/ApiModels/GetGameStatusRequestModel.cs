@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Game.ApiModels
+{
+    /// <summary>
+    /// Has no fields; the request is sent with an empty body.
+    /// </summary>
+    public class GetGameStatusRequestModel
+    {
+
+    }
+}

@@ -1,0 +1,15 @@
+using Assets.Scripts.Game.ApiModels.Data;
+using TalreBex.Helpers;
+using Spin.Common;
+
+namespace Assets.Scripts.Game {
+    /// <summary>
+    /// Collect item that also records which day of the daily bonus it belongs to.
+    /// </summary>
+    public class DailyBonusCollectItem : CollectItem {
+
+        public int Day { get; set; }
+
+       
+    }
+}

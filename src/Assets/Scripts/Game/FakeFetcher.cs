@@ -1,0 +1,1557 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Assets.Scripts.Game.ApiModels;
+using Assets.Scripts.Game.ApiModels.Data;
+using Boomlagoon.JSON;
+using TalreBex;
+using TalreBex.Errors;
+using TalreBex.Fetcher;
+using Context.BuyCardOptions;
+using Context.CardResult;
+using Context.ImproveWinPositionWithBooster;
+using Context.CardWinPosition;
+using Context.CardPayout;
+using Context.BoostersSpawnHit;
+using Context.TreasureChestTypeByPosition;
+using Context.BonusSpotSpawnAmount;
+using Context.BonusSpots;
+using TalreBex.Response;
+using TeldaRen;
+using UnityEngine;
+using Assets.Scripts.Game.Bingo.Boosters;
+using System.Threading;
+
+
+namespace Assets.Scripts.Game
+{
+    /// <summary>
+    /// Implements IFetcher without any network access. Each known url suffix maps to a fixed
+    /// response, built on a pool thread after a per-endpoint delay of 0, 500 or 1000 ms.
+    /// </summary>
+    public class FakeFetcher : IFetcher
+    {
+        public FakeFetcher()
+        {
+        }
+
+        /// <summary>
+        /// Matches the request only by the end of url, so baseUrl, method, accessToken and
+        /// parseResponse never change the answer. Branches are tested top to bottom and the first
+        /// suffix match wins. A url matching none of them yields a task that faults with Fetch_Fail
+        /// once it runs.
+        /// </summary>
+        public Task<TOutput> Fetch<TInput, TOutput>(string url, TInput inputObject, string accessToken = null, string baseUrl = null, string method = null, Func<string, string, Type, ResponseResult> parseResponse = null)
+            where TInput : class
+            where TOutput : class
+        {
+            // Logs the url, the access token and the input object under the "fetch" tag before any
+            // routing, including for requests that will fail.
+            LLogger.Current.DebugTagFormat("fetch", "FakeFetchRequest url={0} token={1} input={2}", url, accessToken, inputObject);
+            // Every branch must assign this exactly once. Each one either wraps a builder in a
+            // delay or throws when invoked.
+            Func<TOutput> fun;
+
+            if (url.EndsWith("/common_api/game_status"))
+            {
+                // This response is built eagerly, before the task starts, unlike the other
+                // branches that build inside the delayed function. The "as TOutput" cast yields
+                // null rather than throwing when the caller asked for a different output type.
+                var res = new GetGameStatusResponseModel
+                {
+                    GameConfig = new GameConfigData
+                    {
+                        ApiUrl = "http://api.example/api"
+                    }
+                } as TOutput;
+                // A zero delay keeps startup status as fast as possible while still answering
+                // asynchronously on a pool thread.
+                fun = WaitMilliseconds<TOutput>(0, () => { return res; });
+            }
+            else if (url.EndsWith("/common_api/configuration"))
+            {
+                // The "as" cast gives null for any other input type. The builder then throws a
+                // NullReferenceException when it reads req.Version, and the task faults.
+                GetConfigurationRequestModel req = inputObject as GetConfigurationRequestModel;
+                fun = WaitMilliseconds<TOutput>(0, () =>
+                {
+                    // The returned configuration version is always one above the version sent, so
+                    // 7 comes back as 8, and every request receives a version newer than the
+                    // caller's.
+                    return new GetConfigurationResponseModel
+                    {
+                        GameConfiguration = new GameConfigurationData
+                        {
+                            Version = req.Version + 1,
+                            LevelsConfigurations = new List<LevelConfigItem>
+                            {
+                                new LevelConfigItem
+                                {
+                                    // Experience thresholds double from level 2 onward: 0, 100,
+                                    // 200, 400, 800. Every level grants the same 10 coins.
+                                    Level = 1,
+                                    Experience = 0,
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                },
+                                new LevelConfigItem
+                                {
+                                    Level = 2,
+                                    Experience = 100,
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                },
+                                new LevelConfigItem
+                                {
+                                    Level = 3,
+                                    Experience = 200,
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                },
+                                new LevelConfigItem
+                                {
+                                    Level = 4,
+                                    Experience = 400,
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                },
+                                new LevelConfigItem
+                                {
+                                    Level = 5,
+                                    Experience = 800,
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                }
+                            },
+                            Popups = new List<PopupConfiguration>
+                            {
+                                new PopupConfiguration {
+                                    // Three shop popups follow: coins, bingo credits and boosters.
+                                    // Each offer is told apart only by BundleId, since its text
+                                    // fields all hold the same placeholder "1".
+                                    Type = "shop_coins",
+                                    OfferList = new List<OfferItemConfiguration>
+                                    {
+                                        new OfferItemConfiguration
+                                        {
+                                            // Coin offers differ only in BundleId ("1", "2", "3")
+                                            // and reward size, 5, 50 and 500, a tenfold step each
+                                            // time.
+                                            Title = "1",
+                                            IsBestValue = false,
+                                            IsMostPopular = false,
+                                            OldPriceText = "1",
+                                            OldValueText = "1",
+                                            PriceText = "1",
+                                            PriceValue = "1",
+                                            ExtraPercentageText = "1",
+                                            DiscountPercentageText = "1",
+                                            BundleId = "1",
+                                            Coins = 0,
+                                            BingoCredits = 0,
+                                            Reward = new RewardItem
+                                            {
+                                                Coins = 5
+                                            }
+                                        },
+                                        new OfferItemConfiguration
+                                        {
+                                            Title = "1",
+                                            IsBestValue = false,
+                                            IsMostPopular = false,
+                                            OldPriceText = "1",
+                                            OldValueText = "1",
+                                            PriceText = "1",
+                                            PriceValue = "1",
+                                            ExtraPercentageText = "1",
+                                            DiscountPercentageText = "1",
+                                            BundleId = "2",
+                                            Coins = 0,
+                                            BingoCredits = 0,
+                                            Reward = new RewardItem
+                                            {
+                                                Coins = 50
+                                            }
+                                        },
+                                        new OfferItemConfiguration
+                                        {
+                                            Title = "1",
+                                            IsBestValue = false,
+                                            IsMostPopular = false,
+                                            OldPriceText = "1",
+                                            OldValueText = "1",
+                                            PriceText = "1",
+                                            PriceValue = "1",
+                                            ExtraPercentageText = "1",
+                                            DiscountPercentageText = "1",
+                                            BundleId = "3",
+                                            Coins = 0,
+                                            BingoCredits = 0,
+                                            Reward = new RewardItem
+                                            {
+                                                Coins = 500
+                                            }
+                                        },
+                                    }
+                                },
+                                new PopupConfiguration {
+                                    Type = "shop_bingo_credits",
+                                    OfferList = new List<OfferItemConfiguration>
+                                    {
+                                        new OfferItemConfiguration
+                                        {
+                                            // Bingo credit offers use BundleIds "21" to "23" with
+                                            // rewards of 5, 50 and 500. The first two also set
+                                            // Coins and BingoCredits to 100, while the third
+                                            // leaves them at 0.
+                                            Title = "1",
+                                            IsBestValue = false,
+                                            IsMostPopular = false,
+                                            OldPriceText = "1",
+                                            OldValueText = "1",
+                                            PriceText = "1",
+                                            PriceValue = "1",
+                                            ExtraPercentageText = "1",
+                                            DiscountPercentageText = "1",
+                                            BundleId = "21",
+                                            Coins = 100,
+                                            BingoCredits = 100,
+                                            Reward = new RewardItem
+                                            {
+                                                BingoCredits = 5
+                                            }
+                                        },
+                                        new OfferItemConfiguration
+                                        {
+                                            Title = "1",
+                                            IsBestValue = false,
+                                            IsMostPopular = false,
+                                            OldPriceText = "1",
+                                            OldValueText = "1",
+                                            PriceText = "1",
+                                            PriceValue = "1",
+                                            ExtraPercentageText = "1",
+                                            DiscountPercentageText = "1",
+                                            BundleId = "22",
+                                            Coins = 100,
+                                            BingoCredits = 100,
+                                            Reward = new RewardItem
+                                            {
+                                                BingoCredits = 50
+                                            }
+                                        },
+                                        new OfferItemConfiguration
+                                        {
+                                            Title = "1",
+                                            IsBestValue = false,
+                                            IsMostPopular = false,
+                                            OldPriceText = "1",
+                                            OldValueText = "1",
+                                            PriceText = "1",
+                                            PriceValue = "1",
+                                            ExtraPercentageText = "1",
+                                            DiscountPercentageText = "1",
+                                            BundleId = "23",
+                                            Coins = 0,
+                                            BingoCredits = 0,
+                                            Reward = new RewardItem
+                                            {
+                                                BingoCredits = 500
+                                            }
+                                        }
+                                    }
+                                },
+                                new PopupConfiguration {
+                                    Type = "shop_boosters",
+                                    OfferList = new List<OfferItemConfiguration>
+                                    {
+                                        new OfferItemConfiguration
+                                        {
+                                            // Booster offers use BundleIds "31" to "33". Each
+                                            // grants one booster, keyed by the strings "1", "2"
+                                            // and "3".
+                                            Title = "1",
+                                            IsBestValue = false,
+                                            IsMostPopular = false,
+                                            OldPriceText = "1",
+                                            OldValueText = "1",
+                                            PriceText = "1",
+                                            PriceValue = "1",
+                                            ExtraPercentageText = "1",
+                                            DiscountPercentageText = "1",
+                                            BundleId = "31",
+                                            Coins = 0,
+                                            BingoCredits = 0,
+                                            Reward = new RewardItem
+                                            {
+                                                Boosters = new Dictionary<string, int>(){
+                                                    {"1", 1},
+                                                }
+                                            }
+                                        },
+                                        new OfferItemConfiguration
+                                        {
+                                            Title = "1",
+                                            IsBestValue = false,
+                                            IsMostPopular = false,
+                                            OldPriceText = "1",
+                                            OldValueText = "1",
+                                            PriceText = "1",
+                                            PriceValue = "1",
+                                            ExtraPercentageText = "1",
+                                            DiscountPercentageText = "1",
+                                            BundleId = "32",
+                                            Coins = 0,
+                                            BingoCredits = 0,
+                                            Reward = new RewardItem
+                                            {
+                                                Boosters = new Dictionary<string, int>(){
+                                                    {"2", 1},
+                                                }
+                                            }
+                                        },
+                                        new OfferItemConfiguration
+                                        {
+                                            Title = "1",
+                                            IsBestValue = false,
+                                            IsMostPopular = false,
+                                            OldPriceText = "1",
+                                            OldValueText = "1",
+                                            PriceText = "1",
+                                            PriceValue = "1",
+                                            ExtraPercentageText = "1",
+                                            DiscountPercentageText = "1",
+                                            BundleId = "33",
+                                            Coins = 0,
+                                            BingoCredits = 0,
+                                            Reward = new RewardItem
+                                            {
+                                                Boosters = new Dictionary<string, int>(){
+                                                    {"3", 1},
+                                                }
+                                            }
+                                        },
+                                    }
+                                }
+                            },
+                            BingoLobby = new List<BingoLobbyConfigItem>
+                            {
+                                new BingoLobbyConfigItem
+                                {
+                                    // RequiredLevels rises across the playable rooms: 0, 2, 3, 5,
+                                    // 6, 8 and 10. Each room's Version follows the request version
+                                    // plus one, like the configuration itself.
+                                    Alias = "dev_first",
+                                    Name = "dev_first",
+                                    Rating = 1,
+                                    RequiredLevels = 0,
+                                    Version = req.Version + 1,
+                                    Resources = new List<ResourceItemData>
+                                    {
+                                        new ResourceItemData
+                                        {
+                                            // All lobby entries share the same resource name,
+                                            // hash, content type and remote path, so they display
+                                            // the same lobby image.
+                                            Hash = "2BEF69813E8A0C0CE82630ED649392D6",
+                                            Name = "ui_lobby",
+                                            ContentType = "image/png",
+                                            RemotePath = "https://cdn.example/staging/Island.png"
+                                        }
+                                    }
+                                },
+                                new BingoLobbyConfigItem
+                                {
+                                    Alias = "dev_second",
+                                    Name = "dev_second",
+                                    Rating = 1,
+                                    RequiredLevels = 2,
+                                    Version = req.Version + 1,
+                                    Resources = new List<ResourceItemData>
+                                    {
+                                        new ResourceItemData
+                                        {
+                                            // Same shared resource as the first room.
+                                            Hash = "2BEF69813E8A0C0CE82630ED649392D6",
+                                            Name = "ui_lobby",
+                                            ContentType = "image/png",
+                                            RemotePath = "https://cdn.example/staging/Island.png"
+                                        }
+                                    }
+                                },
+                                new BingoLobbyConfigItem
+                                {
+                                    Alias = "dev_third",
+                                    Name = "dev_third",
+                                    Rating = 1,
+                                    RequiredLevels = 3,
+                                    Version = req.Version + 1,
+                                    Resources = new List<ResourceItemData>
+                                    {
+                                        new ResourceItemData
+                                        {
+                                            // Same shared resource as the first room.
+                                            Hash = "2BEF69813E8A0C0CE82630ED649392D6",
+                                            Name = "ui_lobby",
+                                            ContentType = "image/png",
+                                            RemotePath = "https://cdn.example/staging/Island.png"
+                                        }
+                                    }
+                                },
+                                new BingoLobbyConfigItem
+                                {
+                                    Alias = "dev_4",
+                                    Name = "dev_4",
+                                    Rating = 1,
+                                    RequiredLevels = 5,
+                                    Version = req.Version + 1,
+                                    Resources = new List<ResourceItemData>
+                                    {
+                                        new ResourceItemData
+                                        {
+                                            // Same shared resource as the first room.
+                                            Hash = "2BEF69813E8A0C0CE82630ED649392D6",
+                                            Name = "ui_lobby",
+                                            ContentType = "image/png",
+                                            RemotePath = "https://cdn.example/staging/Island.png"
+                                        }
+                                    }
+                                },
+                                new BingoLobbyConfigItem
+                                {
+                                    Alias = "dev_5",
+                                    Name = "dev_5",
+                                    Rating = 1,
+                                    RequiredLevels = 6,
+                                    Version = req.Version + 1,
+                                    Resources = new List<ResourceItemData>
+                                    {
+                                        new ResourceItemData
+                                        {
+                                            // Same shared resource as the first room.
+                                            Hash = "2BEF69813E8A0C0CE82630ED649392D6",
+                                            Name = "ui_lobby",
+                                            ContentType = "image/png",
+                                            RemotePath = "https://cdn.example/staging/Island.png"
+                                        }
+                                    }
+                                },
+                                new BingoLobbyConfigItem
+                                {
+                                    Alias = "dev_6",
+                                    Name = "dev_6",
+                                    Rating = 1,
+                                    RequiredLevels = 8,
+                                    Version = req.Version + 1,
+                                    Resources = new List<ResourceItemData>
+                                    {
+                                        new ResourceItemData
+                                        {
+                                            // Same shared resource as the first room.
+                                            Hash = "2BEF69813E8A0C0CE82630ED649392D6",
+                                            Name = "ui_lobby",
+                                            ContentType = "image/png",
+                                            RemotePath = "https://cdn.example/staging/Island.png"
+                                        }
+                                    }
+                                },
+                                new BingoLobbyConfigItem
+                                {
+                                    Alias = "dev_7",
+                                    Name = "dev_7",
+                                    Rating = 1,
+                                    RequiredLevels = 10,
+                                    Version = req.Version + 1,
+                                    Resources = new List<ResourceItemData>
+                                    {
+                                        new ResourceItemData
+                                        {
+                                            // Same shared resource as the first room.
+                                            Hash = "2BEF69813E8A0C0CE82630ED649392D6",
+                                            Name = "ui_lobby",
+                                            ContentType = "image/png",
+                                            RemotePath = "https://cdn.example/staging/Island.png"
+                                        }
+                                    }
+                                },
+                                new BingoLobbyConfigItem
+                                {
+                                    Alias = "dev_8",
+                                    Name = "dev_8",
+                                    IsComingSoon = true,
+                                    Resources = new List<ResourceItemData>
+                                    {
+                                        new ResourceItemData
+                                        {
+                                            // Coming-soon rooms set neither Version nor
+                                            // RequiredLevels, so those fields keep their type
+                                            // defaults.
+                                            Hash = "2BEF69813E8A0C0CE82630ED649392D6",
+                                            Name = "ui_lobby",
+                                            ContentType = "image/png",
+                                            RemotePath = "https://cdn.example/staging/Island.png"
+                                        }
+                                    }
+                                },
+                                new BingoLobbyConfigItem
+                                {
+                                    Alias = "dev_9",
+                                    Name = "dev_9",
+                                    IsComingSoon = true,
+                                    Resources = new List<ResourceItemData>
+                                    {
+                                        new ResourceItemData
+                                        {
+                                            // Same shared resource and the same defaults as the
+                                            // previous coming-soon room.
+                                            Hash = "2BEF69813E8A0C0CE82630ED649392D6",
+                                            Name = "ui_lobby",
+                                            ContentType = "image/png",
+                                            RemotePath = "https://cdn.example/staging/Island.png"
+                                        }
+                                    }
+                                }
+                            },
+                            Bonuses = new List<BonusConfigItem>
+                            {
+                                new BonusConfigItem
+                                {
+                                    // Every bonus, including the seven daily steps, grants 10
+                                    // coins. Bonuses are identified only by Name.
+                                    Name = "hourly",
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                },
+                                new BonusConfigItem
+                                {
+                                    Name = "welcome",
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                },
+                                new BonusConfigItem
+                                {
+                                    Name = "rateGame",
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                },
+                                new BonusConfigItem
+                                {
+                                    Name = "daily1",
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                },
+                                new BonusConfigItem
+                                {
+                                    Name = "daily2",
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                },
+                                new BonusConfigItem
+                                {
+                                    Name = "daily3",
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                },
+                                new BonusConfigItem
+                                {
+                                    Name = "daily4",
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                },
+                                new BonusConfigItem
+                                {
+                                    Name = "daily5",
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                },
+                                new BonusConfigItem
+                                {
+                                    Name = "daily6",
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                },
+                                new BonusConfigItem
+                                {
+                                    Name = "daily7",
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                }
+                            }
+                        }
+                    } as TOutput;
+                });
+            }
+            else if (url.EndsWith("/bingo_api/configuration"))
+            {
+                // As with the common configuration, any other input type leaves req null and makes
+                // the task fault when the builder runs.
+                GetBingoConfigurationRequestModel req = inputObject as GetBingoConfigurationRequestModel;
+                // Zero delay, like the other configuration request, so room settings arrive
+                // without an artificial wait.
+                fun = WaitMilliseconds<TOutput>(0, () =>
+                {
+                    // Alias echoes the requested alias, and Name prefixes it with "Alias ", so
+                    // "dev_first" yields "Alias dev_first". Version is the sent version plus one.
+                    return new GetBingoConfigurationResponseModel
+                    {
+                        Bingo = new BingoConfigurationData
+                        {
+                            Version = req.Version + 1,
+                            Alias = req.BingoAlias,
+                            Name = "Alias " + req.BingoAlias,
+                            Resources = new List<ResourceItemData>
+                            {
+                                new ResourceItemData
+                                {
+                                    // This single background resource is returned for every room
+                                    // alias requested.
+                                    Hash = "37337737E06F8C2EF3C7B2CC0D42EAC2",
+                                    Name = "ui_background",
+                                    ContentType = "image/png",
+                                    RemotePath = "https://cdn.example/staging/cartoon_city.jpg"
+                                }
+                            },
+                            BuyCardOptions = new List<BuyCardOptionData>
+                            {
+                                new BuyCardOptionData
+                                {
+                                    // Per-card cost falls as the bundle grows: 5, 4, 4 and 3.75
+                                    // bingo credits for 1 to 4 cards (5/1, 8/2, 12/3, 15/4).
+                                    cards_count = 1,
+                                    price = new PriceData
+                                    {
+                                        bingo_credits = 5
+                                    }
+                                },
+                                new BuyCardOptionData
+                                {
+                                    cards_count = 2,
+                                    price = new PriceData
+                                    {
+                                        bingo_credits = 8
+                                    }
+                                },
+                                new BuyCardOptionData
+                                {
+                                    cards_count = 3,
+                                    price = new PriceData
+                                    {
+                                        bingo_credits = 12
+                                    }
+                                },
+                                new BuyCardOptionData
+                                {
+                                    cards_count = 4,
+                                    price = new PriceData
+                                    {
+                                        bingo_credits = 15
+                                    }
+                                }
+                            },
+                            RoundStartsIntervalSeconds = 15,
+                            PlayersRange = new double[] {10, 50},
+                            CardMultiplierRange = new double[] {1.5, 2.5},
+                            BingoWinRatio = 0.34,
+                            CallsIntervalMilliseconds = 1000,
+                            BingoLastWinBall = 45,
+                            CardResultLottery = new List<CardResultLotteryData>
+                            {
+                                new CardResultLotteryData
+                                {
+                                    // Only "win" carries a nonzero weight (0.1). Every other kind
+                                    // is 0, so the weights here add up to 0.1 rather than 1.
+                                    kind = "lose_far",
+                                    probability = 0
+                                },
+                                new CardResultLotteryData
+                                {
+                                    kind = "lose_close",
+                                    probability = 0
+                                },
+                                new CardResultLotteryData
+                                {
+                                    kind = "lose_almost",
+                                    probability = 0
+                                },
+                                new CardResultLotteryData
+                                {
+                                    kind = "win",
+                                    probability = 0.1
+                                },
+                                new CardResultLotteryData
+                                {
+                                    kind = "win_win_free_spot_booster",
+                                    probability = 0
+                                },
+
+                                new CardResultLotteryData
+                                {
+                                    kind = "win_win_double_free_spot_booster",
+                                    probability = 0
+                                },
+                                new CardResultLotteryData
+                                {
+                                    kind = "win_win_instant_booster",
+                                    probability = 0
+                                },
+                                new CardResultLotteryData
+                                {
+                                    kind = "win_win_bomb_booster",
+                                    probability = 0
+                                },
+
+                                new CardResultLotteryData
+                                {
+                                    kind = "lose_win_free_spot_booster",
+                                    probability = 0
+                                },
+
+                                new CardResultLotteryData
+                                {
+                                    kind = "lose_win_double_free_spot_booster",
+                                    probability = 0
+                                },
+                                new CardResultLotteryData
+                                {
+                                    kind = "lose_win_instant_booster",
+                                    probability = 0
+                                },
+                                new CardResultLotteryData
+                                {
+                                    kind = "lose_win_bomb_booster",
+                                    probability = 0
+                                }
+                            },
+                            CardWinPositionLottery = new List<CardWinPositionLotteryData>
+                            {
+                                new CardWinPositionLotteryData
+                                {
+                                    // Ten positions at 0.1 each, so these weights add up to
+                                    // exactly 1.0.
+                                    position = 1,
+                                    probability = 0.1
+                                },
+                                new CardWinPositionLotteryData
+                                {
+                                    position = 2,
+                                    probability = 0.1
+                                },
+                                new CardWinPositionLotteryData
+                                {
+                                    position = 3,
+                                    probability = 0.1
+                                },
+                                new CardWinPositionLotteryData
+                                {
+                                    position = 4,
+                                    probability = 0.1
+                                },
+                                new CardWinPositionLotteryData
+                                {
+                                    position = 5,
+                                    probability = 0.1
+                                },
+                                new CardWinPositionLotteryData
+                                {
+                                    position = 6,
+                                    probability = 0.1
+                                },
+                                new CardWinPositionLotteryData
+                                {
+                                    position = 7,
+                                    probability = 0.1
+                                },
+                                new CardWinPositionLotteryData
+                                {
+                                    position = 8,
+                                    probability = 0.1
+                                },
+                                new CardWinPositionLotteryData
+                                {
+                                    position = 9,
+                                    probability = 0.1
+                                },
+                                new CardWinPositionLotteryData
+                                {
+                                    position = 10,
+                                    probability = 0.1
+                                }
+                            },
+                            ImproveWinPositionWthBoosterLottery = new List<ImproveWinPositionWthBoosterLotteryData>
+                            {
+                                new ImproveWinPositionWthBoosterLotteryData
+                                {
+                                    // All three improvement kinds give each of the four boosters
+                                    // the same 0.1 weight.
+                                    kind = "lot_improve", boosters=new Dictionary<string, double>(){
+                                        {"free_spot_booster", 0.1},
+                                        {"double_free_spot_booster", 0.1},
+                                        {"bomb_booster", 0.1},
+                                        {"instant_booster", 0.1}
+                                    }
+                                },
+                                new ImproveWinPositionWthBoosterLotteryData
+                                {
+                                    kind = "little_improve", boosters=new Dictionary<string, double>(){
+                                         {"free_spot_booster", 0.1},
+                                        {"double_free_spot_booster", 0.1},
+                                        {"bomb_booster", 0.1},
+                                        {"instant_booster", 0.1}
+                                    }
+                                },
+                                new ImproveWinPositionWthBoosterLotteryData
+                                {
+                                    kind = "no_improve", boosters=new Dictionary<string, double>(){
+                                        {"free_spot_booster", 0.1},
+                                        {"double_free_spot_booster", 0.1},
+                                        {"bomb_booster", 0.1},
+                                        {"instant_booster", 0.1}
+                                    }
+                                }
+                            },
+                            ChestTypeLottery = new List<ChestTypeLotteryData>
+                            {
+                                new ChestTypeLotteryData
+                                {
+                                    // Positions 1 to 10 each give the five chest types 0.1, so
+                                    // every position's weights add up to 0.5.
+                                    position = 1,
+                                    type = new Dictionary<string, double>()
+                                    {
+                                        { "wooden", 0.1},
+                                        { "bronze", 0.1},
+                                        { "silver", 0.1},
+                                        { "gold", 0.1},
+                                        { "rainbow", 0.1}
+                                    }
+                                },
+                                new ChestTypeLotteryData
+                                {
+                                    position = 2,
+                                    type = new Dictionary<string, double>()
+                                    {
+                                        { "wooden", 0.1},
+                                        { "bronze", 0.1},
+                                        { "silver", 0.1},
+                                        { "gold", 0.1},
+                                        { "rainbow", 0.1}
+                                    }
+                                },
+                                new ChestTypeLotteryData
+                                {
+                                    position = 3,
+                                    type = new Dictionary<string, double>()
+                                    {
+                                        { "wooden", 0.1},
+                                        { "bronze", 0.1},
+                                        { "silver", 0.1},
+                                        { "gold", 0.1},
+                                        { "rainbow", 0.1}
+                                    }
+                                },
+                                new ChestTypeLotteryData
+                                {
+                                    position = 4,
+                                    type = new Dictionary<string, double>()
+                                    {
+                                        { "wooden", 0.1},
+                                        { "bronze", 0.1},
+                                        { "silver", 0.1},
+                                        { "gold", 0.1},
+                                        { "rainbow", 0.1}
+                                    }
+                                },
+                                new ChestTypeLotteryData
+                                {
+                                    position = 5,
+                                    type = new Dictionary<string, double>()
+                                    {
+                                        { "wooden", 0.1},
+                                        { "bronze", 0.1},
+                                        { "silver", 0.1},
+                                        { "gold", 0.1},
+                                        { "rainbow", 0.1}
+                                    }
+                                },
+                                new ChestTypeLotteryData
+                                {
+                                    position = 6,
+                                    type = new Dictionary<string, double>()
+                                    {
+                                        { "wooden", 0.1},
+                                        { "bronze", 0.1},
+                                        { "silver", 0.1},
+                                        { "gold", 0.1},
+                                        { "rainbow", 0.1}
+                                    }
+                                },
+                                new ChestTypeLotteryData
+                                {
+                                    position = 7,
+                                    type = new Dictionary<string, double>()
+                                    {
+                                        { "wooden", 0.1},
+                                        { "bronze", 0.1},
+                                        { "silver", 0.1},
+                                        { "gold", 0.1},
+                                        { "rainbow", 0.1}
+                                    }
+                                },
+                                new ChestTypeLotteryData
+                                {
+                                    position = 8,
+                                    type = new Dictionary<string, double>()
+                                    {
+                                        { "wooden", 0.1},
+                                        { "bronze", 0.1},
+                                        { "silver", 0.1},
+                                        { "gold", 0.1},
+                                        { "rainbow", 0.1}
+                                    }
+                                },
+                                new ChestTypeLotteryData
+                                {
+                                    position = 9,
+                                    type = new Dictionary<string, double>()
+                                    {
+                                        { "wooden", 0.1},
+                                        { "bronze", 0.1},
+                                        { "silver", 0.1},
+                                        { "gold", 0.1},
+                                        { "rainbow", 0.1}
+                                    }
+                                },
+                                new ChestTypeLotteryData
+                                {
+                                    position = 10,
+                                    type = new Dictionary<string, double>()
+                                    {
+                                        { "wooden", 0.1},
+                                        { "bronze", 0.1},
+                                        { "silver", 0.1},
+                                        { "gold", 0.1},
+                                        { "rainbow", 0.1}
+                                    }
+                                }
+                            },
+                            ChestPayoutConfig = new List<ChestPayoutConfigData>
+                            {
+                                new ChestPayoutConfigData
+                                {
+                                    // Chest counts fall with position: 4, 3, 2, 1 and 1 for
+                                    // positions 1 to 5. Positions 6 to 10 have no payout entry
+                                    // here.
+                                    position = 1,
+                                    reward = new ChestPayoutRewardData
+                                    {
+                                        treasure_chests = 4
+                                    }
+                                },
+                                new ChestPayoutConfigData
+                                {
+                                    position = 2,
+                                    reward = new ChestPayoutRewardData
+                                    {
+                                        treasure_chests = 3
+                                    }
+                                },
+                                new ChestPayoutConfigData
+                                {
+                                    position = 3,
+                                    reward = new ChestPayoutRewardData
+                                    {
+                                        treasure_chests = 2
+                                    }
+                                },
+                                new ChestPayoutConfigData
+                                {
+                                    position = 4,
+                                    reward = new ChestPayoutRewardData
+                                    {
+                                        treasure_chests = 1
+                                    }
+                                },
+                                new ChestPayoutConfigData
+                                {
+                                    position = 5,
+                                    reward = new ChestPayoutRewardData
+                                    {
+                                        treasure_chests = 1
+                                    }
+                                }
+                            },
+                            BonusSpotAmountsLottery = new List<BonusSpotAmountsLotteryData>
+                            {
+                                new BonusSpotAmountsLotteryData
+                                {
+                                    // Each bonus spot count from 1 to 4 has a four-value list, the
+                                    // same length as the largest cards_count in BuyCardOptions.
+                                    // All the values are 0.1.
+                                    bonus_spot_count = 1,
+                                    card = new List<double> {0.1, 0.1, 0.1, 0.1}
+                                },
+                                new BonusSpotAmountsLotteryData
+                                {
+                                    bonus_spot_count = 2,
+                                    card = new List<double> {0.1, 0.1, 0.1, 0.1}
+                                },
+                                new BonusSpotAmountsLotteryData
+                                {
+                                    bonus_spot_count = 3,
+                                    card = new List<double> {0.1, 0.1, 0.1, 0.1}
+                                },
+                                new BonusSpotAmountsLotteryData
+                                {
+                                    bonus_spot_count = 4,
+                                    card = new List<double> {0.1, 0.1, 0.1, 0.1}
+                                }
+                            },
+                            BoostersSpawnConfigLottery = new List<BoostersSpawnConfigLotteryData>
+                            {
+                                new BoostersSpawnConfigLotteryData
+                                {
+                                    // Nine boosters share a spawn probability of 0.1 and a
+                                    // two-value chance_hit list of 0.1 each.
+                                    booster_name = "free_spot_booster",
+                                    spawn_probability = 0.1,
+                                    chance_hit = new List<double> {0.1, 0.1}
+                                },
+                                new BoostersSpawnConfigLotteryData
+                                {
+                                    booster_name = "extra_coins_booster",
+                                    spawn_probability = 0.1,
+                                    chance_hit = new List<double> {0.1, 0.1}
+                                },
+                                new BoostersSpawnConfigLotteryData
+                                {
+                                    booster_name = "golden_bag_booster",
+                                    spawn_probability = 0.1,
+                                    chance_hit = new List<double> {0.1, 0.1}
+                                },
+                                new BoostersSpawnConfigLotteryData
+                                {
+                                    booster_name = "double_free_spot_booster",
+                                    spawn_probability = 0.1,
+                                    chance_hit = new List<double> {0.1, 0.1}
+                                },
+                                new BoostersSpawnConfigLotteryData
+                                {
+                                    booster_name = "double_xp_booster",
+                                    spawn_probability = 0.1,
+                                    chance_hit = new List<double> {0.1, 0.1}
+                                },
+                                new BoostersSpawnConfigLotteryData
+                                {
+                                    booster_name = "collection_booster",
+                                    spawn_probability = 0.1,
+                                    chance_hit = new List<double> {0.1, 0.1}
+                                },
+                                new BoostersSpawnConfigLotteryData
+                                {
+                                    booster_name = "instant_booster",
+                                    spawn_probability = 0.1,
+                                    chance_hit = new List<double> {0.1, 0.1}
+                                },
+                                new BoostersSpawnConfigLotteryData
+                                {
+                                    booster_name = "anti_cooldown_booster",
+                                    spawn_probability = 0.1,
+                                    chance_hit = new List<double> {0.1, 0.1}
+                                },
+                                new BoostersSpawnConfigLotteryData
+                                {
+                                    booster_name = "bomb_booster",
+                                    spawn_probability = 0.1,
+                                    chance_hit = new List<double> {0.1, 0.1}
+                                }
+                            },
+                            RoomAdditionValue = 1,
+                            SpotsConfig = new SpotsConfigData
+                            {
+                                SpotRewardsLottery = new Dictionary<string, List<SpotRewardOptionData>>()
+                                {
+                                    {"golden_bag_spot", new List<SpotRewardOptionData>
+                                    {
+                                        new SpotRewardOptionData
+                                        {
+                                            // Every reward range here has value_from equal to
+                                            // value_to, so each roll pays exactly 1 of its type.
+                                            probability = 0.1,
+                                            reward = new List<SpotRewardData>
+                                            {
+                                                new SpotRewardData
+                                                {
+                                                    // One of six single-reward options for the golden
+                                                    // bag spot, each weighted 0.1.
+                                                    type = "coins",
+                                                    value_from = 1,
+                                                    value_to = 1
+                                                }
+                                            }
+                                        },
+                                        new SpotRewardOptionData
+                                        {
+                                            probability = 0.1,
+                                            reward = new List<SpotRewardData>
+                                            {
+                                                new SpotRewardData
+                                                {
+                                                    // The experience option for the golden bag spot.
+                                                    type = "xp",
+                                                    value_from = 1,
+                                                    value_to = 1
+                                                }
+                                            }
+                                        },
+                                        new SpotRewardOptionData
+                                        {
+                                            probability = 0.1,
+                                            reward = new List<SpotRewardData>
+                                            {
+                                                new SpotRewardData
+                                                {
+                                                    // The bingo credit option for the golden bag spot.
+                                                    type = "bingo_credits",
+                                                    value_from = 1,
+                                                    value_to = 1
+                                                }
+                                            }
+                                        },
+                                        new SpotRewardOptionData
+                                        {
+                                            probability = 0.1,
+                                            reward = new List<SpotRewardData>
+                                            {
+                                                new SpotRewardData
+                                                {
+                                                    // The three quality booster options follow, each
+                                                    // paying one booster.
+                                                    type = "rare_quality_booster",
+                                                    value_from = 1,
+                                                    value_to = 1
+                                                }
+                                            }
+                                        },
+                                        new SpotRewardOptionData
+                                        {
+                                            probability = 0.1,
+                                            reward = new List<SpotRewardData>
+                                            {
+                                                new SpotRewardData
+                                                {
+                                                    // Same weight and amount as the rare quality option.
+                                                    type = "common_quality_booster",
+                                                    value_from = 1,
+                                                    value_to = 1
+                                                }
+                                            }
+                                        },
+                                        new SpotRewardOptionData
+                                        {
+                                            probability = 0.1,
+                                            reward = new List<SpotRewardData>
+                                            {
+                                                new SpotRewardData
+                                                {
+                                                    // Last golden bag option, which brings the total
+                                                    // weight to 0.6.
+                                                    type = "uncommon_quality_booster",
+                                                    value_from = 1,
+                                                    value_to = 1
+                                                }
+                                            }
+                                        }
+                                    }},
+                                    {"xp_spot", new List<SpotRewardOptionData>
+                                    {
+                                        new SpotRewardOptionData
+                                        {
+                                            // The experience spot has one option only, so its only
+                                            // possible reward is 1 xp.
+                                            probability = 0.1,
+                                            reward = new List<SpotRewardData>
+                                            {
+                                                new SpotRewardData
+                                                {
+                                                    // A fixed amount of 1.
+                                                    type = "xp",
+                                                    value_from = 1,
+                                                    value_to = 1
+                                                }
+                                            }
+                                        }
+                                    }},
+                                    {"coins_spot", new List<SpotRewardOptionData>
+                                    {
+                                        new SpotRewardOptionData
+                                        {
+                                            // The coins spot likewise has a single option, paying
+                                            // 1 coin.
+                                            probability = 0.1,
+                                            reward = new List<SpotRewardData>
+                                            {
+                                                new SpotRewardData
+                                                {
+                                                    // A fixed amount of 1.
+                                                    type = "coins",
+                                                    value_from = 1,
+                                                    value_to = 1
+                                                }
+                                            }
+                                        }
+                                    }}
+                                },
+                                SpotSpawnProbabilities = new List<SpotsSpawnProbabilityData>
+                                {
+                                    new SpotsSpawnProbabilityData
+                                    {
+                                        // Spot names must match the keys of SpotRewardsLottery
+                                        // above ("golden_bag_spot", "xp_spot", "coins_spot"). Each
+                                        // is weighted 0.1.
+                                        probability = 0.1,
+                                        spot_name = "golden_bag_spot"
+                                    },
+                                    new SpotsSpawnProbabilityData
+                                    {
+                                        probability = 0.1,
+                                        spot_name = "xp_spot"
+                                    },
+                                    new SpotsSpawnProbabilityData
+                                    {
+                                        probability = 0.1,
+                                        spot_name = "coins_spot"
+                                    }
+                                }
+                            }
+                        }
+                    } as TOutput;
+                });
+            }
+            else if (url.EndsWith("/players_api/register"))
+            {
+                // Registration is routed by the runtime type of the input, so the same url answers
+                // guest and social sign-up differently. Any other input type fails with
+                // Fetch_Fail.
+                if (inputObject is RegisterGuestRequestModel)
+                {
+                    // A 500 ms delay imitates network latency for sign-in requests.
+                    fun = WaitMilliseconds<TOutput>(500, () =>
+                    {
+                        // Every guest sign-up returns the same fixed token and user id "123", with
+                        // 43 coins and 23 bingo credits.
+                        return new RegisterGuestResponseModel
+                        {
+                            User = new UserData
+                            {
+                                AccessToken = "123",
+                                FacebookId = null,
+                                IsGuest = true,
+                                UserId = "123",
+                                UserName = "dev user",
+                                Settings = new UserSettingsData
+                                {
+                                    ab_group = "a",
+                                    is_test_active = 0,
+                                    is_test_user = 0,
+                                    segmentation = "a"
+                                }
+                            },
+                            Player = new PlayerData
+                            {
+                                CoinsBalance = 43,
+                                BingoCreditsBalance = 23,
+                                TutorialStep = 0,
+                                BoosterBalance = new Dictionary<string, int>
+                                {
+                                    {
+                                        BoostersKeys.Keys[2],
+                                        3
+                                    },
+                                    {
+                                        BoostersKeys.Keys[0],
+                                        5
+                                    },
+                                    {
+                                        BoostersKeys.Keys[6],
+                                        1
+                                    }
+                                },
+                                Level = 1,
+                                Experience = 0,
+                                Nickname = "Player_Guest"
+                            }
+                        } as TOutput;
+                    });
+                }
+                else if (inputObject is RegisterFacebookRequestModel)
+                {
+                    // Same 500 ms delay as guest registration.
+                    fun = WaitMilliseconds<TOutput>(500, () =>
+                    {
+                        // FacebookId is the fixed string "myId", and the balances differ from the
+                        // guest account (234 coins, 44 bingo credits).
+                        return new RegisterFacebookResponseModel
+                        {
+                            User = new UserData
+                            {
+                                AccessToken = "123",
+                                FacebookId = "myId",
+                                IsGuest = true,
+                                UserId = "123",
+                                UserName = "dev user",
+                                Settings = new UserSettingsData
+                                {
+                                    ab_group = "a",
+                                    is_test_active = 0,
+                                    is_test_user = 0,
+                                    segmentation = "a"
+                                }
+                            },
+                            Player = new PlayerData
+                            {
+                                CoinsBalance = 234,
+                                BingoCreditsBalance = 44,
+                                TutorialStep = 0,
+                                BoosterBalance = new Dictionary<string, int>
+                                {
+                                    {
+                                        BoostersKeys.Keys[2],
+                                        1
+                                    },
+                                    {
+                                        BoostersKeys.Keys[7],
+                                        2
+                                    }
+                                },
+                                Level = 1,
+                                Experience = 1,
+                                Nickname = "Player_Facebook"
+                            }
+                        } as TOutput;
+                    });
+                }
+                else
+                {
+                    // The throw sits inside the function, so the failure appears as a faulted task
+                    // rather than an exception from Fetch.
+                    fun = () =>
+                    {
+                        // Fetch_Fail is converted to an exception through HelpersResponse, so
+                        // callers see the same failure type as for an unknown url.
+                        throw HelpersResponse.ToExeption(Error.Fetch_Fail);
+                    };
+                }
+            }
+            else if (url.EndsWith("/players_api/login"))
+            {
+                // Login ignores its input and always returns the same account: token "123", 82242
+                // coins and 552 bingo credits.
+                fun = WaitMilliseconds<TOutput>(500, () =>
+                {
+                    return new LoginResponseModel
+                    {
+                        User = new UserData
+                        {
+                            AccessToken = "123",
+                            FacebookId = null,
+                            IsGuest = true,
+                            UserId = "123",
+                            UserName = "dev user",
+                            Settings = new UserSettingsData
+                            {
+                                ab_group = "a",
+                                is_test_active = 0,
+                                is_test_user = 0,
+                                segmentation = "a"
+                            }
+                        },
+                        Player = new PlayerData
+                        {
+                            CoinsBalance = 82242,
+                            BingoCreditsBalance = 552,
+                            TutorialStep = 0,
+                            BoosterBalance = new Dictionary<string, int>
+                            {
+                                {
+                                    BoostersKeys.Keys[1],
+                                    3
+                                },
+                                {
+                                    BoostersKeys.Keys[5],
+                                    2
+                                }
+                            },
+                            Level = 1,
+                            Experience = 1,
+                            Nickname = "Player_Logined"
+                        }
+                    } as TOutput;
+                });
+            }
+            else if (url.EndsWith("/payments_api/log"))
+            {
+                // Payment logging always succeeds, with an empty response after 500 ms.
+                fun = WaitMilliseconds<TOutput>(500, () =>
+                {
+                    return new LogPaymentResponseModel() as TOutput;
+                });
+            }
+            else if (url.EndsWith("/common_api/get_avatars"))
+            {
+                // Each id is substituted for {0}, giving one square picture url per id.
+                string avatarPattern = "http://graph.facebook.com/{0}/picture?type=square";
+                // Built fresh on every call, before the delay starts, and captured by the builder
+                // below.
+                var urls = new List<string>();
+                // Ninety-nine ids. Their order is kept in the resulting url list.
+                List<string> facebookIdList = new List<string>()
+                {
+                    "100000000000001",  "100000000000002",  "100000000000003",  "100000000000004",  "100000000000005",
+                    "100000000000006",  "100000000000007",  "100000000000008",  "100000000000009",  "100000000000010",
+                    "100000000000011",  "100000000000012",  "100000000000013",  "100000000000014",  "100000000000015",
+                    "100000000000016",  "100000000000017",  "100000000000018",  "100000000000019",  "100000000000020",
+                    "100000000000021",  "100000000000022",  "100000000000023",  "100000000000024",  "100000000000025",
+                    "100000000000026",  "100000000000027",  "100000000000028",  "100000000000029",  "100000000000030",
+                    "100000000000031",  "100000000000032",  "100000000000033",  "100000000000034",  "100000000000035",
+                    "100000000000036",  "100000000000037",  "100000000000038",  "100000000000039",  "100000000000040",
+                    "100000000000041",  "100000000000042",  "100000000000043",  "100000000000044",  "100000000000045",
+                    "100000000000046",  "100000000000047",  "100000000000048",  "100000000000046",  "100000000000050",
+                    "100000000000051",  "100000000000052",  "100000000000053",  "100000000000054",  "100000000000055",
+                    "100000000000056",  "100000000000057",  "100000000000058",  "100000000000059",  "100000000000060",
+                    "100000000000061",  "100000000000062",  "100000000000063",  "100000000000064",  "100000000000065",
+                    "100000000000066",  "100000000000067",  "100000000000068",  "100000000000069",  "100000000000070",
+                    "100000000000071",  "100000000000072",  "100000000000073",  "100000000000074",  "100000000000075",
+                    "100000000000076",  "100000000000077",  "100000000000023",  "100000000000079",  "100000000000046",
+                    "100000000000081",  "100000000000082",  "100000000000083",  "100000000000084",  "100000000000085",
+                    "100000000000086",  "100000000000087",  "100000000000025",  "100000000000089",  "100000000000090",
+                    "100000000000091",  "100000000000092",  "100000000000093",  "100000000000094",  "100000000000095",
+                    "100000000000096",  "100000000000097",  "100000000000098",  "100000000000099"
+                };
+
+                // Index order matches facebookIdList, so urls[i] always belongs to
+                // facebookIdList[i].
+                for (int i = 0; i < facebookIdList.Count; i++)
+                {
+                    urls.Add(string.Format(avatarPattern, facebookIdList[i]));
+                }
+
+                // The urls are already built, so the delay only postpones handing them back.
+                fun = WaitMilliseconds<TOutput>(500, () =>
+                {
+                    return new AvatarsResponseModel
+                    {
+                        Avatars = urls
+                    } as TOutput;
+                });
+            }
+            else if (url.EndsWith("/players_api/set_data"))
+            {
+                // Saving player data always succeeds, with an empty response after 500 ms.
+                fun = WaitMilliseconds<TOutput>(500, () =>
+                {
+                    return new SetPlayerDataResponseModel() as TOutput;
+                });
+            }
+            else if (url.EndsWith("/common_api/contact_us"))
+            {
+                // Support messages wait 1000 ms, twice the delay of the other player requests,
+                // then succeed with an empty response.
+                fun = WaitMilliseconds<TOutput>(1000, () =>
+                {
+                    return new ContactUsResponseModel() as TOutput;
+                });
+            }
+            else if (url.EndsWith("/players_api/is_token_bound"))
+            {
+                // The token is always reported as not bound, whatever the input.
+                fun = WaitMilliseconds<TOutput>(1000, () =>
+                {
+                    return new IsTokenBoundResponseModel
+                    {
+                        IsTokenBound = false
+                    } as TOutput;
+                });
+            }
+            else
+            {
+                // Catches every url not matched above. The throw waits until the task runs.
+                fun = () =>
+                {
+                    throw HelpersResponse.ToExeption(Error.Fetch_Fail);
+                };
+            }
+
+            // The task is created cold and started here on the default scheduler, so the delay and
+            // the builder always run on a thread-pool thread and never on the Unity main thread.
+            // An exception thrown by a builder (Fetch_Fail, a null request, a bad booster index)
+            // does not escape Fetch itself. It surfaces only as a faulted task.
+            Task<TOutput> task = new Task<TOutput>(fun);
+            task.Start(TaskScheduler.Default);
+            // The continuation is moved back to the Unity thread before it runs, so callers
+            // waiting on the returned task resume where Unity objects can be touched. It returns
+            // the same task it received, so a faulted or completed outcome passes through
+            // unchanged.
+            return task.ToUnityThread().SThen(taskResult =>
+            {
+                ResponseException responseException = taskResult.GetResponseException<TOutput>();
+                object result;
+                if (taskResult.IsFaulted)
+                {
+                    result = (responseException != null ? (object)responseException : taskResult.Exception);
+                }
+                else
+                {
+                    result = taskResult.Result;
+                }
+                return taskResult;
+            });
+        }
+
+        /// <summary>
+        /// Wraps a builder so that calling the result first blocks the current thread for the given
+        /// time, then returns whatever the builder produces. Nothing sleeps or builds until the
+        /// returned function is invoked. A value of 0 still goes through Thread.Sleep, which only
+        /// gives up the rest of the time slice.
+        /// </summary>
+        static Func<TOutput> WaitMilliseconds<TOutput>(double milliseconds, Func<TOutput> action)
+        {
+            return () =>
+            {
+                // This blocks a pool thread rather than yielding. Long delays or many concurrent
+                // fake requests each hold one pool thread for the whole wait.
+                Thread.Sleep(TimeSpan.FromMilliseconds(milliseconds));
+                return action();
+            };
+        }
+    }
+}

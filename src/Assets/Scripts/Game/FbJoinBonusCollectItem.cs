@@ -1,0 +1,13 @@
+using Assets.Scripts.Game.ApiModels.Data;
+using Spin.Common;
+using TalreBex.Helpers;
+
+
+namespace Assets.Scripts.Game {
+    /// <summary>
+    /// Collect item with no extra state; it uses the base Collect unless overridden elsewhere.
+    /// </summary>
+    public class FbJoinBonusCollectItem : CollectItem {
+
+    }
+}

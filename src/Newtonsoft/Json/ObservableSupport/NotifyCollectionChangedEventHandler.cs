@@ -1,0 +1,13 @@
+using System;
+
+namespace Newtonsoft.Json.ObservableSupport
+{
+#if (!NET35 && !NET20) || (UNITY_WSA || WINDOWS_PHONE) && !NET35 && !NET20
+    /// <summary>
+    /// Defines <see cref="CollectionChanged"/> event and trigger it.
+    /// </summary>
+    /// <param name="sender">Object.</param>
+    /// <param name="e">Event arguments.</param>
+    public delegate void NotifyCollectionChangedEventHandler(Object sender, NotifyCollectionChangedEventArgs e);
+#endif
+}

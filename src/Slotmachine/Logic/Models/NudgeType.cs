@@ -1,0 +1,13 @@
+namespace Slotmachine.Logic.Models
+{
+    public enum NudgeType
+    {
+        /// <summary>
+        /// Up and Down take the implicit values 1 and 2, and Both is 3; reordering renumbers them.
+        /// </summary>
+        None = 0,
+        Up,
+        Down,
+        Both
+    }
+}

@@ -1,0 +1,11 @@
+namespace Slotmachine.Logic.Models {
+    /// <summary>
+    /// One scripted combination as byte symbol indexes.
+    /// </summary>
+    public class RiggedCombination {
+        public RiggedCombination() {
+        }
+
+        public byte[] Symbols { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using TalreBex.UI.Canvas;
+using LUtils;
+
+namespace TalreBex.UI.Canvas
+{
+
+    /// <summary>
+    /// Exposes only SetText and does not extend IConfigurablePopup.
+    /// </summary>
+    public interface IErrorPopup
+    {
+        void SetText( string text );
+    }
+}
