@@ -1,15 +1,10 @@
 using AdColony;
-using Assets.Scripts.Enums;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels.Data;
-using Assets.Scripts.Game.ApiModelScripts;
-using Assets.Scripts.Game.Views.PopUps.Advert;
 using Assets.Scripts.GameLogic;
 using TalreBex;
 using TalreBex.AssetsManagment;
-using TalreBex.ConfigData;
 using TalreBex.Helpers;
-using TalreBex.LocalizationManagment;
 using TeldaRen;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -2,9 +2,7 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
 using UnitySWF;
-using DG.Tweening.Core;
 using Assets.Scripts.GameLogic.GamePlay.Objects;
-using DG.Tweening.Plugins.Options;
 
 public class BuyCardScreenAnimation:MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using Assets.Scripts;
 using DG.Tweening;
-using DG.Tweening.Plugins.Core.PathCore;
 using UnityEngine;
 using UnityEngine.UI;
 

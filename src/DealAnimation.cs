@@ -7,7 +7,6 @@ using TalreBex.Helpers;
 using TalreBex.UI.Canvas;
 using Slotmachine.Logic;
 using Slotmachine.Logic.Models;
-using Slotmachine.Logic.Models.Configs.Animations;
 using Slotmachine.UI;
 using System.Collections.Generic;
 using System.Linq;

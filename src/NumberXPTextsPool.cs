@@ -1,4 +1,3 @@
-using Slot;
 using UnityEngine;
 
 /// <summary>

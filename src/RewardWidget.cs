@@ -1,7 +1,6 @@
 #region
 
 using Assets.Scripts;
-using Zentetor.Logic.BingoConfig;
 using Bingo;
 using DG.Tweening;
 using TalreBex;

@@ -1,7 +1,6 @@
 using Assets.Scripts.Game.ApiModels.Data;
 using Assets.Scripts.UI.Popups;
 using Assets.Scripts.UI.Utils;
-using Assets.Scripts.UI.WorkingWithServer;
 using TalreBex.UI;
 using TeldaRen;
 using UnityEngine;

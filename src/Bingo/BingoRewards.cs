@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.Scripts.Game.ApiModels.Data;
-using Assets.Scripts.Game.ApiModels.Enums;
 using Newtonsoft.Json;
 
 namespace Bingo

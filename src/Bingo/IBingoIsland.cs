@@ -1,4 +1,3 @@
-using Assets.Scripts.GameWrappers;
 using System.Collections.ObjectModel;
 using Bingo; 
 using Assets.Scripts.Game.ApiModels.Data;

@@ -9,7 +9,6 @@ using Context.ImproveWinPositionWithBooster;
 using Context.TreasureChestTypeByPosition;
 using Context.BonusSpotSpawnAmount;
 using Context.BoostersSpawnHit;
-using Context.Helper;
 using Context.Collections;
 using Assets.Scripts.UI.Shop;
 

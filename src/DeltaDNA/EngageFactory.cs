@@ -1,4 +1,3 @@
-using DeltaDNA.MiniJSON;
 
 namespace DeltaDNA
 {

@@ -2,30 +2,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using TalreBex.Base;
-using TalreBex.Service.Implementation.View;
 using TalreBex.UI.Canvas;
-using TalreBex.UI.ElementMotion;
-using TalreBex.UI.Interfaces;
-using TalreBex.UI.Misc;
-using TalreBex.UI.Screens;
-using TalreBex.UI.ScreenTransition;
-using Slotmachine.Analytics;
-using Slotmachine.Analytics.Entities.Base;
-using Slotmachine.Content;
-using Slotmachine.Global;
-using Slotmachine.IAP;
 using Slotmachine.Loby;
-using Slotmachine.UserInterface.Elements.DialogWindow;
-using Slotmachine.UserInterface.Items.LobbyItem;
-using Slotmachine.Game;
-using Slotmachine.Game.Core.Slotmachine.Components.Machine;
-using Slotmachine.Game.Core.Windows.Settings;
 using Slotmachine.Loby.Models;
-using TranslateService.Implementation.Translation;
-using TranslateService.Interfaces;
-using TalreBex.Service.Implementation.Game;
-using UnityEngine.UI.Extensions;
 
 namespace Slotmachine
 {

@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using TalreBex.AssetsManagment;
 using TalreBex.Helpers;
-using TalreBex.Parser;
 using TalreBex.Response;
-using TalreBex.Response.Errors;
-using TalreBex.Services;
 using TalreBex.Storage;
-using Networking;
 
 namespace TalreBex
 {

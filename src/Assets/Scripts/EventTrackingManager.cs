@@ -4,13 +4,10 @@ namespace Assets.Scripts
     using System.Collections.Generic;
     using Assets.Scripts.Game;
     using Assets.Scripts.Game.ApiModels.Data;
-    using Assets.Scripts.Game.ApiModels.Data.BackendServer;
-    using Assets.Scripts.Game.Configs.Quests;
     using Assets.Scripts.Game.Models;
     using Assets.Scripts.UI.Popups;
     using Context;
     using Context.BuyCardOptions;
-    using Context.PawnShop;
     using Facebook.Unity;
     using global::TalreBex.UI.Canvas;
     using Slotmachine;

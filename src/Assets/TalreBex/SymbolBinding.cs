@@ -1,6 +1,6 @@
 using System;
 
-namespace Assets.TalreBex
+namespace TalreBex.UI
 {
     /// <summary>
     /// Pairs one character with a sprite and its X and Y drawing offsets.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace Assets.TalreBex
+namespace TalreBex.UI
 {
 	/// <summary>
 	/// Character map and spacing data for a font.

@@ -1,6 +1,5 @@
 namespace Slotmachine.Loby
 {
-    using Debug;
     using TalreBex;
     using TalreBex.AssetsManagment;
     using TalreBex.Event;

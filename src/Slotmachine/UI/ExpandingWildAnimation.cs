@@ -1,10 +1,7 @@
 using DG.Tweening;
 using TalreBex;
 using TalreBex.AssetsManagment;
-using TalreBex.MVP;
 using Slotmachine.Logic.Models;
-using Slotmachine.UI.Messages;
-using SpicyPixel;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;

@@ -5,7 +5,6 @@ namespace Slotmachine.UI
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Assets.Scripts.Loby;
 using Assets.Scripts.UI.Sound;
 using Assets.Scripts.UI.Utils;
 using DG.Tweening;

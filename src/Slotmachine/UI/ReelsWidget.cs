@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Assets.Scripts.Slotmachine.Services;
 using Assets.Scripts.UI.Sound;
 using DG.Tweening;
 using TalreBex;

@@ -1,6 +1,5 @@
 namespace Slotmachine.UI
 {
-    using Logic.Interfaces;
     using Logic.Models;
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using TalreBex.Helpers.ConvertorHelpers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;

@@ -1,6 +1,5 @@
 using System;
 using TalreBex;
-using LUtils;
 
 namespace TalreBex.Storage
 {

@@ -15,7 +15,7 @@ namespace TalreBex.UI
     [RequireComponent(typeof(HorizontalLayoutGroup), typeof(ContentSizeFitter))]
     public class ImageText : MonoBehaviour
     {
-        [SerializeField] private Assets.TalreBex.SymbolMapAsset symbolMapAsset;
+        [SerializeField] private SymbolMapAsset symbolMapAsset;
 
         [SerializeField] private string text;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.TalreBex;
 using DG.Tweening;
 using JetBrains.Annotations;
 using TeldaRen;

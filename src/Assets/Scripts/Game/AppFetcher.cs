@@ -18,7 +18,6 @@ namespace Assets.Scripts.Game
     using ApiModels.Data;
     using GameCore.Game.ApiModels;
     using TalreBex.Storage;
-    using Constants =  AppConstants.GameUI;
 	using Slotmachine;
     using Slotmachine.Loby.Models;
 

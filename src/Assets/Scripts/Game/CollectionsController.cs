@@ -5,7 +5,6 @@ using Assets.Scripts.Game.ApiModels.Data;
 using Assets.Scripts.UI.Popups;
 using Context.Collections;
 using TalreBex.Helpers;
-using TalreBex.Redux;
 using TalreBex.UI.Canvas;
 using TeldaRen;
 

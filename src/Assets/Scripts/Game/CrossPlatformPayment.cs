@@ -1,4 +1,3 @@
-using Assets.Scripts.Game.Analytics;
 using Context.Collections;
 
 namespace Assets.Scripts.Game

@@ -1,6 +1,5 @@
 using Assets.Scripts.Game.ApiModels.Data;
 using TalreBex.Helpers;
-using Spin.Common;
 
 namespace Assets.Scripts.Game {
     /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Assets.Scripts.Game.ApiModels;
 using Assets.Scripts.Game.ApiModels.Data;
-using Boomlagoon.JSON;
 using TalreBex;
 using TalreBex.Errors;
 using TalreBex.Fetcher;

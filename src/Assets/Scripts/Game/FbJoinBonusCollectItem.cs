@@ -1,5 +1,4 @@
 using Assets.Scripts.Game.ApiModels.Data;
-using Spin.Common;
 using TalreBex.Helpers;
 
 

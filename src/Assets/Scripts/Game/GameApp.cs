@@ -10,7 +10,6 @@ using TalreBex.UI.Canvas;
 using System.Threading.Tasks;
 using TalreBex.Helpers;
 using TeldaRen;
-using GameAppsFlyer;
 using DeltaDNA;
 using Assets.Scripts.Game.ApiModels;
 using Assets.Scripts.Game.ApiModels.Data;

@@ -2,7 +2,6 @@ namespace Assets.Scripts.Game
 {
     using global::TalreBex;
     using global::TalreBex.Helpers;
-    using global::TalreBex.Net;
     using global::TalreBex.UI.Canvas;
     using global::TeldaRen;
     using System;

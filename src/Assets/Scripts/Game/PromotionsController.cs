@@ -1,6 +1,5 @@
 using System;
 
-using Spin.Common;
 using TalreBex.Helpers;
 using UnityEngine;
 using System.Collections.Generic;

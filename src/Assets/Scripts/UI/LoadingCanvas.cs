@@ -10,7 +10,6 @@ using TalreBex.BucketStorageUI;
 using TalreBex.Storage;
 using TalreBex.UI.Canvas;
 using UnityEngine;
-using TalreBex.Localization;
 using Object = UnityEngine.Object;
 
 namespace Assets.Scripts.UI

@@ -6,8 +6,6 @@ using JetBrains.Annotations;
 using TalreBex;
 using TalreBex.AssetsManagment;
 using TalreBex.BucketStorageUI;
-using TalreBex.Logger;
-using TalreBex.Serialization;
 using TalreBex.Storage;
 using TalreBex.UI.Canvas;
 using TeldaRen;

@@ -5,8 +5,6 @@ using JetBrains.Annotations;
 using TalreBex;
 using TalreBex.AssetsManagment;
 using TalreBex.BucketStorageUI;
-using TalreBex.Logger;
-using TalreBex.Serialization;
 using TalreBex.Storage;
 using TalreBex.UI.Canvas;
 using TeldaRen;

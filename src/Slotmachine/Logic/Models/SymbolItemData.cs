@@ -52,9 +52,4 @@ namespace Slotmachine.Logic.Models {
 
         public NudgeType NudgeType { get; set; }
     }
-
-    public enum NudgeType {
-        None,
-        Several
-    }
 }

@@ -22,19 +22,3 @@ namespace Slotmachine.Logic.Models {
         public NudgeType NudgeType { get; set; }
     }
 }
-
-namespace Slotmachine.Logic {
-    /// <summary>
-    /// The values are powers of two, while Any is -1 and matches no single bit.
-    /// </summary>
-    public enum SymbolType {
-        Any = -1,
-        Base = 0,
-        Stack = 1,
-        TreasureChest = 2,
-        Wheel = 4,
-        Vortex = 8,
-        Replacer = 16,
-        MirrorBase = 32
-    }
-}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TalreBex.UI.Canvas;
-using LUtils;
 
 namespace TalreBex.UI.Canvas
 {

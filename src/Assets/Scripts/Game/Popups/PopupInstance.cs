@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Game.ApiModels.Data;
-using Assets.Scripts.Game.TimeSync;
 using TalreBex;
 using TalreBex.AssetsManagment;
 using TalreBex.Helpers;
 using TalreBex.UI.Canvas;
 using TeldaRen;
 using UnityEngine;
-using TalreBex.UI.UIElements.Buttons;
 
 namespace Assets.Scripts.Game.Popups {
     /// <summary>

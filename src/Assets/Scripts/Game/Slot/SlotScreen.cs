@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Assets.Scripts.Game.ApiModels.Data;
 using Assets.Scripts.Game.Popups;
-using Assets.Scripts.Game.Slot.ApiModels;
-using Assets.Scripts.UI.Analytic;
 using Assets.Scripts.UI.Lobby;
 using Assets.Scripts.UI.Popups;
 using Assets.Scripts.UI.Shop;
@@ -20,7 +18,6 @@ using TalreBex.UI.Canvas;
 using Slotmachine.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using ActionButton = TalreBex.UI.Action.ActionButton;
 using AudioType = TalreBex.AssetsManagment.AudioType;
 using Random = UnityEngine.Random;
 

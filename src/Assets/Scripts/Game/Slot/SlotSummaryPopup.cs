@@ -2,7 +2,6 @@ using System.Globalization;
 using Assets.Scripts.UI.Sound;
 using TalreBex;
 using TalreBex.AssetsManagment;
-using TalreBex.Portability;
 using TalreBex.UI.Canvas;
 using UnityEngine;
 using UnityEngine.UI;

@@ -8,7 +8,6 @@ using Slotmachine.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Event = TalreBex.Event.Event;
 
 namespace Assets.Scripts.Game.Slot
 {

@@ -1,7 +1,5 @@
 using Assets.Scripts.UI.Utils;
 using DG.Tweening;
-using ModestTree;
-using Slotmachine.Utils.Rand;
 using UnityEngine;
 using UnityEngine.UI;
 

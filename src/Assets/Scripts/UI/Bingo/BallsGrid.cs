@@ -4,7 +4,6 @@ using Assets.Scripts.UI.Screens;
 using Assets.Scripts.UI.Sound;
 using Bingo;
 using DG.Tweening;
-using DG.Tweening.Core;
 using JetBrains.Annotations;
 using TalreBex;
 using TalreBex.AssetsManagment;

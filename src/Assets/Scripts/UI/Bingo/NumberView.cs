@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Assets.Scripts.Game;
-using Assets.Scripts.Game.Achievements;
-using Assets.Scripts.UI.Bingo.BingoWindow.Bingo;
 using Assets.Scripts.UI.Sound;
 using Bingo;
 using DG.Tweening;

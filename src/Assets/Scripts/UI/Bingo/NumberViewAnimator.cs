@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using S;
-using S.Bingo;
-using S.Map;
 using System;
 
 namespace Assets.Scripts.UI.Bingo {

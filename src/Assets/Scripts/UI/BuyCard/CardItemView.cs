@@ -1,23 +1,18 @@
 #region
 
 using System;
-using Assets.Scripts.TalreBex.GameMigration;
 using Assets.Scripts.UI.Components;
 using Assets.Scripts.UI.Shop;
 using Assets.Scripts.UI.Sound;
 using Context;
 using Context.BuyCardOptions;
-using Context.Built;
 using DG.Tweening;
 using JetBrains.Annotations;
 using TalreBex.AssetsManagment;
-using TalreBex.TweeningHelpers;
 using TalreBex.UI.Canvas;
 using TeldaRen;
-using ZentetorSDK.Loader;
 using UnityEngine;
 using UnityEngine.UI;
-using UnitySWF;
 
 #endregion
 

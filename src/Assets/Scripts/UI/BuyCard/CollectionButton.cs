@@ -1,6 +1,5 @@
 using System.Collections;
 using UnitySWF.SWF;
-using Assets.Scripts.UI.BingoHallPanel;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

@@ -1,4 +1,3 @@
-using Assets.Scripts.Context.CardResult;
 using Assets.Scripts.UI.Screens;
 using Bingo;
 using TalreBex;

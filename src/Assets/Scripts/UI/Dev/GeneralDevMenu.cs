@@ -5,9 +5,8 @@ namespace Assets.Scripts.UI.Dev
     using Assets.Scripts.Game.Bingo.Boosters;
     using Assets.Scripts.Game.Slot;
     using Assets.Scripts.UI.Popups;
-    using Bingo;
+    using global::Bingo;
     using TalreBex.DynamicLayout;
-    using TalreBex.Abstractions;
     using TalreBex.UI.Canvas;
     using TeldaRen;
     using UnityEngine;

@@ -2,7 +2,6 @@ namespace Assets.Scripts.UI.Dev
 {
     using System;
     using TalreBex.DynamicLayout;
-    using TalreBex.Abstractions;
     using TalreBex.UI.Canvas;
     using UnityEngine;
     using UnityEngine.UI;

@@ -3,7 +3,6 @@ using Assets.Scripts.Game.ApiModels.Data;
 using Assets.Scripts.UI.Popups;
 using TalreBex.BucketStorageUI;
 using TalreBex.UI.Canvas;
-using Stores;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Sequence = DG.Tweening.Sequence;
 using TalreBex;
-using TalreBex.Localization;
 
 namespace Assets.Scripts.UI.Lobby
 {

@@ -5,7 +5,6 @@ using TalreBex;
 using TalreBex.AssetsManagment;
 using TalreBex.BucketStorageUI;
 using TalreBex.Event;
-using TalreBex.Localization;
 using TalreBex.UI;
 using TalreBex.UI.Canvas;
 

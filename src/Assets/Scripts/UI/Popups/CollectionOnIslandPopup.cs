@@ -2,7 +2,6 @@ using Assets.Scripts.Game.ApiModels.Data;
 using Context;
 using Context.Collections;
 using TalreBex.Event;
-using TalreBex.Localization;
 using TalreBex.UI.Canvas;
 using TeldaRen;
 using System;
@@ -11,7 +10,6 @@ using TalreBex.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Localization = TalreBex.Localization.Localization;
 
 
 namespace Assets.Scripts.UI.Popups

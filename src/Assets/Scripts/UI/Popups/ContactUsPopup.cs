@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using Assets.Scripts.Game.ApiModels.Request;
 using DG.Tweening;
 using TalreBex;
 using TalreBex.Event;

@@ -1,10 +1,8 @@
 using System;
-using TalreBex.Apis.Errors;
 using TalreBex.UI.Canvas;
 using Assets.Scripts.Game;
 using UnityEngine;
 using UnityEngine.UI;
-using TalreBex.LogSystem;
 
 namespace Assets.Scripts.UI.Popups
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Game.ApiModels.Data;
-using Assets.Scripts.Game.Controllers;
 using Assets.Scripts.UI.Lobby;
 using Assets.Scripts.UI.Sound;
 using Bingo;

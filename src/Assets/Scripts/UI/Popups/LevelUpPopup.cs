@@ -72,7 +72,7 @@ namespace Assets.Scripts.UI.Popups
         
         private int level;
         
-        private System.Collections.Generic.List<Bingo.BingoTreasureChestRewardItem> rewards;
+        private System.Collections.Generic.List<global::Bingo.BingoTreasureChestRewardItem> rewards;
         
         protected override Task ShowAnimation()
         {
@@ -149,12 +149,12 @@ namespace Assets.Scripts.UI.Popups
         /// Call before showing: ShowAnimation reads the stored level, and Collect credits the
         /// stored rewards.
         /// </summary>
-        public void SetData(int level, Bingo.TreasureReward treasureReward)
+        public void SetData(int level, global::Bingo.TreasureReward treasureReward)
         {
             this.level = level;
             rewards = treasureReward.Rewards;
             
-            chestWidget.SetData(treasureReward.TreasureChestType, treasureReward.Rewards.CastList<Bingo.IRewardItemDynamic>());
+            chestWidget.SetData(treasureReward.TreasureChestType, treasureReward.Rewards.CastList<global::Bingo.IRewardItemDynamic>());
             
             // Only the open button is offered at first; the collect button appears after the chest
             // is opened.

@@ -6,7 +6,6 @@ using TalreBex.Event;
 using TalreBex.Helpers;
 using TalreBex.Storage;
 using TalreBex.UI.Canvas;
-using TalreBex.UI.UiAnimator;
 using TeldaRen;
 using SpicyPixel.Threading.Tasks;
 using System.Collections;

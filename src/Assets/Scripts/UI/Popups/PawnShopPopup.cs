@@ -10,17 +10,14 @@ namespace Assets.Scripts.UI.Popups {
     using TalreBex;
     using TalreBex.UI;
     using TalreBex.UI.Canvas;
-    using TalreBex.EventDataManagment;
 
     using Assets.Scripts.UI.Lobby;
     using Assets.Scripts.UI.Sound;
 
     using Assets.Scripts.Game;
-    using Assets.Scripts.Common.Data;
     using Facebook.Unity;
     using Assets.Scripts.Game.Events;
     using Assets.Scripts.Game.ApiModels.Data;
-    using Assets.Scripts.Common;
     using TalreBex.AssetsManagment;
 
     using AudioType = TalreBex.AssetsManagment.AudioType;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Game.ApiModels.Data;
-using Assets.Scripts.Game.ApiModels.Responses;
 using Assets.Scripts.UI.Sound;
 using Assets.Scripts.UI.Utils;
 using Assets.Scripts.UI.Utils;

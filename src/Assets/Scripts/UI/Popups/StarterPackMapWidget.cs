@@ -1,6 +1,5 @@
 using System;
 using Assets.Scripts.Game.Popups;
-using Game.Core.FastLink;
 
 using JetBrains.Annotations;
 

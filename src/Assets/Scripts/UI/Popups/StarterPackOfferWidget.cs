@@ -1,11 +1,9 @@
 using Assets.Scripts.Game.ApiModels.Data;
 using Assets.Scripts.UI.Popups;
 using Assets.Scripts.UI.Utils;
-using Assets.Scripts.UI.WorkingWithServer;
 using System;
 using TalreBex.UI;
 using TeldaRen;
-using LM_BingoBlitz.Server.Models.Offers;
 using UnityEngine;
 using UnityEngine.UI;
 

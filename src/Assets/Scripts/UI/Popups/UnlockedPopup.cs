@@ -1,6 +1,5 @@
 using System;
 using Assets.Scripts.Game.ApiModels.Data;
-using Assets.Scripts.GameCore.UI.Loby;
 using Assets.Scripts.UI.Sound;
 using TalreBex;
 using TalreBex.AssetsManagment;

@@ -1,18 +1,18 @@
 using System.Collections.Generic;
 using TalreBex;
-using Assets.Scripts.Game.ApiModels.Context;
-using Assets.Scripts.Game.ApiModels.Context.BingFullControl;
-using Assets.Scripts.Game.ApiModels.Context.BoostersSpawnHit;
-using Assets.Scripts.Game.ApiModels.Context.BuyCardOptions;
-using Assets.Scripts.Game.ApiModels.Context.CardPayout;
-using Assets.Scripts.Game.ApiModels.Context.CardResult;
-using Assets.Scripts.Game.ApiModels.Context.CardWinPosition;
-using Assets.Scripts.Game.ApiModels.Context.Collections;
-using Assets.Scripts.Game.ApiModels.Context.ImproveWinPositionWithBooster;
-using Assets.Scripts.Game.ApiModels.Context.TreasureChest;
-using Assets.Scripts.Game.ApiModels.Context.TreasureChestTypeByPosition;
-using Assets.Scripts.Game.ApiModels.Context.BonusSpots;
-using Assets.Scripts.Game.ApiModels.Context.BonusSpotSpawnAmount;
+using Context;
+using Context.BingFullControl;
+using Context.BoostersSpawnHit;
+using Context.BuyCardOptions;
+using Context.CardPayout;
+using Context.CardResult;
+using Context.CardWinPosition;
+using Context.Collections;
+using Context.ImproveWinPositionWithBooster;
+using Context.TreasureChest;
+using Context.TreasureChestTypeByPosition;
+using Context.BonusSpots;
+using Context.BonusSpotSpawnAmount;
 
 namespace Assets.Scripts.Game.ApiModels.Data
 {

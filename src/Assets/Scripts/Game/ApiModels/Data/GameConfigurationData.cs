@@ -1,15 +1,15 @@
 using System.Collections.Generic;
 using Assets.Scripts.Game.Bingo.Chat;
-using Assets.Scripts.Game.ApiModels.Context;
-using Assets.Scripts.Game.ApiModels.Context.AdditionalValueByLevel;
-using Assets.Scripts.Game.ApiModels.Context.AdditionalValueByRounds;
-using Assets.Scripts.Game.ApiModels.Context.Boosters;
-using Assets.Scripts.Game.ApiModels.Context.BoostersByGoldenBag;
-using Assets.Scripts.Game.ApiModels.Context.BoostersByPackageLottery;
-using Assets.Scripts.Game.ApiModels.Context.BoostersByTreasureChest;
-using Assets.Scripts.Game.ApiModels.Context.CardPayout;
-using Assets.Scripts.Game.ApiModels.Context.RewardByLevel;
-using Assets.Scripts.Game.ApiModels.Context.TreasureChest;
+using Context;
+using Context.AdditionalValueByLevel;
+using Context.AdditionalValueByRounds;
+using Context.Boosters;
+using Context.BoostersByGoldenBag;
+using Context.BoostersByPackageLottery;
+using Context.BoostersByTreasureChest;
+using Context.CardPayout;
+using Context.RewardByLevel;
+using Context.TreasureChest;
 using TalreBex;
 using Slotmachine.Loby.Models;
 

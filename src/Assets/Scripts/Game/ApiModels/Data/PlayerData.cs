@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Assets.Scripts.Game.ApiModels.Context.BingFullControl;
+using Context.BingFullControl;
 
 namespace Assets.Scripts.Game.ApiModels.Data
 {

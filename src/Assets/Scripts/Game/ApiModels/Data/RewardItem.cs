@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Assets.Scripts.Game.ApiModels.Context.BoostersByPackageLottery;
+using Context.BoostersByPackageLottery;
 
 namespace Assets.Scripts.Game.ApiModels.Data
 {

@@ -10,7 +10,6 @@ using JetBrains.Annotations;
 using TalreBex;
 using TalreBex.AssetsManagment;
 using SpicyPixel.Threading.Tasks;
-using SpicyPixel.Threading.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;

@@ -1,7 +1,5 @@
-using Assets.Scripts.Boosters;
 using Assets.Scripts.Game.ApiModels.Data;
 using Assets.Scripts.UI.Shop.Panels.Items;
-using Common;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -7,8 +7,6 @@ using Assets.Scripts.UI.Popups;
 using Assets.Scripts.UI.Shop.Panels.Items;
 using Assets.Scripts.UI.Sound;
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using TalreBex;
 using TalreBex.AssetsManagment;
 using TalreBex.Helpers;

@@ -1,7 +1,5 @@
 using Assets.Scripts.UI.Sound;
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using TalreBex;
 using TalreBex.AssetsManagment;
 using UnityEngine;
