@@ -13,6 +13,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
+using AudioType = TalreBex.AssetsManagment.AudioType;
 
 /// <summary>
 /// Runs the take-the-deal bonus round. The shuffle picks highlighted offers, the banner lets the
@@ -459,7 +460,7 @@ public class DealAnimation : SlotBaseAnimation
                     var takeDealPopup = PopupsContainer.Get<TakeDealPopup>("Popup.TakeTheDeal");
                     takeDealPopup.SetData(result.Multiplier);
 
-                    return takeDealPopup.ShowAndWaitHidePopup(hideOnClick: true);
+                    return takeDealPopup.ShowAndWaitHidePopup();
                 });
             });
         }

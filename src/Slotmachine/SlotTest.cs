@@ -127,7 +127,7 @@ namespace Slotmachine
                         RiggedCount = 100
                     });
                 })
-                .OkTaskVoid(delegate
+                .OkTaskVoid(delegate ()
                 {
                     var progress = new DownloadBucketProgress();
                     // The filter returns false for every item; what that selects is up to
@@ -136,15 +136,15 @@ namespace Slotmachine
                     {
                         return false;
                     });
-                }).OkVoid(delegate
+                }).OkVoid(delegate ()
                 {
                     // Cleanup runs only after the configuration update has finished.
                     BucketsStorage.CleanFileSystem();
                 })
-                .OkTaskVoid(delegate
+                .OkTaskVoid(delegate ()
                 {
                     return TaskBuilder.Ready;
-                }).OkVoid(delegate
+                }).OkVoid(delegate ()
                 {
                     SlotmachineController.GoLobby();
                     var screen = ScreensContainer.Get<LobbyScreenTest>("LobbyScreen");

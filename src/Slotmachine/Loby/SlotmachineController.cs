@@ -221,7 +221,7 @@ namespace Slotmachine.Loby {
                 RiggedSpinsController.SetConfig(slotConfig, playerStat);
 
                 return TaskHelpersThen.OkVoid(JackpotController.Init(Lobby),
-                    delegate {
+                    delegate () {
                         IsReady = true;
                     });
             });

@@ -9,6 +9,7 @@ using TalreBex;
 using UnityEngine.UI;
 using DG.Tweening;
 using Slotmachine.Logic.Models;
+using AudioType = TalreBex.AssetsManagment.AudioType;
 
 namespace Slotmachine.UI
 {

@@ -7,6 +7,7 @@ using Assets.Scripts.UI.Sound;
 using DG.Tweening;
 using UnityEngine.UI;
 using Slotmachine.Logic.Models;
+using AudioType = TalreBex.AssetsManagment.AudioType;
 
 namespace Slotmachine.UI
 {

@@ -232,7 +232,7 @@ namespace Slotmachine.UI
                     spriteBlur = BucketStorageManager.Instance.GetSprite(symbolNameBlur, bucketMask);
                 }
 
-                if(symbolOptions.NudgeType == eSymbolNudgeType.random)
+                if(symbolOptions.NudgeType == NudgeType.Random)
                 {
                     if (sprite != null)
                     {

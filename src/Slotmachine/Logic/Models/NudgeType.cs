@@ -8,6 +8,10 @@ namespace Slotmachine.Logic.Models
         None = 0,
         Up,
         Down,
-        Both
+        Both,
+        /// <summary>
+        /// No nudge of its own; the symbol is the random filler shown beside a nudged result.
+        /// </summary>
+        Random
     }
 }

@@ -51,13 +51,13 @@ namespace Assets.Scripts.Game.Slot
 		{
 			// The first continuation refreshes storage, unloads unused assets and switches the
 			// controller to lobby; only after it succeeds is the lobby screen built and pushed.
-			return TaskHelpersThen.OkVoid(TaskHelpersThen.OkVoid(TaskBuilder.Ready, delegate
+			return TaskHelpersThen.OkVoid(TaskHelpersThen.OkVoid(TaskBuilder.Ready, delegate ()
 			{
 				TalreBex.BucketStorageUI.BucketStorageManager.Instance.Refresh();
 				GameLogic.Instance.SetSettingsOnLobby();
 				Resources.UnloadUnusedAssets();
 				GameLogic.Instance.SlotmachineController.GoLobby();
-			}, null), delegate
+			}, null), delegate ()
 			{
 				EventTrackingManager.LobbyEntered("slot");
 				SlotLobbyScreen screen = ScreensContainer.Get<SlotLobbyScreen>("Screen.SlotLobby");
@@ -97,7 +97,7 @@ namespace Assets.Scripts.Game.Slot
 			unlockPopup.SetData(room);
 			// Resolves true only when the player pressed Ok and the slot finished loading; any
 			// other button resolves false.
-			return TaskHelpersThen.OkTaskResult<BoolClass>(unlockPopup.ShowAndWaitHidePopup(), delegate
+			return TaskHelpersThen.OkTaskResult<BoolClass>(unlockPopup.ShowAndWaitHidePopup(), delegate ()
 			{
 				if(unlockPopup.ButtonPressed == PopupResult.Ok)
 				{
@@ -125,7 +125,7 @@ namespace Assets.Scripts.Game.Slot
 			DownloadBucketProgress progress = new DownloadBucketProgress();
 			transitionalScreen.SetDownloadProgress(progress);
 			ScreensContainer.Instance.PushScreen(transitionalScreen);
-			return TaskHelpersThen.OkVoid(TaskHelpersThen.OkTaskVoid(slotmachineController.LoadSlotmachine(lobbyItem, progress), () => transitionalScreen.CompleteAndWaitEnd()), delegate
+			return TaskHelpersThen.OkVoid(TaskHelpersThen.OkTaskVoid(slotmachineController.LoadSlotmachine(lobbyItem, progress), () => transitionalScreen.CompleteAndWaitEnd()), delegate ()
 			{
 				SlotScreen screen = ScreensContainer.Get<SlotScreen>("Screen.Slot");
 				screen.SetUp(slotmachineController);

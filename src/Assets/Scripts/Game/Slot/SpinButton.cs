@@ -52,7 +52,7 @@ namespace Assets.Scripts.Game.Slot
 		{
 			if (StateChanged != null)
 			{
-				StateChanged();
+				StateChanged.Invoke();
 			}
 		}
 
@@ -167,7 +167,7 @@ namespace Assets.Scripts.Game.Slot
 
 			if (AutoSpinEnabled != null)
 			{
-				AutoSpinEnabled();
+				AutoSpinEnabled.Invoke();
 			}
 		}
 
