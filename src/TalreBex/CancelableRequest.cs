@@ -96,7 +96,7 @@ namespace TalreBex {
                     } else {
                         Context = default(TContext);
                         handleFunc = null;
-                        return TaskHelpers.ToTask(errorBuilder());
+                        return Errors.HelpersResponse.ToTaskExeption(errorBuilder());
                     }
                 });
             } 
@@ -131,7 +131,7 @@ namespace TalreBex {
                     } else {
                         Context = default(TContext);
                         handleFunc = null;
-                        return TaskHelpers.ToTask<TOutput>(errorBuilder());
+                        return Errors.HelpersResponse.ToTaskExeption<TOutput>(errorBuilder());
                     }
                 });
                 WaitTask = resultTask;
@@ -161,7 +161,7 @@ namespace TalreBex {
                         State = RequestState.Colmpleted;
                         return parent;
                     } else {
-                        return TaskHelpers.ToTask<T>(errorBuilder());
+                        return Errors.HelpersResponse.ToTaskExeption<T>(errorBuilder());
                     }
                 });
                 WaitTask = resultTask;

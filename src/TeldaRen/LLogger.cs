@@ -18,14 +18,13 @@ namespace TeldaRen
         public static ISerializer Serializer = null;
         public static Action<string> OnErrorLog;
         /// <summary>
-        /// Debug lets every level through; any other minimum lets only Error through.
+        /// A level passes when it is MinimalLogLevel or after it: Trace and Debug let Debug and
+        /// Error through, Warning and Error only Error.
         /// </summary>
         static readonly Func<LogLevel, bool> IsEnableLogLevel =
             logLevel =>
             {
-                if (MinimalLogLevel == LogLevel.Debug)
-                    return true;
-                return logLevel == LogLevel.Error;
+                return logLevel >= MinimalLogLevel;
             };
 
         public static BaseLogger Current;

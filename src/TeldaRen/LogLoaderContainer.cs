@@ -3,11 +3,15 @@ using System.Collections.Generic;
 namespace TeldaRen
 {
     /// <summary>
-    /// Debug is 0 here, while ValidatorLogLevel.Debug is 2; the two enums do not convert by value.
+    /// Ordered from the most verbose, so a minimal level lets itself and the levels after it
+    /// through. Debug is 1 here, while ValidatorLogLevel.Debug is 2; the two enums do not convert
+    /// by value.
     /// </summary>
     public enum LogLevel
     {
+        Trace,
         Debug,
+        Warning,
         Error
     }
 

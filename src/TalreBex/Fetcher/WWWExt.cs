@@ -88,7 +88,7 @@ namespace TalreBex.Fetcher
 			Task<TOutput> ret;
 			if (result.Error != null)
 			{
-				ret = result.Error.ToTask<TOutput>();
+				ret = result.Error.ToTaskExeption<TOutput>();
 			}
 			else
 			{
