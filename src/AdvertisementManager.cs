@@ -1,7 +1,7 @@
 using AdColony;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels.Data;
-using Assets.Scripts.GameLogic;
+using Assets.Scripts;
 using TalreBex;
 using TalreBex.AssetsManagment;
 using TalreBex.Helpers;

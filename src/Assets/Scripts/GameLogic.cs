@@ -13,6 +13,7 @@ using DeltaDNA;
 using DG.Tweening;
 using TalreBex;
 using TalreBex.AssetsManagment;
+using TalreBex.AssetsManagment.Bundle;
 using TalreBex.BucketStorageUI;
 using TalreBex.Event;
 using TalreBex.Helpers;
@@ -232,7 +233,7 @@ namespace Assets.Scripts
             }
             else if (GameApp.Maintainer.IsMaintenanceTime(GameApp.TimeSyncer.SecondsTimeStamp()))
             {
-                AssetsManagment.LoadLevelSync(SceneNames.Loading);
+                BundleManager.LoadLevelSync(SceneNames.Loading);
             }
         }
         #endregion
@@ -312,7 +313,7 @@ namespace Assets.Scripts
             if (CheckStartNewSession())
             {
                 // it is done
-                return null;
+                return TaskBuilder.Ready;
             }
 
             return Task.FromResult<object>(null).OkTaskVoid(() =>
@@ -564,7 +565,7 @@ namespace Assets.Scripts
 
             var rateUsPopup = PopupsContainer.Get<RateUsPopup>();
 
-            return ((Task)rateUsPopup.ShowAndWaitHidePopup(waiterSame: true)).OkTaskVoid(() =>
+            return ((Task)rateUsPopup.ShowAndWaitHidePopup()).OkTaskVoid(() =>
             {
                 if (rateUsPopup.ButtonPressed == PopupResult.Ok)
                 {
@@ -577,7 +578,7 @@ namespace Assets.Scripts
                     {
                         var rateUsPopupRate = PopupsContainer.Get("Popup.RateUsRate");
 
-                        return ((Task)rateUsPopupRate.ShowAndWaitHidePopup(waiterSame: true)).OkVoid(() =>
+                        return ((Task)rateUsPopupRate.ShowAndWaitHidePopup()).OkVoid(() =>
                         {
                             if (rateUsPopupRate.ButtonPressed == PopupResult.Ok)
                             {
@@ -588,11 +589,11 @@ namespace Assets.Scripts
 
                     var rateUsPopupContact = PopupsContainer.Get("Popup.RateUsContact");
 
-                    return ((Task)rateUsPopupContact.ShowAndWaitHidePopup(waiterSame: true)).OkTaskVoid(() =>
+                    return ((Task)rateUsPopupContact.ShowAndWaitHidePopup()).OkTaskVoid(() =>
                     {
                         if (rateUsPopupContact.ButtonPressed == PopupResult.Ok)
                         {
-                            return PopupsContainer.Get("Popup.ContactUs").ShowAndWaitHidePopup(waiterSame: true);
+                            return PopupsContainer.Get("Popup.ContactUs").ShowAndWaitHidePopup();
                         }
                         return Task.FromResult<object>(null);
                     });
@@ -641,7 +642,7 @@ namespace Assets.Scripts
 
         public void GoToGame()
         {
-            AssetsManagment.LoadLevelSync(SceneNames.Game);
+            BundleManager.LoadLevelSync(SceneNames.Game);
         }
 
         /// <summary>
@@ -872,7 +873,7 @@ namespace Assets.Scripts
                 purchaseComletePopup.gameObject,
                 null, null, null); // show purchase success popup
 
-            return ((Task)purchaseComletePopup.ShowAndWaitHidePopup(waiterSame: true))
+            return ((Task)purchaseComletePopup.ShowAndWaitHidePopup())
                 .OkTaskVoid(() =>
                 {
                     // emergency bundle hack
@@ -898,7 +899,7 @@ namespace Assets.Scripts
 
             purchaseComletePopup.SetItem(shopOffer);
 
-            return ((Task)purchaseComletePopup.ShowAndWaitHidePopup(waiterSame: true))
+            return ((Task)purchaseComletePopup.ShowAndWaitHidePopup())
                 .OkResult(() =>
                 {
                     return (BoolClass)false;
@@ -933,7 +934,7 @@ namespace Assets.Scripts
         {
             var unlockPopup = PopupsContainer.Get<UnlockedPopup>("Popup.UnlockedRoom");
             unlockPopup.SetData(room);
-            return ((Task)unlockPopup.ShowAndWaitHidePopup(waiterSame: true)).OkTaskResult(() =>
+            return ((Task)unlockPopup.ShowAndWaitHidePopup()).OkTaskResult(() =>
             {
                 if (unlockPopup.ButtonPressed == PopupResult.Ok) // Try
                 {
@@ -1246,7 +1247,7 @@ namespace Assets.Scripts
             // stop animations
             DOTween.ClearCachedTweens();
 
-            AssetsManagment.LoadLevelSync(SceneNames.Loading);
+            BundleManager.LoadLevelSync(SceneNames.Loading);
         }
 
         /// <summary>

@@ -293,9 +293,9 @@ namespace TalreBex.AssetsManagment
             return true;
         }
 
-        public bool TryPlayEffect(string audioName, bool cache = false, bool once = false, float delaySeconds = 0.0f, bool loop = false)
+        public bool TryPlayEffect(string audioName, bool cache = false, bool sync = false, float loopEndTime = 0.0f, bool fadeOut = false)
         {
-            return this.TryPlayShared(audioName, AudioType.Effect, cache, once, delaySeconds, loop);
+            return this.TryPlayShared(audioName, AudioType.Effect, cache, sync, loopEndTime, fadeOut);
         }
 
         public bool TryPlayBackground(string audioName, bool cache = false, bool once = false, float delaySeconds = 0.0f, bool loop = false)

@@ -8,7 +8,6 @@ using Assets.Scripts.UI.Screens;
 using JetBrains.Annotations;
 using TalreBex;
 using TalreBex.AssetsManagment;
-using TalreBex.Extensions;
 using TalreBex.UI.Canvas;
 using Facebook.Unity;
 using TeldaRen;
@@ -127,8 +126,8 @@ namespace Assets.Scripts.UI {
             isCheckForEndRound = true;
 
 			// The event is tracked only when there is an island with an active bingo round.
-			Context.ContextLogic.Island.Maybe(island => island.ActiveBingoRound)
-				.Do(round => EventTrackingManager.RoundEnded(true));
+			if (Context.ContextLogic.Island?.ActiveBingoRound != null)
+				EventTrackingManager.RoundEnded(true);
         }
 
         [UsedImplicitly]

@@ -1,4 +1,5 @@
 using Assets.Scripts.Game;
+using Assets.Scripts.Game.ApiModels.Data;
 using DeltaDNA;
 using DG.Tweening;
 using TalreBex;

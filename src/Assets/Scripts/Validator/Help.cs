@@ -374,7 +374,7 @@ namespace Assets.Scripts.Validator
     /// A null list or an empty list gives a warning, not an error; null items give errors only when
     /// notNullItem is set.
     /// </summary>
-    public static List<ValItem> ValidateList<T>(this IList<T> list, bool notNull, bool notEmpty, bool notNullItem)
+    public static List<ValItem> ValidateList<T>(this IList<T> list, bool notNull = true, bool notEmpty = true, bool notNullItem = true)
     {
       var res = new List<ValItem>();
 
@@ -416,7 +416,7 @@ namespace Assets.Scripts.Validator
       return res;
     }
 
-    public static List<ValItem> ValidateList<TK, TV>(this IDictionary<TK, TV> list, bool notNull, bool notEmpty, bool notNullItem)
+    public static List<ValItem> ValidateList<TK, TV>(this IDictionary<TK, TV> list, bool notNull = true, bool notEmpty = true, bool notNullItem = true)
     {
       var res = new List<ValItem>();
 

@@ -1,7 +1,7 @@
 using System.Text;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels.Data;
-using Assets.Scripts.Game.GameApp;
+using static Assets.Scripts.Game.GameApp;
 using TalreBex;
 using TalreBex.Event;
 using TalreBex.UI.Canvas;

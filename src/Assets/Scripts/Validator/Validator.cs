@@ -552,7 +552,7 @@ namespace Assets.Scripts.Validator
             // forces the positions to be a permutation of 1..N; for example, 5 items must use
             // 1,2,3,4,5 exactly once each.
             var fiveIntegersForCardWinPositionLottery =
-                TalreBex.Help.GenerateIntegers(1, bingo.CardWinPositionLottery.Count);
+                Help.GenerateIntegers(1, bingo.CardWinPositionLottery.Count);
             bingo.CardWinPositionLottery
                 .ValidateListFieldOneOfSet("position", fiveIntegersForCardWinPositionLottery, item => item.position)
                 .AppendContext(".CardWinPositionLottery").AppentdTo(result);
@@ -595,7 +595,7 @@ namespace Assets.Scripts.Validator
 
             // As with the win positions, the positions must cover 1..Count with no gaps or
             // repeats, so the allowed set grows with the list length.
-            var TenIntegersForChestTypeLottery = TalreBex.Help.GenerateIntegers(1, bingo.ChestTypeLottery.Count);
+            var TenIntegersForChestTypeLottery = Help.GenerateIntegers(1, bingo.ChestTypeLottery.Count);
             bingo.ChestTypeLottery
                 .ValidateListFieldOneOfSet("position", TenIntegersForChestTypeLottery, item => item.position)
                 .AppendContext(".ChestTypeLottery").AppentdTo(result);
@@ -625,7 +625,7 @@ namespace Assets.Scripts.Validator
 
             // Payout positions follow the same 1..Count rule; adding an entry means adding the
             // next position number.
-            var TenIntegersForChestPayoutConfig = TalreBex.Help.GenerateIntegers(1, bingo.ChestPayoutConfig.Count);
+            var TenIntegersForChestPayoutConfig = Help.GenerateIntegers(1, bingo.ChestPayoutConfig.Count);
             bingo.ChestPayoutConfig
                 .ValidateListFieldOneOfSet("position", TenIntegersForChestPayoutConfig, item => item.position)
                 .AppendContext(".ChestPayoutConfig").AppentdTo(result);

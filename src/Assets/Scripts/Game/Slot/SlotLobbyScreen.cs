@@ -102,7 +102,7 @@ namespace Assets.Scripts.Game.Slot
             // -450 on x, each time this screen shows.
             settingPanel.SetTop();
             settingPanel.IsFullyHidedAndAnchor = false;
-            settingPanel.GoToState(MovePanelAppendix.State.Hided);
+            settingPanel.GoToState(HidableState.Hided);
             settingPanel.hidedWoodPanelX = -450f;
             settingPanel.SetHidedState();
 

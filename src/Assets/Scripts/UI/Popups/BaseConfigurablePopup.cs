@@ -397,7 +397,7 @@ namespace Assets.Scripts.UI.Popups
                 popup.Init();
                 ActionTask = TalreBex.TaskHelpersThen.OkTaskResult(popup.ShowAndWaitHidePopup(), () =>
                 {
-                    if (popup.ButtonPressed == CollectionOnMapPopup.ButtonState.Play)
+                    if (popup.ButtonPressed == PopupResult.Ok)
                     {
                         return Task.FromResult(BoolClass.True);
                     }

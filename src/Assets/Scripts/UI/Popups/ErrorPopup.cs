@@ -41,7 +41,7 @@ namespace Assets.Scripts.UI.Popups
             {
                 // In those builds the generic connection error popup is shown instead.
                 Hide();
-                PopupHelper.ShowConnectionErrorPopup();
+                PopupHelper.ShowConnectionErrorPopup(fullText, null);
             }
         }
 

@@ -456,7 +456,7 @@ namespace Assets.Scripts.UI.Popups {
         /// animationTime. The image fade starts 0.2 s after the disappear effect. When it
         /// completes, only the anchored position is reset; the scale is left at zero.
         /// </summary>
-        public Sequence FlyAndDisappear(RectTransform target, float delay, float animationTime) {
+        public Sequence FlyAndDisappear(RectTransform target, float delay, float animationTime = 0.3f) {
             var sequence = DOTween.Sequence();
             dissapearAnimation.Rewind();
             dissapearAnimation.IsLooped = false;

@@ -202,12 +202,12 @@ namespace Assets.Scripts.UI.Popups
             if (this.ShowState == TalreBex.UI.Canvas.ShowStateType.Hide)
             {
                 this.backButton.interactable = false;
-                this.Show().Ok(() => { this.backButton.interactable = true; });
+                this.Show().OkVoid(() => { this.backButton.interactable = true; });
             }
             if (this.ShowState == TalreBex.UI.Canvas.ShowStateType.Visible)
             {
                 this.backButton.interactable = false;
-               this.Hide().Ok(() => { this.backButton.interactable = true; });
+               this.Hide().OkVoid(() => { this.backButton.interactable = true; });
             }
         }
         #endregion
@@ -328,17 +328,17 @@ namespace Assets.Scripts.UI.Popups
         /// </summary>
         private void OnGoToLobbyClicked()
         {
-            this.Hide().Ok(() =>
+            this.Hide().OkVoid(() =>
             {
                 if (this.callbackThenGoToLobby != null)
                 {
-                    this.callbackThenGoToLobby().Ok(result =>
+                    this.callbackThenGoToLobby().OkVoid(result =>
                     {
                         if (result.Value)
                         {
                             if (goToSlotLobby)
                             {
-                                Slot.GoToSlotLobby().Catch("GoToSlotLobby click");
+                                Slot.GoToSlotLobby().UCatchError("GoToSlotLobby click");
                             }
                             else
                             {
@@ -349,7 +349,7 @@ namespace Assets.Scripts.UI.Popups
                 }
                 else if (goToSlotLobby)
                 {
-                    Slot.GoToSlotLobby().Catch("GoToSlotLobby click");
+                    Slot.GoToSlotLobby().UCatchError("GoToSlotLobby click");
                 }
                 else
                 {
@@ -359,7 +359,7 @@ namespace Assets.Scripts.UI.Popups
         }
         private void OnShopButtonClick()
         {
-            this.Hide().Ok(() =>
+            this.Hide().OkVoid(() =>
                  {
                     var iap = GameLogic.Instance.InitPopup("BuyPanel");
                     iap.Show(true);
@@ -390,7 +390,7 @@ namespace Assets.Scripts.UI.Popups
             }
 
             GameLogic.Instance.FacebookLogin.LoginTask()
-                .OkTask(loginTask => {
+                .OkTaskVoid(loginTask => {
                     if (loginTask.IsCanceled)
                     {
                         return Task.FromResult((object)null);
@@ -399,7 +399,7 @@ namespace Assets.Scripts.UI.Popups
                     var facebookToken = loginTask.Result;
 
                     return ContinueFacebookRegistration(facebookToken);
-                }).Catch("FacebookLogin");
+                }).UCatchError("FacebookLogin");
 
         }
 
@@ -415,8 +415,8 @@ namespace Assets.Scripts.UI.Popups
             EventHub.Instance.RaiseEvent("2004");
             return
                 GameLogic.Instance.AppFetcher.IsFacebookTokenBound(facebookToken)
-                .ThenRaiseEvent("2005")
-                .OkTask(tokenTask => {
+                .UThenRaiseEvent("2005")
+                .OkTaskVoid(tokenTask => {
                     var isBound = tokenTask.Result.Value;
 
                     if (isBound)
@@ -424,9 +424,9 @@ namespace Assets.Scripts.UI.Popups
                         //ask merge
                         var popup = PopupsContainer.Get("Popup.ConfirmAccountMerge");
 
-                        return popup.ShowAndWaitHide().OkTask(() =>
+                        return popup.ShowAndWaitHide().OkTaskVoid(() =>
                         {
-                            if (popup.ButtonPressed == ConfirmAccountMergePopup.ButtonType.Yes)
+                            if (popup.ButtonPressed == PopupResult.Ok)
                             {
                                 return RegisterWithFacebook(facebookToken, false, true);
                             }
@@ -446,8 +446,8 @@ namespace Assets.Scripts.UI.Popups
         {
             EventHub.Instance.RaiseEvent("2004");
             return GameLogic.Instance.AppFetcher.RegisterFacebook(facebookToken, socialConnect, merge)
-                .ThenRaiseEvent("2005")
-                .Ok(() =>
+                .UThenRaiseEvent("2005")
+                .OkVoid(() =>
                 {
                     // Nothing happens unless still logged in afterwards. A merge swaps the
                     // account, so the game restarts instead of returning to the lobby.
@@ -475,7 +475,7 @@ namespace Assets.Scripts.UI.Popups
             var achievementsPopup = PopupsContainer.Get<AchievementsPopup>("Popup.Achievements");
             achievementsPopup.RefreshView();
             achievementsPopup.Show(true);
-            this.Hide().Ok(() =>
+            this.Hide().OkVoid(() =>
                  {
 				});
             EventTrackingManager.UiInteraction("Achievements", "open", string.Empty, this.gameObject, null, null, null);
@@ -483,7 +483,7 @@ namespace Assets.Scripts.UI.Popups
 
         private void OnCollectionsButtonClicked()
         {
-            this.Hide().Ok(() =>
+            this.Hide().OkVoid(() =>
                 {
                     var popup = PopupsContainer.Get<CollectionOnMapPopup>("Popup.CollectionOnMap");
                     popup.Init();
@@ -497,7 +497,7 @@ namespace Assets.Scripts.UI.Popups
         /// </summary>
         private void OnSlotsButtonClicked()
         {
-            this.Hide().Ok(() =>
+            this.Hide().OkVoid(() =>
             {
                 if (goToSlotLobby)
                 {
@@ -505,7 +505,7 @@ namespace Assets.Scripts.UI.Popups
                 }
                 else if (this.callbackThenGoToLobby != null)
                 {
-                    this.callbackThenGoToLobby().Ok(result =>
+                    this.callbackThenGoToLobby().OkVoid(result =>
                     {
                         if (result.Value)
                         {
@@ -556,7 +556,7 @@ namespace Assets.Scripts.UI.Popups
             var profilePictureUrl =
                 string.Format(profilePictureUrlFormat, facebookId);
 
-            ImageLoaderCacher.Load(profilePictureUrl).Ok(sprite =>
+            ImageLoaderCacher.Load(profilePictureUrl).OkVoid(sprite =>
                 {
                     if (sprite != null)
                     {

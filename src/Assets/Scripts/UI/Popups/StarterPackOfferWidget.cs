@@ -208,7 +208,7 @@ namespace Assets.Scripts.UI.Popups
         /// </summary>
         private void ManageBoosterFlags(OfferItemConfiguration offer)
         {
-            if (offer.FlagType == OfferFlagType.None)
+            if (offer.FlagType == (int)OfferFlagType.None)
             {
                 rareBoostersRibbonRt.gameObject.SetActive(false);
                 uniqueBoostersRibbonRt.gameObject.SetActive(false);
@@ -216,7 +216,7 @@ namespace Assets.Scripts.UI.Popups
             }
             
             // A flag value other than None, Rare or Unique leaves both ribbons unchanged.
-            if (offer.FlagType == OfferFlagType.Rare)
+            if (offer.FlagType == (int)OfferFlagType.Rare)
             {
                 rareBoostersRibbonRt.gameObject.SetActive(true);
                 uniqueBoostersRibbonRt.gameObject.SetActive(false);
@@ -232,7 +232,7 @@ namespace Assets.Scripts.UI.Popups
                 
                 rareBoostersCount.SetText(boostersCount.ToString());
             }
-            else if (offer.FlagType == OfferFlagType.Unique)
+            else if (offer.FlagType == (int)OfferFlagType.Unique)
             {
                 rareBoostersRibbonRt.gameObject.SetActive(false);
                 uniqueBoostersRibbonRt.gameObject.SetActive(true);

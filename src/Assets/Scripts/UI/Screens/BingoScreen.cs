@@ -367,7 +367,7 @@ namespace Assets.Scripts.UI.Screens
                 .OkTaskVoid(() => popup.WaitHide())
                 .OkTaskResult(() =>
                 {
-                    if (popup.ButtonPressed == BasePopup.PopupButton.Ok)
+                    if (popup.ButtonPressed == PopupResult.Ok)
                     {
                         this.StopAllCoroutines();
                         return Task.FromResult((BoolClass)true);

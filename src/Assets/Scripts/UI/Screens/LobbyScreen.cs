@@ -141,7 +141,7 @@ namespace Assets.Scripts.UI.Screens
 				tempIndex++;
 			}
 
-			IslandsScroller.SetItems(items);
+			IslandsScroller.SetItems(items, false);
 		}
 
 		protected override void OnShowing()

@@ -49,7 +49,7 @@ namespace Assets.Scripts.UI.Screens
             // ends of every login attempt.
             EventHub.Instance.RaiseEvent("2004");
             GameLogic.Instance.FacebookLogin.LoginTask()
-                   .OkTaskVoid(facebookToken => GameLogic.Instance.AppFetcher.RegisterFacebook(facebookToken: facebookToken))
+                   .OkTaskVoid(facebookToken => GameLogic.Instance.AppFetcher.RegisterFacebook(facebookToken, false, false))
                    .OkVoid(() =>
                    {
                        // Registration can finish without a logged-in session, so the lobby is

@@ -60,7 +60,7 @@ namespace Assets.Scripts.UI.Screens
 			downloadProgress.Changed += this.Progress_Changed;
 		}
 
-        public Task CompleteAndWaitEnd(bool waitAnimationEnd)
+        public Task CompleteAndWaitEnd(bool waitAnimationEnd = true)
         {
             this.AnimateMoveTo(1);
             // The returned task is the one created by the last reset; it ends only when the bar

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TalreBex.Helpers;
-using Newtonsoft.Json.Utilities;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.Sound
@@ -211,7 +210,7 @@ namespace Assets.Scripts.UI.Sound
             }
 
             bool containsResources =
-                CollectionUtils.IndexOf(path.Split(new[] { "\\", "/", },
+                Array.IndexOf(path.Split(new[] { "\\", "/", },
                     StringSplitOptions.RemoveEmptyEntries), ResourceFolder) > -1;
             if (!containsResources)
             {

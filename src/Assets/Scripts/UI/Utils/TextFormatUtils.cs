@@ -12,7 +12,7 @@ namespace Assets.Scripts.UI.Utils
     /// <SUMMARY>
     /// Formats the number.
     /// </SUMMARY>
-    public static string FormatNumber(int value, bool useShortVersion = false,
+    public static string FormatNumber(this int value, bool useShortVersion = false,
                                          int shortMinValue = 1000000, int shortValue = 1000)
     {
       // Values below 10, including negatives, are returned as plain digits.

@@ -19,5 +19,21 @@ namespace Assets.Scripts.Game.ApiModels.Data
         public int is_test_user { get; set; }
 
         public int population_id { get; set; }
+
+        public enum Populations
+        {
+            PopulationAUsers = 0,
+            PopulationWithIndent = 1
+        }
+
+        public enum TestUser
+        {
+            Yes = 1
+        }
+
+        public enum TestActive
+        {
+            Yes = 1
+        }
     }
 }

@@ -116,14 +116,14 @@ namespace Assets.Scripts.UI.Shop.Panels.Items
                 additionCountImage.gameObject.SetActive(false);
                 // The amount is shortened with the two dividers of FormatNumber; raw values above
                 // the first divider are displayed in compact form.
-                count.text = TextFormatUtils.FormatNumber(offerItemConfiguration.Reward.Coins, formatCustom: true,
-                    divider: 100000, divider2: 1000);
+                count.text = TextFormatUtils.FormatNumber(offerItemConfiguration.Reward.Coins, useShortVersion: true,
+                    shortMinValue: 100000, shortValue: 1000);
             }
             else if (offerItemConfiguration.Reward.BingoCredits > 0)
             {
                 additionCountImage.gameObject.SetActive(false);
-                count.text = TextFormatUtils.FormatNumber(offerItemConfiguration.Reward.BingoCredits, formatCustom: true,
-                    divider: 100000, divider2: 1000);
+                count.text = TextFormatUtils.FormatNumber(offerItemConfiguration.Reward.BingoCredits, useShortVersion: true,
+                    shortMinValue: 100000, shortValue: 1000);
             }
             else if ((offerItemConfiguration.Reward.BoostersRestriction != null && offerItemConfiguration.Reward.BoostersRestriction.Count > 0) 
                 || (offerItemConfiguration.Reward.SpecificBoosters != null &&
@@ -305,7 +305,7 @@ namespace Assets.Scripts.UI.Shop.Panels.Items
 
                 // The callback passed through SetCallBack receives the granted reward from the
                 // purchase.
-                GameLogic.Instance.BuyShopOffer(offerItemConfiguration, callback, shopPanelType: shopPanelType).SThen(task =>
+                GameLogic.Instance.BuyShopOffer(offerItemConfiguration, callback, panelType: shopPanelType).SThen(task =>
                 {
                     // A watched ad offer removes its card once no further ad is available for this
                     // panel's trigger.
