@@ -4,7 +4,6 @@ namespace Assets.Scripts.Game
 {
     using System.Threading.Tasks;
     using UnityEngine.Purchasing;
-    using UnityEngine.Purchasing.Extension;
     using TalreBex.Helpers;
     using TalreBex.Convertors;
     using TalreBex;
