@@ -155,12 +155,12 @@ namespace TalreBex
 			var bucketListData            = new TalreBex.Storage.BucketList {
 				Version = version,
 				Name    = listName,
-				Items   = new List<TalreBex.Storage.BucketItem>()
+				Items   = new List<ResourceItemData>()
 			};
 			foreach (var link in links) {
 				for( var linkResourceItemIndex = 0; linkResourceItemIndex < link.Resources.Count; linkResourceItemIndex++ ) {
 					var resource = link.Resources[ linkResourceItemIndex ];
-					bucketListData.Items.Add( new TalreBex.Storage.BucketItem {
+					bucketListData.Items.Add( new ResourceItemData {
 						Hash        = resource.Hash,
 						Name        =  GetLinkBucketItemNameFunc( resource.Name, link.Alias ),
 						ContentType = resource.ContentType,
@@ -186,11 +186,11 @@ namespace TalreBex
 			var bucketListData            = new TalreBex.Storage.BucketList {
 				Version = version,
 				Name    = listName,
-				Items   = new List<TalreBex.Storage.BucketItem>()
+				Items   = new List<ResourceItemData>()
 			};
 			for( var resourceIndex = 0; resourceIndex < resources.Count; resourceIndex++ ) {
 				var resource = resources[ resourceIndex ];
-				bucketListData.Items.Add( new TalreBex.Storage.BucketItem {
+				bucketListData.Items.Add( new ResourceItemData {
 					Hash        = resource.Hash,
 					Name        = resource.Name,
 					ContentType = resource.ContentType,

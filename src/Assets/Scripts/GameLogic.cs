@@ -1110,7 +1110,7 @@ namespace Assets.Scripts
             {
                 Version = gameConfig.Version,
                 Name = "popups",
-                Items = new List<BucketItem>()
+                Items = new List<ResourceItemData>()
             };
 
             foreach (var popup in gameConfig.Popups)
@@ -1122,7 +1122,7 @@ namespace Assets.Scripts
 
                 foreach (ResourceItemData resourceItem in popup.Resources)
                 {
-                    var item = new BucketItem
+                    var item = new ResourceItemData
                     {
                         ContentType = resourceItem.ContentType,
                         Hash = resourceItem.Hash,

@@ -43,23 +43,23 @@ namespace Assets.Scripts
             {
                 Version = 1,
                 Name = "1",
-                Items = new List<BucketItem>
+                Items = new List<ResourceItemData>
                 {
-                    new BucketItem
+                    new ResourceItemData
                     {
                         Hash = "5441B0427DC61813DAD9635F86A541FB",
                         Name = "image",
                         ContentType = "image/png",
                         RemotePath = "https://resources.example/android/ttt.png",
                     },
-                    new BucketItem
+                    new ResourceItemData
                     {
                         Hash = "B33F51AB2B4F90287DDB4E4E6C86C251",
                         Name = "text",
                         ContentType = "text/plain",
                         RemotePath = "https://resources.example/android/ttt.txt",
                     },
-                    new BucketItem
+                    new ResourceItemData
                     {
                         Hash = "59B09EFFB9879EFE5515BFBAE43BD4D0",
                         Name = "audio",
@@ -110,13 +110,13 @@ namespace Assets.Scripts
             // Reads the loaded version, so this only works after DownloadBucket has finished
             // without a fault.
             var version = bucketsStorage.ReferenceBuckets["1"].LoadedVersion;
-            List<ReferenceItem> itemsTxt = bucketsStorage.GetReferenceItems(version, "text");
+            List<ResourceItemData> itemsTxt = bucketsStorage.GetReferenceItems(version, "text");
             // First() throws if the version has no item named "text"; the same holds for "image"
             // and "audio" below.
             string path = bucketsStorage.GetPath(itemsTxt.First());
             Text.text = TalreBex.AssetsManagment.LocalResources.LoadText(path);
 
-            List<ReferenceItem> itemsImg = bucketsStorage.GetReferenceItems(version, "image");
+            List<ResourceItemData> itemsImg = bucketsStorage.GetReferenceItems(version, "image");
             path = bucketsStorage.GetPath(itemsImg.First());
             Texture2D texture = TalreBex.AssetsManagment.LocalResources.LoadTexture2D(path);
             // Four 512x512 tiles in one row starting at y 1026, each x step 513; the texture must
@@ -126,7 +126,7 @@ namespace Assets.Scripts
             Imgs[2].sprite = Sprite.Create(texture, new Rect(1026, 1026, 512, 512), new Vector2(1, 1));
             Imgs[3].sprite = Sprite.Create(texture, new Rect(1539, 1026, 512, 512), new Vector2(1, 1));
             
-            List<ReferenceItem> itemsAudio = bucketsStorage.GetReferenceItems(version, "audio");
+            List<ResourceItemData> itemsAudio = bucketsStorage.GetReferenceItems(version, "audio");
             path = bucketsStorage.GetPath(itemsAudio.First());
             // The clip loads asynchronously, so Source.clip may still be null when "ui done" is
             // logged.

@@ -7,7 +7,7 @@ namespace Slotmachine.Logic {
 		
 		#region Fields
 
-        public ReferenceList ReferenceList;
+        public BucketList ReferenceList;
         public SlotmachineMechanic Mechanic;
         public string Alias;
 
@@ -15,7 +15,7 @@ namespace Slotmachine.Logic {
 
         #region Constructors
 
-		public Slotmachine(SlotmachineConfigurationData slotmachineConfigurationData, ReferenceList referenceList, LobbyConfigItem lobbyConfigItem)
+		public Slotmachine(SlotmachineConfigurationData slotmachineConfigurationData, BucketList referenceList, LobbyConfigItem lobbyConfigItem)
         {
             RawConfigData = slotmachineConfigurationData;
             Alias = slotmachineConfigurationData.Alias;

@@ -18,7 +18,7 @@ namespace TalreBex.AssetsManagment
 		/// Waits for the request, then for the clip's data, so the clip is assigned only once
 		/// loading has finished or failed.
 		/// </summary>
-		private IEnumerator LoadSoundStrict(string path, AudioType audioType = AudioType.UNKNOWN)
+		private IEnumerator LoadSoundStrict(string path, UnityEngine.AudioType audioType = UnityEngine.AudioType.UNKNOWN)
 		{
 			string wwwPath = path;
 			WWW www = new WWW(wwwPath);
@@ -47,7 +47,7 @@ namespace TalreBex.AssetsManagment
 		/// The path is relative to persistentDataPath. A missing file throws here, before any
 		/// coroutine runs.
 		/// </summary>
-		private IEnumerator LoadSound(string path, AudioType audioType = AudioType.UNKNOWN)
+		private IEnumerator LoadSound(string path, UnityEngine.AudioType audioType = UnityEngine.AudioType.UNKNOWN)
 		{
 			string fsPath = Path.Combine(UnityEngine.Application.persistentDataPath, path);
 			if (File.Exists(fsPath))

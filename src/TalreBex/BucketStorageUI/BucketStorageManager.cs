@@ -303,7 +303,7 @@ namespace TalreBex.BucketStorageUI
 			return data;
 		}
 
-		public Sprite GetSprite(ReferenceItem referenceItem, Vector4 border = default(Vector4), bool saveToMemory = false)
+		public Sprite GetSprite(ResourceItemData referenceItem, Vector4 border = default(Vector4), bool saveToMemory = false)
 		{
 			if (bucketsStorage == null)
 			{

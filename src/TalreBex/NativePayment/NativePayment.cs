@@ -10,7 +10,7 @@ namespace TalreBex.NativePayment
         /// <summary>
         /// bundle is a bundle id string, the same kind of value as IPurchaseItem.BundleId.
         /// </summary>
-        Task<PurchaseResult> PurchaseWithInit( string bundle );
+        Task<Assets.Scripts.Game.PurchaseProductResult> PurchaseWithInit( string bundle );
         Task<BoolClass> InitPayment();
     }
 

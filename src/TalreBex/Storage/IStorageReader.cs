@@ -8,7 +8,7 @@ namespace TalreBex.Storage
         /// <summary>
         /// IsExists is synchronous, while GetRaw is awaited and returns raw bytes.
         /// </summary>
-        bool IsExists( ReferenceItem referenceItem );
-        Task<byte[]> GetRaw( ReferenceItem referenceItem );
+        bool IsExists( ResourceItemData referenceItem );
+        Task<byte[]> GetRaw( ResourceItemData referenceItem );
     }
 }

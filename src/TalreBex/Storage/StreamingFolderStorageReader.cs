@@ -58,13 +58,13 @@ namespace TalreBex.Storage
 			}
 		}
 
-        public bool IsExists(ReferenceItem referenceItem)
+        public bool IsExists(ResourceItemData referenceItem)
         {
 			string hash = referenceItem.Hash.ToLowerInvariant();
             return hashFilePathMap.ContainsKey(hash);
         }
 
-        public Task<byte[]> GetRaw (ReferenceItem referenceItem)
+        public Task<byte[]> GetRaw (ResourceItemData referenceItem)
 		{
 			var hash = referenceItem.Hash.ToLowerInvariant ();
             // A missing hash yields a faulted task rather than a thrown exception, so callers see

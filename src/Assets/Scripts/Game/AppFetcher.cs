@@ -117,7 +117,7 @@ namespace Assets.Scripts.Game
             BucketList m_PopupsBucket = new BucketList();
             m_PopupsBucket.Version = currentServerVersion;
             m_PopupsBucket.Name = "popups";
-            m_PopupsBucket.Items = new List<BucketItem>();
+            m_PopupsBucket.Items = new List<ResourceItemData>();
             foreach (var x in GameConfiguration.Popups)
             {
                 if (x.Resources == null || x.Resources.Count == 0)
@@ -126,7 +126,7 @@ namespace Assets.Scripts.Game
                 }
                 foreach (var r in x.Resources)
                 {
-                    BucketItem item = new BucketItem();
+                    ResourceItemData item = new ResourceItemData();
                     item.ContentType = r.ContentType;
                     item.Hash = r.Hash;
                     item.Name = r.Name;

@@ -713,7 +713,7 @@ namespace Assets.Scripts.UI.Popups {
 						}
 					}
 
-					ReferenceItem assetFileRefs = new ReferenceItem();
+					ResourceItemData assetFileRefs = new ResourceItemData();
 					assetFileRefs.ContentType = itemData.ContentType;
 					assetFileRefs.RemotePath = itemData.RemotePath;
 					assetFileRefs.Hash = itemData.Hash;
