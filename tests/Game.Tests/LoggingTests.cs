@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using TeldaRen;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// J18: the logger with the HTTP provider, and the level filter it applies.
+    /// </summary>
+    public class LoggingTests
+    {
+        [Fact]
+        public void J18_AnErrorLogIsPostedAsCamelCaseJsonToTheLogUrl()
+        {
+            FrameLoop.Reset(LoopbackServer.NewTempFolder());
+            using (var server = new LoopbackServer())
+            {
+                LLogger.CurrentProvider = new HttpLogProvider("device-1", server.Url + "logs_api/set", new JsonNetSerializer());
+                LLogger.MinimalLogLevel = LogLevel.Warning;
+
+                LLogger.Current.ErrorTag("Fetch", "request failed");
+
+                Assert.True(FrameLoop.RunUntil(() => server.Requests.Count == 1, 10));
+                var request = server.Requests.Single();
+                Assert.Equal("/logs_api/set", request.Key);
+                var body = JObject.Parse(request.Value);
+                Assert.Equal("device-1", (string)body["deviceId"]);
+                Assert.Equal("Error", (string)body["logLevel"]);
+                Assert.Equal("request failed", (string)body["logMessage"]);
+                Assert.Equal("Fetch", (string)body["tag"]);
+            }
+        }
+
+        [Fact]
+        public void LogLevels_AMinimalLevelLetsItselfAndTheLaterLevelsThrough()
+        {
+            var provider = new RecordingLogProvider();
+            LLogger.CurrentProvider = provider;
+
+            LLogger.MinimalLogLevel = LogLevel.Trace;
+            LLogger.Current.Debug("trace build debug");
+            LLogger.Current.Error("trace build error");
+            LLogger.MinimalLogLevel = LogLevel.Warning;
+            LLogger.Current.Debug("release debug");
+            LLogger.Current.Error("release error");
+
+            Assert.Equal(new[] { "trace build debug", "trace build error", "release error" }, provider.Texts);
+        }
+
+        private class RecordingLogProvider : ILogProvider
+        {
+            public readonly List<string> Texts = new List<string>();
+
+            public void Log(LogLevel logLevel, string tag, string text, Dictionary<string, string> meta)
+            {
+                Texts.Add(text);
+            }
+        }
+    }
+}
