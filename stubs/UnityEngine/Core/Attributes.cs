@@ -44,12 +44,25 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Components a script needs beside it.</summary>
+    /// <summary>Components a script needs beside it; AddComponent adds them first.</summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
+        internal readonly Type[] Types;
+
         public RequireComponent(Type requiredComponent)
         {
+            Types = new[] { requiredComponent };
+        }
+
+        public RequireComponent(Type requiredComponent, Type requiredComponent2)
+        {
+            Types = new[] { requiredComponent, requiredComponent2 };
+        }
+
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
+        {
+            Types = new[] { requiredComponent, requiredComponent2, requiredComponent3 };
         }
     }
 

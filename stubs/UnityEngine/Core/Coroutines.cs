@@ -64,13 +64,14 @@ namespace UnityEngine
         internal readonly MonoBehaviour Owner;
         internal readonly IEnumerator Routine;
         internal bool Done;
-        /// <summary>Called once when it ends: null when it ran to its end, else what it threw (OperationCanceledException when stopped).</summary>
-        internal Action<Exception> Ended;
+        /// <summary>Called once when it ends: null when it ran to its end, else what it threw (then not logged) or an OperationCanceledException when stopped.</summary>
+        internal readonly Action<Exception> Ended;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine, Action<Exception> ended)
         {
             Owner = owner;
             Routine = routine;
+            Ended = ended;
             stack.Push(routine);
         }
 
@@ -115,7 +116,10 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                Debug.LogException(e, Owner);
+                if (Ended == null)
+                {
+                    Debug.LogException(e, Owner);
+                }
                 Stop(e);
                 return;
             }

@@ -106,8 +106,7 @@ namespace UnityEngine
         /// <summary>Pumps frames for that much simulated time (or until Quit).</summary>
         public static void RunFor(float seconds)
         {
-            var end = Time.unscaledTime + seconds;
-            while (!Quit && Time.unscaledTime < end)
+            for (var frames = Math.Round(seconds / FrameTime); frames > 0 && !Quit; frames--)
             {
                 PacedStep();
             }
@@ -144,6 +143,7 @@ namespace UnityEngine
             Time.Reset();
             Quit = false;
             Application.persistentDataPath = persistentDataPath;
+            PlayerPrefs.Reload();
         }
 
         internal static void Register(MonoBehaviour behaviour)
@@ -156,9 +156,10 @@ namespace UnityEngine
             return behaviours.Where(b => !b.IsDestroyed).ToList();
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
+        /// <summary>Runs it to its first wait now, then once a frame; `ended` (if given) hears how it ended.</summary>
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, Action<Exception> ended = null)
         {
-            var coroutine = new Coroutine(owner, routine);
+            var coroutine = new Coroutine(owner, routine, ended);
             coroutines.Add(coroutine);
             coroutine.Step();
             return coroutine;

@@ -78,8 +78,16 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
+        /// <summary>Adds the component (and first those its [RequireComponent] asks for); it wakes if the object is active.</summary>
         public Component AddComponent(Type componentType)
         {
+            foreach (var required in componentType.GetCustomAttributes(typeof(RequireComponent), true).SelectMany(r => ((RequireComponent)r).Types))
+            {
+                if (GetComponent(required) == null)
+                {
+                    AddComponent(required);
+                }
+            }
             var component = AddDormant(componentType);
             if (activeInHierarchy)
             {
@@ -170,11 +178,6 @@ namespace UnityEngine
                 }
             }
             return default(T);
-        }
-
-        public static GameObject Find(string name)
-        {
-            return all.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
 
         internal static IEnumerable<GameObject> AllRoots()

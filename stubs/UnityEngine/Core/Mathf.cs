@@ -35,24 +35,9 @@ namespace UnityEngine
             return (float)Math.Log10(f);
         }
 
-        public static float Max(float a, float b)
-        {
-            return Math.Max(a, b);
-        }
-
         public static int Max(int a, int b)
         {
             return Math.Max(a, b);
-        }
-
-        public static float Min(float a, float b)
-        {
-            return Math.Min(a, b);
-        }
-
-        public static int Min(int a, int b)
-        {
-            return Math.Min(a, b);
         }
 
         public static float Clamp(float value, float min, float max)
@@ -83,21 +68,6 @@ namespace UnityEngine
         public static float Repeat(float t, float length)
         {
             return Clamp(t - (float)Math.Floor(t / length) * length, 0, length);
-        }
-
-        public static int RoundToInt(float f)
-        {
-            return (int)Math.Round(f, MidpointRounding.ToEven);
-        }
-
-        public static int FloorToInt(float f)
-        {
-            return (int)Math.Floor(f);
-        }
-
-        public static int CeilToInt(float f)
-        {
-            return (int)Math.Ceiling(f);
         }
     }
 }

@@ -21,20 +21,5 @@ namespace UnityEngine
         {
             get { return new Vector2(width, height); }
         }
-
-        public Vector2 min
-        {
-            get { return new Vector2(x, y); }
-        }
-
-        public Vector2 max
-        {
-            get { return new Vector2(x + width, y + height); }
-        }
-
-        public Vector2 center
-        {
-            get { return new Vector2(x + width / 2, y + height / 2); }
-        }
     }
 }

@@ -5,30 +5,26 @@ namespace UnityEngine
     /// <summary>The game clock of the frame loop.</summary>
     public static class Time
     {
-        public static float time { get; private set; }
-        public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup
+        private static double now;
+
+        public static float time
         {
-            get { return unscaledTime; }
+            get { return (float)now; }
         }
-        public static float timeScale { get; set; } = 1;
-        public static int frameCount { get; private set; }
+
+        public static float deltaTime { get; private set; }
+        internal static int frameCount { get; private set; }
 
         internal static void Advance(float seconds)
         {
             frameCount++;
-            unscaledDeltaTime = seconds;
-            unscaledTime += seconds;
-            deltaTime = seconds * timeScale;
-            time += deltaTime;
+            deltaTime = seconds;
+            now += seconds;
         }
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = 0;
-            timeScale = 1;
+            now = deltaTime = 0;
             frameCount = 0;
         }
     }

@@ -28,11 +28,6 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
-        public Transform root
-        {
-            get { return parentTransform == null ? this : parentTransform.root; }
-        }
-
         public int childCount
         {
             get { return children.Count; }
@@ -46,16 +41,6 @@ namespace UnityEngine
         public IEnumerator GetEnumerator()
         {
             return children.ToList().GetEnumerator();
-        }
-
-        public Transform Find(string name)
-        {
-            var t = this;
-            foreach (var part in name.Split('/'))
-            {
-                t = t?.children.FirstOrDefault(c => c.name == part);
-            }
-            return t;
         }
 
         public void SetParent(Transform parent)

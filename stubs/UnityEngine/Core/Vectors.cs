@@ -31,15 +31,16 @@ namespace UnityEngine
             get { return (float)Math.Sqrt(x * x + y * y); }
         }
 
+        /// <summary>Makes it length 1 (zero when it is too short).</summary>
+        public void Normalize()
+        {
+            var length = magnitude;
+            this = length > 1e-5f ? this / length : zero;
+        }
+
         public static float Distance(Vector2 a, Vector2 b)
         {
             return (a - b).magnitude;
-        }
-
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return a + (b - a) * t;
         }
 
         public static Vector2 operator +(Vector2 a, Vector2 b)
@@ -144,17 +145,6 @@ namespace UnityEngine
         public float magnitude
         {
             get { return (float)Math.Sqrt(x * x + y * y + z * z); }
-        }
-
-        public static float Distance(Vector3 a, Vector3 b)
-        {
-            return (a - b).magnitude;
-        }
-
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return a + (b - a) * t;
         }
 
         public static Vector3 Scale(Vector3 a, Vector3 b)
