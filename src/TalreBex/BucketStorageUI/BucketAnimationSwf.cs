@@ -1,6 +1,6 @@
 using System.Collections;
 using TalreBex.UI;
-using UnitySWF;
+using SWF = UnitySWF.SWF;
 using UnityEngine;
 
 namespace TalreBex.BucketStorageUI

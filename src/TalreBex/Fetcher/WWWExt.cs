@@ -125,7 +125,7 @@ namespace TalreBex.Fetcher
 				{
 					try
 					{
-						return BuildResponse(request, parseResponse);
+						return BuildResponse<TOutput>(request, parseResponse);
 					}
 					catch (Exception e)
 					{

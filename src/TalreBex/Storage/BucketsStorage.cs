@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using SpicyPixel.Threading.Tasks;
 using TalreBex.AssetsManagment;
 using TalreBex.Helpers;
 using UnityEngine;

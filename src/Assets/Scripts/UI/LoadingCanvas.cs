@@ -7,6 +7,7 @@ using DG.Tweening;
 using TalreBex;
 using TalreBex.AssetsManagment;
 using TalreBex.BucketStorageUI;
+using TalreBex.Errors;
 using TalreBex.Storage;
 using TalreBex.UI.Canvas;
 using UnityEngine;
