@@ -10,8 +10,17 @@ namespace Game.Tests
     /// <summary>
     /// J18: the logger with the HTTP provider, and the level filter it applies.
     /// </summary>
-    public class LoggingTests
+    public class LoggingTests : System.IDisposable
     {
+        private readonly ILogProvider previousProvider = LLogger.CurrentProvider;
+        private readonly LogLevel previousLevel = LLogger.MinimalLogLevel;
+
+        public void Dispose()
+        {
+            LLogger.CurrentProvider = previousProvider;
+            LLogger.MinimalLogLevel = previousLevel;
+        }
+
         [Fact]
         public void J18_AnErrorLogIsPostedAsCamelCaseJsonToTheLogUrl()
         {
