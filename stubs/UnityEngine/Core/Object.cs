@@ -183,31 +183,55 @@ namespace UnityEngine
             cloneGo.name = go.name + "(Clone)";
             foreach (var pair in map)
             {
-                if (pair.Key is Component)
+                if (pair.Key is Component && !(pair.Key is Transform))
                 {
                     CopySerializedFields(pair.Key, pair.Value, map);
                 }
+            }
+            if (parent == null || instantiateInWorldSpace)
+            {
+                cloneGo.transform.position = go.transform.position;
+                cloneGo.transform.rotation = go.transform.rotation;
             }
             cloneGo.transform.SetParent(parent, instantiateInWorldSpace);
             cloneGo.ActivateHierarchy();
             return original is GameObject ? cloneGo : map[original];
         }
 
-        /// <summary>Copies the fields Unity serializes (public or [SerializeField]), pointing references into the copied hierarchy at the copies.</summary>
+        /// <summary>
+        /// Copies the fields Unity serializes (public or [SerializeField]; in the stand-in engine's own
+        /// types every field, as they keep their state in plain properties): values, strings, arrays
+        /// and lists, with references into the copied hierarchy pointed at the copies. Other objects
+        /// (events, caches) are not shared: the copy keeps its own.
+        /// </summary>
         private static void CopySerializedFields(Object from, Object to, Dictionary<Object, Object> map)
         {
-            for (var type = from.GetType(); type != null && type != typeof(Component); type = type.BaseType)
+            if (from is Behaviour behaviour)
             {
+                ((Behaviour)to).enabled = behaviour.enabled;
+            }
+            for (var type = from.GetType(); type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType)
+            {
+                var engineType = type.Namespace != null && type.Namespace.StartsWith("UnityEngine");
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (field.IsInitOnly || field.IsNotSerialized
-                        || !field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
+                        || !engineType && !field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
                     {
                         continue;
                     }
-                    field.SetValue(to, CopyValue(field.GetValue(from), map));
+                    var value = field.GetValue(from);
+                    if (value == null || value is Object || value is string || value.GetType().IsValueType || value is Array || IsList(value))
+                    {
+                        field.SetValue(to, CopyValue(value, map));
+                    }
                 }
             }
+        }
+
+        private static bool IsList(object value)
+        {
+            return value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>);
         }
 
         private static object CopyValue(object value, Dictionary<Object, Object> map)
@@ -225,7 +249,7 @@ namespace UnityEngine
                 }
                 return copy;
             }
-            if (value is IList list && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>))
+            if (value is IList list && IsList(value))
             {
                 var copy = (IList)Activator.CreateInstance(value.GetType());
                 foreach (var item in list)
