@@ -28,8 +28,7 @@ namespace SpicyPixel.Threading
 
         internal override Func<bool> Waiter()
         {
-            var end = Time.time + seconds;
-            return () => Time.time < end;
+            return new WaitForSeconds(seconds).Waiter();
         }
     }
 }

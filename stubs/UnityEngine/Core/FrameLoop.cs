@@ -22,7 +22,7 @@ namespace UnityEngine
         private static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
+        private static readonly List<Object> destroys = new List<Object>();
         private static readonly SynchronizationContext context = new MainThreadContext();
         private static int stepThread = -1;
 
@@ -65,10 +65,10 @@ namespace UnityEngine
                     c.Step();
                 }
                 SendAll("LateUpdate");
-                foreach (var due in destroys.Where(d => d.Value <= Time.time).ToList())
+                foreach (var due in destroys.ToList())
                 {
                     destroys.Remove(due);
-                    Object.DestroyImmediate(due.Key);
+                    Object.DestroyImmediate(due);
                 }
                 behaviours.RemoveAll(b => b.IsDestroyed);
                 coroutines.RemoveAll(c => c.Done);
@@ -173,9 +173,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void QueueDestroy(Object obj, float at)
+        internal static void QueueDestroy(Object obj)
         {
-            destroys.Add(new KeyValuePair<Object, float>(obj, at));
+            destroys.Add(obj);
         }
 
         /// <summary>Sends async continuations of the main thread back to the frame loop.</summary>

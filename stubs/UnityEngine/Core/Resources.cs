@@ -23,11 +23,6 @@ namespace UnityEngine
         {
             get { return Encoding.UTF8.GetString(data); }
         }
-
-        public byte[] bytes
-        {
-            get { return data; }
-        }
     }
 
     /// <summary>Assets kept with the player.</summary>
