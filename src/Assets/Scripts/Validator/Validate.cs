@@ -1,5 +1,4 @@
 using System.Text;
-using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels.Data;
 using static Assets.Scripts.Game.GameApp;
 using TalreBex;

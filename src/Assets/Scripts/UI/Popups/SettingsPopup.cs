@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.Slot;
 using Assets.Scripts.UI.Lobby;
+using Assets.Scripts.UI.Screens;
 using Assets.Scripts.UI.Sound;
 using Context;
 using DG.Tweening;
