@@ -1,5 +1,5 @@
 using Assets.Scripts;
-using Bingo.BingoRoundLogic;
+using static Bingo.BingoRoundLogic;
 using UnityEngine;
 
 public class BingoCardView : MonoBehaviour

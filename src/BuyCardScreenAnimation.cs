@@ -2,7 +2,6 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
 using UnitySWF;
-using Assets.Scripts.GameLogic.GamePlay.Objects;
 
 public class BuyCardScreenAnimation:MonoBehaviour
 {

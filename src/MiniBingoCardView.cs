@@ -1,4 +1,3 @@
-using Bingo.BingoRoundLogic;
 using UnityEngine;
 
 /// <summary>

@@ -53,4 +53,103 @@ namespace Bingo
 
     }
 
+    /// <summary>
+    /// One round's settings drawn by the context when the round starts. CardsCount counts the
+    /// other players' cards; CardResults holds one outcome per player card, in card order.
+    /// </summary>
+    public class BingoRoundConfigProvider
+    {
+        public int BingoLastWinBall { get; set; }
+        public int CallsIntervalMilliseconds { get; set; }
+        public int CardsCount { get; set; }
+        public bool IsFullControllEnabled { get; set; }
+        public int PlayerCardCount { get; set; }
+        public int TotalBingosWinLimit { get; set; }
+        public List<BingoCardRestrictionWin> CardResults { get; set; }
+    }
+
+    /// <summary>
+    /// The outcome drawn for one player card. Places are 1-based; position_with_booster is the place
+    /// reached when win_booster_name is used, and lose_miss_cells_count the cells a losing card
+    /// leaves uncalled by the round's last win ball.
+    /// </summary>
+    public class BingoCardRestrictionWin
+    {
+        public string win_booster_name { get; set; }
+        public bool is_win_with_booster { get; set; }
+        public bool is_win_without_booster { get; set; }
+        public bool is_full_controll_enabled { get; set; }
+        public int position { get; set; }
+        public int position_with_booster { get; set; }
+        public int lose_miss_cells_count { get; set; }
+    }
+
+    /// <summary>
+    /// What one daub gives: the daub's own items and those of the bonus spot on the cell, if any.
+    /// </summary>
+    public class BingoDaubReward
+    {
+        public List<BingoDaubRewardItem> DaubRewards { get; set; }
+        public List<BingoSpotRewardItem> SpotsReward { get; set; }
+    }
+
+    public class BingoDaubRewardItem : Context.RewardItem, IRewardItemDynamic
+    {
+    }
+
+    public class BingoSpotRewardItem : Context.BonusSpots.SpotRewardItem, IRewardItemDynamic
+    {
+    }
+
+    public class BingoBoosterRewardItem : Context.RewardItem, IRewardItemDynamic
+    {
+    }
+
+    public class BingoTreasureChestRewardItem : Context.TreasureChest.TreasureChestRewardItem, IRewardItemDynamic
+    {
+    }
+
+    public class BingoBoosterReward
+    {
+        public string BoosterName { get; set; }
+        public List<BingoBoosterRewardItem> Rewards { get; set; }
+    }
+
+    public class BingoCardPayoutItem
+    {
+        public string treasure_chest_type { get; set; }
+        public int count { get; set; }
+        public int additional_value { get; set; }
+    }
+
+    /// <summary>
+    /// A winning card's chests: TreasureChestRewardItems[i] holds the contents of
+    /// CardPayoutRewards[i].
+    /// </summary>
+    public class BingoRoundCardReward
+    {
+        public int Place { get; set; }
+        public bool IsFullControl { get; set; }
+        public List<BingoCardPayoutItem> CardPayoutRewards { get; set; }
+        public List<List<BingoTreasureChestRewardItem>> TreasureChestRewardItems { get; set; }
+    }
+
+    /// <summary>
+    /// Everything a round gave the player, collected when the player leaves it.
+    /// </summary>
+    public class BingoRoundReward
+    {
+        public List<BingoBoosterReward> BoosterReward { get; set; }
+        public List<BingoDaubReward> DaubsReward { get; set; }
+        public List<BingoRoundCardReward> CardsReward { get; set; }
+    }
+
+    /// <summary>
+    /// A drawn booster and, per spot it places, whether that spot lands on a cell whose ball comes.
+    /// </summary>
+    public class BoosterSpawnItem
+    {
+        public string BoosterName { get; set; }
+        public List<bool> IsHits { get; set; }
+    }
 }

@@ -472,7 +472,7 @@ namespace Context
                     for (int i = 0; i < payoutChest.Count; i++)
                     {
                         BingoCardPayoutItem payoutItem = payoutChest[i];
-                        List<BingoTreasureChestRewardItem> bingoTreasureChestRewards = ContextLogic.GetTreasureChestResult(payoutItem.treasure_chest_type, payoutItem.additional_value, isLottery: true);
+                        List<BingoTreasureChestRewardItem> bingoTreasureChestRewards = ContextLogic.GetTreasureChestResult(payoutItem.treasure_chest_type, payoutItem.additional_value, useCollections: true, global: false);
                         bingoCardReward.TreasureChestRewardItems.Add(bingoTreasureChestRewards);
                     }
 

@@ -364,7 +364,7 @@ namespace Context
 					Assets.Scripts.Game.Models.PayoutReward payoutReward = new Assets.Scripts.Game.Models.PayoutReward()
 					{
 						Place = roundReward.Place,
-						TreasureChests = new List<Assets.Scripts.Game.Models.TreasureReward>()
+						TreasureChests = new List<TreasureReward>()
 					};
 
 					if (roundReward.CardPayoutRewards != null)
@@ -376,7 +376,7 @@ namespace Context
 							// must have at least as many entries as CardPayoutRewards.
 							List<BingoTreasureChestRewardItem> rewardItems = roundReward.TreasureChestRewardItems[j];
 
-							Assets.Scripts.Game.Models.TreasureReward treasureReward = new Assets.Scripts.Game.Models.TreasureReward();
+							TreasureReward treasureReward = new TreasureReward();
 							treasureReward.TreasureChestType = roundReward.CardPayoutRewards[j].treasure_chest_type;
 							treasureReward.Rewards = rewardItems;
 							payoutReward.TreasureChests.Add(treasureReward);

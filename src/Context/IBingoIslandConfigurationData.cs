@@ -57,7 +57,7 @@ namespace Context
         BonusSpots.SpotsConfigData SpotsConfig { get; }
         BingoFullControl FullControl { get; }
         List<CollectionsSpawnProbabilityData> CollectionsSpawnProbability { get; }
-        RewardItem CollectionReward { get; }
+        Assets.Scripts.Game.ApiModels.Data.RewardItem CollectionReward { get; }
 
         TreasureChest.ChestConfigData ChestConfig { get; }
         Dictionary<string, OfferItemConfiguration> Offers { get; }

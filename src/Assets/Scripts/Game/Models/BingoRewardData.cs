@@ -24,9 +24,11 @@ namespace Assets.Scripts.Game.Models {
         /// The finishing place that these chest rewards belong to.
         /// </summary>
         public int Place { get; set; }
-        public List<TreasureReward> TreasureChests { get; set; }
+        public List<global::Bingo.TreasureReward> TreasureChests { get; set; }
     }
+}
 
+namespace Bingo {
     public class TreasureReward
     {
         public TreasureReward()

@@ -1,5 +1,5 @@
 using System;
-using Bingo.BingoRoundLogic;
+using static Bingo.BingoRoundLogic;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;

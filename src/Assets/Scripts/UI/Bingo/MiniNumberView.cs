@@ -1,4 +1,4 @@
-using Bingo.BingoRoundLogic;
+using static Bingo.BingoRoundLogic;
 using UnityEngine;
 using UnityEngine.UI;
 

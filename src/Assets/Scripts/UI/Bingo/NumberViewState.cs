@@ -1,10 +1,11 @@
 namespace Assets.Scripts.UI.Bingo
 {
     /// <summary>
-    /// This starts at 1, so default(NumberViewState) is 0 and matches no member.
+    /// None is 0, the default, for a view not drawn yet; the drawn states start at 1.
     /// </summary>
     public enum NumberViewState
     {
+        None = 0,
         Normal = 1,
         Free,
         Coins,

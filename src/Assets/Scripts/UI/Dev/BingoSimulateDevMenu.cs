@@ -1,3 +1,4 @@
+using Context.CardResult;
 using Assets.Scripts.UI.Screens;
 using Bingo;
 using TalreBex;
