@@ -72,13 +72,15 @@ namespace Bingo
         {
             var cardsNumbers = new List<byte[,]>();
             var orders = new List<OrderFillResult>();
+            var masks = new List<bool[,]>();
             foreach (CardRestriction restriction in restrictions)
             {
                 var order = new OrderFillResult { PatternIndex = -1, WinBallNumber = -1, BonusWinBallNumber = -1 };
+                var mask = new bool[Size, Size];
                 var cellFrom = new int[Size, Size];
                 var cellTo = new int[Size, Size];
                 Helpers.ForEachGeneric(cellTo, (v, r, c) => cellTo[r, c] = BallsCount - 1);
-                if (!SetCellWindows(restriction, order, cellFrom, cellTo))
+                if (!SetCellWindows(restriction, order, mask, cellFrom, cellTo))
                 {
                     return null;
                 }
@@ -89,6 +91,7 @@ namespace Bingo
                 }
                 cardsNumbers.Add(numbers);
                 orders.Add(order);
+                masks.Add(mask);
             }
             AddMinDaubs(restrictions, cardsNumbers);
             List<byte> balls = GetBalls();
@@ -98,104 +101,114 @@ namespace Bingo
             }
             for (int i = 0; i < restrictions.Count; i++)
             {
-                if (!IsRestrictionMet(restrictions[i], cardsNumbers[i], balls))
+                if (!IsRestrictionMet(restrictions[i], masks[i], cardsNumbers[i], balls))
                 {
                     return null;
                 }
+            }
+            for (int i = 0; i < restrictions.Count; i++)
+            {
+                restrictions[i].FreeSpotsMask = restrictions[i].FreeSpotsCount > 0 ? masks[i] : null;
             }
             return new BingoGenerateResult { Balls = balls, Orders = orders, CardsNumbers = cardsNumbers };
         }
 
         /// <summary>
-        /// A booster win (with a free-spots mask) completes its pattern at BingoWithFreeSpotsNumber
-        /// once the mask cells are free; without them it completes at BingoWithoutFreeSpotsNumber,
-        /// or misses the mask cells until after the last win ball. A plain win completes at
-        /// BingoWithoutFreeSpotsNumber. A loss leaves MissCellsCount cells (a set that breaks
-        /// every pattern) uncalled by the last win ball.
+        /// A booster win through FreeSpotsCount free spots completes its pattern at
+        /// BingoWithFreeSpotsNumber once the spots (cells of the pattern, kept in mask) are free;
+        /// without them it completes at BingoWithoutFreeSpotsNumber, or misses the spots until
+        /// after the last win ball. A plain win completes at BingoWithoutFreeSpotsNumber. A loss
+        /// leaves MissCellsCount cells (a set that breaks every pattern) uncalled by the last win
+        /// ball.
         /// </summary>
-        private bool SetCellWindows(CardRestriction restriction, OrderFillResult order, int[,] cellFrom, int[,] cellTo)
+        private bool SetCellWindows(CardRestriction restriction, OrderFillResult order, bool[,] mask, int[,] cellFrom, int[,] cellTo)
         {
-            bool[,] mask = restriction.FreeSpotsMask;
-            int winBall = mask != null ? restriction.BingoWithFreeSpotsNumber : restriction.BingoWithoutFreeSpotsNumber;
+            int spotsCount = restriction.FreeSpotsCount;
+            int winBall = spotsCount > 0 ? restriction.BingoWithFreeSpotsNumber : restriction.BingoWithoutFreeSpotsNumber;
             if (winBall < 0)
             {
                 return SetLoseCellWindows(restriction.MissCellsCount, cellFrom, cellTo);
             }
             int maskBall = -1;
-            if (mask != null && restriction.BingoWithoutFreeSpotsNumber >= 0)
+            if (spotsCount > 0 && restriction.BingoWithoutFreeSpotsNumber >= 0)
             {
                 maskBall = Math.Max(restriction.BingoWithoutFreeSpotsNumber, winBall);
             }
-            int patternIndex = GetRandomIndex(patterns.Count, i => IsPatternFit(patterns[i], mask, winBall, maskBall));
+            int patternIndex = GetRandomIndex(patterns.Count, i => GetWinCells(patterns[i].Mask, spotsCount, winBall, maskBall).Count > 0);
             if (patternIndex < 0)
             {
                 return false;
             }
             bool[,] pattern = patterns[patternIndex].Mask;
-            Helpers.ForEach(pattern, (v, r, c) =>
+            List<TalreBex.Helpers.Randoms.RefPosition[]> winCells = GetWinCells(pattern, spotsCount, winBall, maskBall);
+            TalreBex.Helpers.Randoms.RefPosition[] cells = winCells[random.Next(winCells.Count)];
+            Helpers.ForEach(pattern, (v, r, c) => cellTo[r, c] = v && !IsCenter(r, c) ? winBall - 1 : cellTo[r, c]);
+            SetExactCell(cells[0], winBall, cellFrom, cellTo);
+            for (int i = 1; i < cells.Length; i++)
             {
-                if (v && !IsCenter(r, c) && (mask == null || !mask[r, c]))
-                {
-                    cellTo[r, c] = winBall - 1;
-                }
-            });
-            SetExactCell(pattern, (r, c) => mask == null || !mask[r, c], winBall, cellFrom, cellTo);
-            int blockBall = winBall + 1;
-            if (mask != null)
-            {
+                mask[cells[i].RowIndex, cells[i].ColumnIndex] = true;
                 if (maskBall > winBall)
                 {
-                    Helpers.ForEach(mask, (v, r, c) => cellTo[r, c] = v ? maskBall - 1 : cellTo[r, c]);
-                    SetExactCell(mask, (r, c) => true, maskBall, cellFrom, cellTo);
-                    blockBall = maskBall + 1;
+                    cellTo[cells[i].RowIndex, cells[i].ColumnIndex] = maskBall - 1;
                 }
-                else if (maskBall >= 0)
+                else if (maskBall < 0)
                 {
-                    Helpers.ForEach(mask, (v, r, c) => cellTo[r, c] = v ? winBall - 1 : cellTo[r, c]);
-                }
-                else
-                {
-                    Helpers.ForEach(mask, (v, r, c) => cellFrom[r, c] = v ? lastWinBallNumber + 1 : cellFrom[r, c]);
-                    blockBall = lastWinBallNumber + 1;
+                    cellFrom[cells[i].RowIndex, cells[i].ColumnIndex] = lastWinBallNumber + 1;
+                    cellTo[cells[i].RowIndex, cells[i].ColumnIndex] = BallsCount - 1;
                 }
             }
+            int blockBall = winBall + 1;
+            if (spotsCount > 0 && maskBall > winBall)
+            {
+                SetExactCell(cells[1], maskBall, cellFrom, cellTo);
+                blockBall = maskBall + 1;
+            }
+            else if (spotsCount > 0 && maskBall < 0)
+            {
+                blockBall = lastWinBallNumber + 1;
+            }
             order.PatternIndex = patternIndex;
-            order.WinBallNumber = mask == null ? winBall : maskBall;
-            order.BonusWinBallNumber = mask == null ? -1 : winBall;
+            order.WinBallNumber = spotsCount > 0 ? maskBall : winBall;
+            order.BonusWinBallNumber = spotsCount > 0 ? winBall : -1;
             return SetBlockCellWindows(patternIndex, blockBall, cellFrom, cellTo);
         }
 
         /// <summary>
-        /// The pattern must hold the mask, a cell for the win ball outside it and, when the mask
-        /// wins later on its own, a mask cell for that ball; a ball already given to another card
-        /// needs its column.
+        /// The choices of the pattern's cell called at the win ball followed by its free spots,
+        /// the first spot being the one called at the win without them when that comes later. A
+        /// ball already given to another card needs its column.
         /// </summary>
-        private bool IsPatternFit(BingoPattern pattern, bool[,] mask, int winBall, int maskBall)
+        private List<TalreBex.Helpers.Randoms.RefPosition[]> GetWinCells(bool[,] pattern, int spotsCount, int winBall, int maskBall)
         {
-            bool isFit = true;
-            bool hasWinCell = false;
-            bool hasMaskCell = maskBall <= winBall;
-            Helpers.ForEach(pattern.Mask, (v, r, c) =>
+            var res = new List<TalreBex.Helpers.Randoms.RefPosition[]>();
+            var cells = new List<TalreBex.Helpers.Randoms.RefPosition>();
+            Helpers.ForEach(pattern, (v, r, c) =>
             {
-                bool isMask = mask != null && mask[r, c];
-                if (isMask && !v)
+                if (v && !IsCenter(r, c))
                 {
-                    isFit = false;
-                }
-                if (!v || IsCenter(r, c))
-                {
-                    return;
-                }
-                if (!isMask && IsColumnFit(c, winBall))
-                {
-                    hasWinCell = true;
-                }
-                if (isMask && maskBall > winBall && IsColumnFit(c, maskBall))
-                {
-                    hasMaskCell = true;
+                    cells.Add(new TalreBex.Helpers.Randoms.RefPosition { RowIndex = r, ColumnIndex = c });
                 }
             });
-            return isFit && hasWinCell && hasMaskCell;
+            if (cells.Count <= spotsCount)
+            {
+                return res;
+            }
+            foreach (TalreBex.Helpers.Randoms.RefPosition winCell in cells.FindAll(p => IsColumnFit(p.ColumnIndex, winBall)))
+            {
+                List<TalreBex.Helpers.Randoms.RefPosition> spots = cells.FindAll(p => p != winCell).OrderBy(p => random.Next()).ToList();
+                if (spotsCount > 0 && maskBall > winBall)
+                {
+                    TalreBex.Helpers.Randoms.RefPosition maskCell = spots.Find(p => IsColumnFit(p.ColumnIndex, maskBall));
+                    if (maskCell == null)
+                    {
+                        continue;
+                    }
+                    spots.Remove(maskCell);
+                    spots.Insert(0, maskCell);
+                }
+                res.Add(new[] { winCell }.Concat(spots.Take(spotsCount)).ToArray());
+            }
+            return res;
         }
 
         private bool IsColumnFit(int column, int ballNumber)
@@ -203,12 +216,10 @@ namespace Bingo
             return exactBalls[ballNumber] == 0 || GetColumn(exactBalls[ballNumber]) == column;
         }
 
-        private void SetExactCell(bool[,] cells, Func<int, int, bool> filter, int ballNumber, int[,] cellFrom, int[,] cellTo)
+        private static void SetExactCell(TalreBex.Helpers.Randoms.RefPosition cell, int ballNumber, int[,] cellFrom, int[,] cellTo)
         {
-            TalreBex.Helpers.Randoms.RefPosition position = TalreBex.Helpers.Randoms.GetRandom2DOption(cells,
-                (v, r, c) => v && !IsCenter(r, c) && filter(r, c) && IsColumnFit(c, ballNumber));
-            cellFrom[position.RowIndex, position.ColumnIndex] = ballNumber;
-            cellTo[position.RowIndex, position.ColumnIndex] = ballNumber;
+            cellFrom[cell.RowIndex, cell.ColumnIndex] = ballNumber;
+            cellTo[cell.RowIndex, cell.ColumnIndex] = ballNumber;
         }
 
         /// <summary>
@@ -469,11 +480,10 @@ namespace Bingo
             return true;
         }
 
-        private bool IsRestrictionMet(CardRestriction restriction, byte[,] numbers, List<byte> balls)
+        private bool IsRestrictionMet(CardRestriction restriction, bool[,] mask, byte[,] numbers, List<byte> balls)
         {
-            bool[,] mask = restriction.FreeSpotsMask;
             int bingoBall = GetBingoBallNumber(numbers, balls, null);
-            if (mask != null)
+            if (restriction.FreeSpotsCount > 0)
             {
                 if (GetBingoBallNumber(numbers, balls, mask) != restriction.BingoWithFreeSpotsNumber)
                 {
@@ -541,8 +551,8 @@ namespace Bingo
 
         /// <summary>
         /// The outcome BingoRoundLogic asks for one player card; ball numbers are -1 where they do
-        /// not apply. FreeSpotsMask ([row, column]) holds the spots of a free-spot booster win, and
-        /// null otherwise.
+        /// not apply. For a win through FreeSpotsCount free spots, Generate puts the spots in
+        /// FreeSpotsMask ([row, column]); it is null otherwise.
         /// </summary>
         public class CardRestriction
         {
@@ -560,6 +570,7 @@ namespace Bingo
             public int MinDaubsValue;
             public int DaubStep;
             public int MissCellsCount;
+            public int FreeSpotsCount;
             public bool[,] FreeSpotsMask;
         }
 

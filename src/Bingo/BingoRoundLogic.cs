@@ -28,6 +28,10 @@ namespace Bingo
         /// By place (1-based; 0 repeats the first), the call at which that place's bingo is ready.
         /// </summary>
         private readonly int[] bingoReadyInEachBall;
+        /// <summary>
+        /// By place, the player's card drawn to win it, or null.
+        /// </summary>
+        private readonly Card[] placeCards;
         private readonly bool[] isCalled = new bool[BingoGenerate.BallsCount + 1];
         private readonly List<CalledBall> calledBalls = new List<CalledBall>();
         private readonly List<Card> playerCards = new List<Card>();
@@ -58,7 +62,7 @@ namespace Bingo
             ActiveAffects = activeAffects.AsReadOnly();
 
             int lastWinBallNumber = Math.Max(FirstWinBallNumber, Math.Min(config.BingoLastWinBall, BingoGenerate.BallsCount - 1));
-            bingoReadyInEachBall = new int[Math.Max(TotalBingosWinLimit, 0) + 1];
+            bingoReadyInEachBall = new int[TotalBingosWinLimit + 1];
             for (int place = 0; place < bingoReadyInEachBall.Length; place++)
             {
                 bingoReadyInEachBall[place] = TotalBingosWinLimit > 0
@@ -67,16 +71,28 @@ namespace Bingo
             }
 
             List<BingoGenerate.CardRestriction> restrictions = config.CardResults.ConvertAll(GetCardRestriction);
-            // Each scripted booster needs its daubs on top of the ones spent on the boosters due before it.
-            List<BingoGenerate.CardRestriction> boosterRestrictions = restrictions.FindAll(r => r.DaubStep > 0).OrderBy(r => r.BingoWithFreeSpotsNumber).ToList();
+            // Each scripted booster needs its daubs on top of those of the boosters due before it.
+            List<BingoGenerate.CardRestriction> boosterRestrictions = restrictions.FindAll(r => r.DaubStep > 0)
+                .OrderBy(r => r.BingoWithFreeSpotsNumber).ToList();
             for (int i = 0; i < boosterRestrictions.Count; i++)
             {
                 boosterRestrictions[i].MinDaubsValue = (i + 1) * boosterRestrictions[i].DaubStep;
             }
             generateResult = BingoGenerate.Generate(Patterns, restrictions, lastWinBallNumber);
-            foreach (byte[,] numbers in generateResult.CardsNumbers)
+            placeCards = new Card[bingoReadyInEachBall.Length];
+            for (int i = 0; i < generateResult.CardsNumbers.Count; i++)
             {
-                playerCards.Add(new Card(this, numbers));
+                playerCards.Add(new Card(this, generateResult.CardsNumbers[i]));
+                BingoCardRestrictionWin cardResult = config.CardResults[i];
+                int place = cardResult.is_win_with_booster ? cardResult.position_with_booster : cardResult.is_win_without_booster ? cardResult.position : 0;
+                while (place > 0 && place < placeCards.Length && placeCards[place] != null)
+                {
+                    place++;
+                }
+                if (place > 0 && place < placeCards.Length)
+                {
+                    placeCards[place] = playerCards[i];
+                }
             }
             foreach (string spotType in context.GetBonusSpotSpawn(config.PlayerCardCount))
             {
@@ -162,9 +178,9 @@ namespace Bingo
         }
 
         /// <summary>
-        /// A booster win through free spots gets its spots (two sharing a pattern for the double
-        /// booster); a booster that frees no spot (instant, bomb) lets the card win at its booster
-        /// place by the calls alone.
+        /// A booster win through free spots asks for one spot (two for the double booster); a
+        /// booster that frees no spot (instant, bomb) lets the card win at its booster place by the
+        /// calls alone.
         /// </summary>
         private BingoGenerate.CardRestriction GetCardRestriction(BingoCardRestrictionWin cardResult)
         {
@@ -184,30 +200,19 @@ namespace Bingo
             restriction.FreeSpotsReadyNumber = restriction.BingoWithFreeSpotsNumber - 1;
             restriction.MinDaubsOnNumber = restriction.FreeSpotsReadyNumber;
             restriction.DaubStep = cardResult.win_booster_name == "bomb_booster" ? 0 : context.DaubsPerBoosterSpawn;
-            int freeSpotsCount = cardResult.win_booster_name == "free_spot_booster" ? 1 : cardResult.win_booster_name == "double_free_spot_booster" ? 2 : 0;
-            if (freeSpotsCount == 0)
+            restriction.FreeSpotsCount = cardResult.win_booster_name == "free_spot_booster" ? 1 : cardResult.win_booster_name == "double_free_spot_booster" ? 2 : 0;
+            if (restriction.FreeSpotsCount == 0)
             {
                 restriction.BingoWithoutFreeSpotsNumber = restriction.BingoWithFreeSpotsNumber;
-                return restriction;
             }
-            bool[,] mask = new bool[Card.RowsCount, Card.ColumnsCount];
-            TalreBex.Helpers.Randoms.RefPosition first = null;
-            for (int i = 0; i < freeSpotsCount; i++)
-            {
-                TalreBex.Helpers.Randoms.RefPosition position = TalreBex.Helpers.Randoms.GetRandom2DOption(mask, (v, r, c) =>
-                    !v && !(r == Card.RowsCount / 2 && c == Card.ColumnsCount / 2)
-                    && (first == null || Patterns.Any(p => p.Mask[r, c] && p.Mask[first.RowIndex, first.ColumnIndex])));
-                mask[position.RowIndex, position.ColumnIndex] = true;
-                first = first ?? position;
-            }
-            restriction.FreeSpotsMask = mask;
             return restriction;
         }
 
         /// <summary>
         /// Calls the balls due by localTime (the first at the start, then one per interval) and
-        /// the bots' bingos whose call has come. A bot gives the player one more call while one of
-        /// the player's cards has a bingo to claim.
+        /// the bots' bingos whose call has come. A place drawn for one of the player's cards goes
+        /// to a bot only if the card, still playable, lets one more call pass; once the card has
+        /// won, the place is the card's.
         /// </summary>
         public void Update(int localTime)
         {
@@ -223,15 +228,18 @@ namespace Bingo
                 calledBalls.Add(new CalledBall(balls[calledBalls.Count]));
             }
             isBallsOver = callsCount > balls.Count;
-            while (BingosLeft > 0 && nextBotPlace < bingoReadyInEachBall.Length)
+            for (; BingosLeft > 0 && nextBotPlace < bingoReadyInEachBall.Length; nextBotPlace++)
             {
-                bool isPlayerBingo = playerCards.Exists(c => c.IsPlayable && IsMatchBingo(c, false));
-                if (calledBalls.Count <= bingoReadyInEachBall[nextBotPlace] + (isPlayerBingo ? 1 : 0))
+                Card card = placeCards[nextBotPlace];
+                if (card != null && card.Win != null)
+                {
+                    continue;
+                }
+                if (calledBalls.Count <= bingoReadyInEachBall[nextBotPlace] + (card != null && card.IsPlayable ? 1 : 0))
                 {
                     break;
                 }
                 wonBingos.Add(new Win(wonBingos.Count + 1));
-                nextBotPlace++;
             }
         }
 
@@ -281,11 +289,11 @@ namespace Bingo
         /// </summary>
         public bool IsMatchBingo(int cardIndex, bool checkDaubs)
         {
-            return cardIndex >= 0 && cardIndex < playerCards.Count && IsMatchBingo(playerCards[cardIndex], checkDaubs);
-        }
-
-        private bool IsMatchBingo(Card card, bool checkDaubs)
-        {
+            if (cardIndex < 0 || cardIndex >= playerCards.Count)
+            {
+                return false;
+            }
+            Card card = playerCards[cardIndex];
             foreach (BingoPattern pattern in Patterns)
             {
                 bool isMatch = true;
