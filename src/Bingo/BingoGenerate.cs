@@ -29,8 +29,6 @@ namespace Bingo
         private const int CenterIndex = 2;
         private const int Size = BingoRoundLogic.Card.RowsCount;
 
-        private static readonly Random random = new Random();
-
         private readonly IList<BingoPattern> patterns;
         private readonly int lastWinBallNumber;
         /// <summary>
@@ -141,7 +139,7 @@ namespace Bingo
             }
             bool[,] pattern = patterns[patternIndex].Mask;
             List<TalreBex.Helpers.Randoms.RefPosition[]> winCells = GetWinCells(pattern, spotsCount, winBall, maskBall);
-            TalreBex.Helpers.Randoms.RefPosition[] cells = winCells[random.Next(winCells.Count)];
+            TalreBex.Helpers.Randoms.RefPosition[] cells = winCells[Random.Shared.Next(winCells.Count)];
             Helpers.ForEach(pattern, (v, r, c) => cellTo[r, c] = v && !IsCenter(r, c) ? winBall - 1 : cellTo[r, c]);
             SetExactCell(cells[0], winBall, cellFrom, cellTo);
             for (int i = 1; i < cells.Length; i++)
@@ -195,7 +193,7 @@ namespace Bingo
             }
             foreach (TalreBex.Helpers.Randoms.RefPosition winCell in cells.FindAll(p => IsColumnFit(p.ColumnIndex, winBall)))
             {
-                List<TalreBex.Helpers.Randoms.RefPosition> spots = cells.FindAll(p => p != winCell).OrderBy(p => random.Next()).ToList();
+                List<TalreBex.Helpers.Randoms.RefPosition> spots = cells.FindAll(p => p != winCell).OrderBy(p => Random.Shared.Next()).ToList();
                 if (spotsCount > 0 && maskBall > winBall)
                 {
                     TalreBex.Helpers.Randoms.RefPosition maskCell = spots.Find(p => IsColumnFit(p.ColumnIndex, maskBall));
@@ -345,7 +343,7 @@ namespace Bingo
                     cells.Add(new TalreBex.Helpers.Randoms.RefPosition { RowIndex = r, ColumnIndex = c });
                 }
             });
-            foreach (TalreBex.Helpers.Randoms.RefPosition cell in cells.OrderBy(p => cellTo[p.RowIndex, p.ColumnIndex] - cellFrom[p.RowIndex, p.ColumnIndex]).ThenBy(p => random.Next()))
+            foreach (TalreBex.Helpers.Randoms.RefPosition cell in cells.OrderBy(p => cellTo[p.RowIndex, p.ColumnIndex] - cellFrom[p.RowIndex, p.ColumnIndex]).ThenBy(p => Random.Shared.Next()))
             {
                 int from = cellFrom[cell.RowIndex, cell.ColumnIndex];
                 int to = cellTo[cell.RowIndex, cell.ColumnIndex];
@@ -364,7 +362,7 @@ namespace Bingo
                     candidates.Add((byte)number);
                 }
                 List<byte> shared = candidates.FindAll(n => ballFrom[n] >= from && ballTo[n] <= to && (ballFrom[n] > 0 || ballTo[n] < BallsCount - 1));
-                if (shared.Count > 0 && random.Next(2) == 0)
+                if (shared.Count > 0 && Random.Shared.Next(2) == 0)
                 {
                     candidates = shared;
                 }
@@ -372,7 +370,7 @@ namespace Bingo
                 {
                     return null;
                 }
-                byte chosen = candidates[random.Next(candidates.Count)];
+                byte chosen = candidates[Random.Shared.Next(candidates.Count)];
                 numbers[cell.RowIndex, cell.ColumnIndex] = chosen;
                 isUsed[chosen] = true;
                 ballFrom[chosen] = Math.Max(ballFrom[chosen], from);
@@ -405,7 +403,7 @@ namespace Bingo
             foreach (CardRestriction restriction in restrictions.Where(r => r.MinDaubsValue > 0).OrderBy(r => r.MinDaubsOnNumber))
             {
                 int ballNumber = restriction.MinDaubsOnNumber;
-                foreach (byte number in cells.OrderBy(n => random.Next()))
+                foreach (byte number in cells.OrderBy(n => Random.Shared.Next()))
                 {
                     if (cells.Count(n => ballTo[n] <= ballNumber) >= restriction.MinDaubsValue)
                     {
@@ -431,7 +429,7 @@ namespace Bingo
             var left = new List<byte>();
             for (int number = 1; number <= BallsCount; number++)
             {
-                keys[number] = ballFrom[number] + random.NextDouble() * (ballTo[number] - ballFrom[number] + 1);
+                keys[number] = ballFrom[number] + Random.Shared.NextDouble() * (ballTo[number] - ballFrom[number] + 1);
                 left.Add((byte)number);
             }
             var balls = new List<byte>();
@@ -546,7 +544,7 @@ namespace Bingo
         private static int GetRandomIndex(int count, Func<int, bool> filter)
         {
             List<int> indexes = Enumerable.Range(0, count).Where(filter).ToList();
-            return indexes.Count == 0 ? -1 : indexes[random.Next(indexes.Count)];
+            return indexes.Count == 0 ? -1 : indexes[Random.Shared.Next(indexes.Count)];
         }
 
         /// <summary>
