@@ -415,7 +415,7 @@ public class AdvertisementManager: DeltaDNA.Singleton<AdvertisementManager> {
 			LLogger.Current.DebugTag(nameof(AdvertisementManager),$"Ads_OnConfigurationCompleted zones is null or empty");
 		}
 		isAdInit = true;
-		GetAdFromZoneTask(interstialZoneId).OkVoid(task =>{
+		GetAdFromZoneTask(interstialZoneId).OkVoid((Task<BoolClass> task) =>{
 			var t = task;
 			GetAdFromZoneTask(videoZoneId);
 		});

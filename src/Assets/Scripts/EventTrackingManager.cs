@@ -4,6 +4,8 @@ namespace Assets.Scripts
     using System.Collections.Generic;
     using Assets.Scripts.Game;
     using Assets.Scripts.Game.ApiModels.Data;
+    using GameConfigurationData = Assets.Scripts.Game.ApiModels.Data.GameConfigurationData;
+    using RewardItem = Assets.Scripts.Game.ApiModels.Data.RewardItem;
     using Assets.Scripts.Game.Models;
     using Assets.Scripts.UI.Popups;
     using Context;

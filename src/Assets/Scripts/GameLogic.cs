@@ -1,5 +1,7 @@
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels.Data;
+using GameConfigurationData = Assets.Scripts.Game.ApiModels.Data.GameConfigurationData;
+using RewardItem = Assets.Scripts.Game.ApiModels.Data.RewardItem;
 using Assets.Scripts.Game.Events;
 using Assets.Scripts.Game.EventModels;
 using Assets.Scripts.Game.Popups;
@@ -1039,7 +1041,7 @@ namespace Assets.Scripts
             }
 
             return GoToLevelUp(levelUpItems[0].Level)
-                .OkTaskResult((task) =>
+                .OkTaskResult((Task<BoolClass> task) =>
                 {
                     levelUpItems.RemoveAt(0);
                     return GoToLevelUps(levelUpItems);

@@ -51,10 +51,16 @@ namespace UnityEngine
     {
         private bool playing;
         private float endTime;
+        private float pausedLeft = -1f;
 
         public AudioClip clip { get; set; }
 
         public bool loop { get; set; }
+
+        public float volume { get; set; } = 1f;
+
+        /// <summary>Where playback starts, in seconds into the clip.</summary>
+        public float time { get; set; }
 
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
@@ -72,12 +78,34 @@ namespace UnityEngine
         public void PlayDelayed(float delay)
         {
             playing = clip != null;
-            endTime = Time.time + delay + (clip != null ? clip.length : 0f);
+            pausedLeft = -1f;
+            endTime = Time.time + delay + (clip != null ? clip.length - time : 0f);
         }
 
         public void Stop()
         {
             playing = false;
+            pausedLeft = -1f;
+        }
+
+        /// <summary>Keeps the time left, for UnPause.</summary>
+        public void Pause()
+        {
+            if (playing)
+            {
+                pausedLeft = endTime - Time.time;
+                playing = false;
+            }
+        }
+
+        public void UnPause()
+        {
+            if (pausedLeft >= 0f)
+            {
+                endTime = Time.time + pausedLeft;
+                pausedLeft = -1f;
+                playing = true;
+            }
         }
 
         /// <summary>Layers a clip over the current one; leaves clip, loop and isPlaying as they are.</summary>

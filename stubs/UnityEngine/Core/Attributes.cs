@@ -38,6 +38,19 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Limits a number field to a range in the inspector.</summary>
+    public class RangeAttribute : PropertyAttribute
+    {
+        public readonly float min;
+        public readonly float max;
+
+        public RangeAttribute(float min, float max)
+        {
+            this.min = min;
+            this.max = max;
+        }
+    }
+
     /// <summary>A public field the inspector hides.</summary>
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute

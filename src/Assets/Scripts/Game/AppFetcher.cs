@@ -16,6 +16,7 @@ namespace Assets.Scripts.Game
 {
     using ApiModels;
     using ApiModels.Data;
+    using GameConfigurationData = Assets.Scripts.Game.ApiModels.Data.GameConfigurationData;
     using GameCore.Game.ApiModels;
     using TalreBex.Storage;
 	using Slotmachine;

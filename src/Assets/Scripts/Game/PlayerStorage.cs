@@ -9,6 +9,7 @@ namespace Assets.Scripts.Game
     using System.Threading.Tasks;
 
     using Assets.Scripts.Game.ApiModels.Data;
+    using RewardItem = Assets.Scripts.Game.ApiModels.Data.RewardItem;
     using Assets.Scripts.Game.Events;
     using Assets.Scripts.UI.Screens;
     using Context;

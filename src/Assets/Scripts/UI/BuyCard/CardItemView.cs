@@ -8,6 +8,7 @@ using Context;
 using Context.BuyCardOptions;
 using DG.Tweening;
 using JetBrains.Annotations;
+using TalreBex;
 using TalreBex.AssetsManagment;
 using TalreBex.UI.Canvas;
 using TeldaRen;

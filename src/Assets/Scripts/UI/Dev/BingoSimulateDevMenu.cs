@@ -5,6 +5,7 @@ using TalreBex;
 using TalreBex.DynamicLayout;
 using TalreBex.UI.Canvas;
 using SpicyPixel.Threading;
+using SpicyPixel.Threading.Tasks;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,8 @@
 using Assets.Scripts.Game.ApiModels.Data;
+using RewardItem = Assets.Scripts.Game.ApiModels.Data.RewardItem;
 using Context;
 using Context.Collections;
+using TalreBex;
 using TalreBex.Event;
 using TalreBex.UI.Canvas;
 using TeldaRen;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels.Data;
+using RewardItem = Assets.Scripts.Game.ApiModels.Data.RewardItem;
 using Assets.Scripts.Game.Models;
 using Assets.Scripts.UI.BingoRoundResult;
 using Assets.Scripts.UI.Sound;

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Game.ApiModels.Data;
+using RewardItem = Assets.Scripts.Game.ApiModels.Data.RewardItem;
 using Assets.Scripts.UI.Lobby;
 using Assets.Scripts.UI.Sound;
 using Bingo;
@@ -8,6 +9,7 @@ using Context;
 using DeltaDNA;
 using TalreBex;
 using TalreBex.AssetsManagment;
+using AudioType = TalreBex.AssetsManagment.AudioType;
 using TalreBex.Helpers;
 using TalreBex.UI.Canvas;
 using UnityEngine;

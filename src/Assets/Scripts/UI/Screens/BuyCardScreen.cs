@@ -20,6 +20,7 @@ using UnityEngine.UI;
 using UnitySWF.SWF;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels.Data;
+using RewardItem = Assets.Scripts.Game.ApiModels.Data.RewardItem;
 using Assets.Scripts.Game.Popups;
 using Assets.Scripts.UI.BuyCard;
 using Assets.Scripts.UI.Lobby;
@@ -461,7 +462,7 @@ namespace Assets.Scripts.UI.Screens
             cardBought = model;
             GameLogic.Instance.PlayerStorage.LastBingoCardPurchase = model.price.bingo_credits;
             EventTrackingManager.PlaceOfPurchase = "BuyCardScreen";
-            EventTrackingManager.Transaction(null, null, model);
+            EventTrackingManager.Transaction(null, null, model, null);
 
             // Joining uses the pausable clock's time; the pause that follows holds the countdown
             // while popups and the select animation run. CardBoughtAnimation resumes it.
