@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Assets.Scripts;
+using Assets.Scripts.Game;
+using TeldaRen;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Starts the game's services as LoadingCanvas joins them, with the game's own FakeFetcher as
+    /// the server, on one device folder that each start empties: GameApp and GameStorage are
+    /// static and keep the folder they first saw, as on a device.
+    /// </summary>
+    public static class GameHarness
+    {
+        public static readonly string DeviceFolder = LoopbackServer.NewTempFolder();
+
+        /// <summary>
+        /// A fresh device: empty data folder, engine reset, services initialised, a new GameLogic.
+        /// </summary>
+        public static GameLogic NewDevice()
+        {
+            foreach (var entry in Directory.GetFileSystemEntries(DeviceFolder))
+            {
+                if (Directory.Exists(entry)) Directory.Delete(entry, true); else File.Delete(entry);
+            }
+            return Restart();
+        }
+
+        /// <summary>
+        /// The app started again on the same device: the data folder is kept.
+        /// </summary>
+        public static GameLogic Restart()
+        {
+            FrameLoop.Reset(DeviceFolder);
+            GameApp.Init(null, null);
+            GameApp.Fetcher = new FakeFetcher();
+            LLogger.CurrentProvider = new ConsoleLogProvider();
+            LLogger.MinimalLogLevel = LogLevel.Warning;
+            LLogger.Init();
+            Run(GameApp.TimeSyncer.Init());
+            Run(GameApp.Maintainer.Init());
+            Run(GameApp.Sounder.Init());
+            Run(GameApp.NotificationSettings.Init());
+            Run(GameApp.Auther.Init());
+            GameLogic.BucketsStorage = new TalreBex.Storage.BucketsStorage("bi2", null);
+            GameLogic.Instance = new GameLogic();
+            Run(GameLogic.Instance.Initialize());
+            return GameLogic.Instance;
+        }
+
+        /// <summary>
+        /// Pumps the frame loop until the task ends; its fault is thrown.
+        /// </summary>
+        public static void Run(Task task, float maxSeconds = 30)
+        {
+            Assert.True(FrameLoop.RunUntil(() => task.IsCompleted, maxSeconds), "the task did not end");
+            task.GetAwaiter().GetResult();
+        }
+
+        public static T Run<T>(Task<T> task, float maxSeconds = 30)
+        {
+            Run((Task)task, maxSeconds);
+            return task.Result;
+        }
+    }
+}
