@@ -521,6 +521,51 @@ namespace Assets.Scripts.Game
                                     }
                                 }
                             },
+                            SlotmachineLobby = new List<Slotmachine.Loby.Models.LobbyConfigItem>
+                            {
+                                new Slotmachine.Loby.Models.LobbyConfigItem
+                                {
+                                    // One machine, open from level 0, for bets from 2 to 20, with
+                                    // a jackpot fed by a tenth of each bet. Its settings come from
+                                    // /slots_api/configuration; it has no resources to download.
+                                    Alias = "dev_classic",
+                                    Name = "dev_classic",
+                                    Rating = 1,
+                                    RequiredLevels = 0,
+                                    Version = req.Version + 1,
+                                    Resources = new List<ResourceItemData>(),
+                                    MinBet = 2,
+                                    MaxBet = 20,
+                                    IsJackpot = true,
+                                    Jackpot = new Slotmachine.Jackpots.JackpotData
+                                    {
+                                        // An hour-long round: no jackpot in its first minute.
+                                        FreezeTime = 60,
+                                        WinTime = 3540,
+                                        StartAmount = 5000,
+                                        MinWinAmount = 10000,
+                                        MaxWinAmount = 20000,
+                                        AllocationFromBet = 0.1
+                                    }
+                                }
+                            },
+                            Bets = new List<Slotmachine.Loby.Models.BetConfigItem>
+                            {
+                                // The default bet is the highest one whose BankrollBegin the
+                                // balance reaches, within the machine's limits.
+                                new Slotmachine.Loby.Models.BetConfigItem { Value = 1, BankrollBegin = 0 },
+                                new Slotmachine.Loby.Models.BetConfigItem { Value = 2, BankrollBegin = 20 },
+                                new Slotmachine.Loby.Models.BetConfigItem { Value = 5, BankrollBegin = 40 },
+                                new Slotmachine.Loby.Models.BetConfigItem { Value = 10, BankrollBegin = 100 },
+                                new Slotmachine.Loby.Models.BetConfigItem { Value = 20, BankrollBegin = 200 },
+                                new Slotmachine.Loby.Models.BetConfigItem { Value = 50, BankrollBegin = 500 }
+                            },
+                            // A new player's first spin is scripted (the machine's RiggedSession).
+                            RiggedSettings = new Slotmachine.Loby.Models.RiggedSettings
+                            {
+                                RiggedCount = 1,
+                                RiggedLevel = 5
+                            },
                             Bonuses = new List<BonusConfigItem>
                             {
                                 new BonusConfigItem
@@ -1370,6 +1415,123 @@ namespace Assets.Scripts.Game
                         throw HelpersResponse.ToExeption(Error.Fetch_Fail);
                     };
                 }
+            }
+            else if (url.EndsWith("/slots_api/configuration"))
+            {
+                // Any other input type leaves req null and makes the task fault, as for bingo.
+                GetSlotmachineConfigurationRequestModel req = inputObject as GetSlotmachineConfigurationRequestModel;
+                fun = WaitMilliseconds<TOutput>(0, () =>
+                {
+                    // Every alias gets the same 3x3 machine with one payline (the middle row);
+                    // Version is the sent version plus one. Combinations are three rows of three
+                    // symbols; paytable rules are tried in order, the first one holding pays.
+                    return new GetSlotmachineConfigurationResponseModel
+                    {
+                        Slotmachine = new Slotmachine.Loby.Models.SlotmachineConfigurationData
+                        {
+                            Version = req.Version + 1,
+                            Alias = req.SlotmachineAlias,
+                            Resources = new List<ResourceItemData>(),
+                            Paylines = 1,
+                            DefaultCombination = new[]
+                            {
+                                new[] { "bar", "cherry", "seven" },
+                                new[] { "cherry", "seven", "bar" },
+                                new[] { "seven", "bar", "cherry" }
+                            },
+                            Symbols = new List<Slotmachine.Logic.Models.SymbolItemData>
+                            {
+                                // The wild stands in for any symbol but the jackpot and bonus,
+                                // doubling the line; sevens, jackpots and bonuses, as the last
+                                // symbol a line waits for, bring anticipation.
+                                new Slotmachine.Logic.Models.SymbolItemData { Alias = "cherry", Type = "normal", TweenType = "bounce" },
+                                new Slotmachine.Logic.Models.SymbolItemData { Alias = "bar", Type = "normal", TweenType = "bounce" },
+                                new Slotmachine.Logic.Models.SymbolItemData { Alias = "seven", Type = "normal", TweenType = "bounce-scale", HighPayout = 1 },
+                                new Slotmachine.Logic.Models.SymbolItemData { Alias = "wild", Type = "regular-wild", TweenType = "bounce-jump", Multiplier = 2 },
+                                new Slotmachine.Logic.Models.SymbolItemData { Alias = "jackpot", Type = "normal", TweenType = "bounce-jump-x2", HighPayout = 1, Unreplaceable = true },
+                                new Slotmachine.Logic.Models.SymbolItemData { Alias = "bonus", Type = "normal", TweenType = "bounce-jump-x2-scale", HighPayout = 1, Unreplaceable = true }
+                            },
+                            Paytable = new List<Slotmachine.Logic.Models.PaytableItemData>
+                            {
+                                new Slotmachine.Logic.Models.PaytableItemData { Rule = "line(jackpot, jackpot, jackpot)", BetMultiplier = 20, Jackpot = true },
+                                new Slotmachine.Logic.Models.PaytableItemData { Rule = "line(seven, seven, seven)", BetMultiplier = 10 },
+                                new Slotmachine.Logic.Models.PaytableItemData { Rule = "line(bar, bar, bar)", BetMultiplier = 5 },
+                                new Slotmachine.Logic.Models.PaytableItemData { Rule = "line(cherry, cherry, cherry)", BetMultiplier = 3 },
+                                new Slotmachine.Logic.Models.PaytableItemData { Rule = "line(cherry, cherry, any)", BetMultiplier = 1 },
+                                new Slotmachine.Logic.Models.PaytableItemData { Rule = "scatter(bonus, bonus, bonus)", BetMultiplier = 1, FreeSpins = 3 }
+                            },
+                            // Half of the draws win something; probabilities add up to 1.
+                            CombinationProbabilities = new List<Slotmachine.Logic.Models.CombinationProbabilityData>
+                            {
+                                new Slotmachine.Logic.Models.CombinationProbabilityData
+                                {
+                                    Probability = 0.3,
+                                    Combination = new[] { new[] { "bar", "cherry", "seven" }, new[] { "cherry", "seven", "bar" }, new[] { "seven", "bar", "cherry" } }
+                                },
+                                new Slotmachine.Logic.Models.CombinationProbabilityData
+                                {
+                                    Probability = 0.2,
+                                    Combination = new[] { new[] { "cherry", "bar", "bonus" }, new[] { "seven", "seven", "cherry" }, new[] { "bar", "bonus", "bar" } }
+                                },
+                                new Slotmachine.Logic.Models.CombinationProbabilityData
+                                {
+                                    Probability = 0.15,
+                                    Combination = new[] { new[] { "seven", "cherry", "cherry" }, new[] { "bar", "bar", "bar" }, new[] { "cherry", "seven", "seven" } }
+                                },
+                                new Slotmachine.Logic.Models.CombinationProbabilityData
+                                {
+                                    Probability = 0.15,
+                                    Combination = new[] { new[] { "bar", "seven", "bar" }, new[] { "cherry", "cherry", "seven" }, new[] { "seven", "bar", "cherry" } }
+                                },
+                                new Slotmachine.Logic.Models.CombinationProbabilityData
+                                {
+                                    Probability = 0.1,
+                                    Combination = new[] { new[] { "cherry", "bar", "cherry" }, new[] { "seven", "wild", "seven" }, new[] { "bar", "cherry", "bar" } }
+                                },
+                                new Slotmachine.Logic.Models.CombinationProbabilityData
+                                {
+                                    Probability = 0.05,
+                                    Combination = new[] { new[] { "bonus", "cherry", "bar" }, new[] { "cherry", "bonus", "seven" }, new[] { "bar", "seven", "bonus" } }
+                                },
+                                new Slotmachine.Logic.Models.CombinationProbabilityData
+                                {
+                                    Probability = 0.05,
+                                    Combination = new[] { new[] { "seven", "bar", "cherry" }, new[] { "jackpot", "jackpot", "jackpot" }, new[] { "cherry", "seven", "bar" } }
+                                }
+                            },
+                            // The first spin of a new player (RiggedSettings of the game
+                            // configuration) shows three bars on the payline.
+                            RiggedSession = new Slotmachine.Logic.Models.RiggedSession
+                            {
+                                GroupName = "new_players",
+                                Alias = "first_win",
+                                Combinations = new List<Slotmachine.Logic.Models.CombinationItem>
+                                {
+                                    new Slotmachine.Logic.Models.CombinationItem
+                                    {
+                                        Combination = new[] { new[] { "seven", "cherry", "cherry" }, new[] { "bar", "bar", "bar" }, new[] { "cherry", "seven", "seven" } }
+                                    }
+                                }
+                            }
+                        }
+                    } as TOutput;
+                });
+            }
+            else if (url.EndsWith("/common_api/get_jackpot_winners"))
+            {
+                // The same winners every time; without an avatar each shows the default one.
+                fun = WaitMilliseconds<TOutput>(500, () =>
+                {
+                    return new Assets.Scripts.GameCore.Game.ApiModels.JackpotWinnerResponseModel
+                    {
+                        Winners = new List<Slotmachine.JackpotWinner>
+                        {
+                            new Slotmachine.JackpotWinner { Name = "Lucky Joe" },
+                            new Slotmachine.JackpotWinner { Name = "Golden Ann" },
+                            new Slotmachine.JackpotWinner { Name = "Big Tom" }
+                        }
+                    } as TOutput;
+                });
             }
             else if (url.EndsWith("/players_api/login"))
             {
