@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using System.Text;
 using Assets.Scripts;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels.Data;
@@ -16,7 +19,9 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// J01: the start as the host runs it (the loading scene's LoadingCanvas and sound host).
+    /// J01: the start as the host runs it (the loading scene's LoadingCanvas and sound host). J02
+    /// and J15: the server status over UrlList, asked with the game's own WWWFetcher of a server
+    /// on 127.0.0.1.
     /// </summary>
     public class StartTests
     {
@@ -57,6 +62,82 @@ namespace Game.Tests
             Assert.Null(GameLogic.Instance);
             Assert.NotNull(AudioGlobalManager.Instance.Audio);
             Assert.False(ScreensContainer.OnReady.IsCompleted);
+        }
+
+        [Fact]
+        public void J02_TheStatusComesFromTheFirstUrlThatAnswers_WithTimeMaintenanceAndApiUrl()
+        {
+            GameHarness.NewDevice();
+            var serverTime = DateTimeOffset.UtcNow.AddDays(1).ToUnixTimeMilliseconds();
+            using (var server = StatusServer("{\"ServerTimeUtc\":" + serverTime + ",\"Maintenance\":{\"Description\":\"soon\"},\"GameConfig\":{\"ApiUrl\":\"http://127.0.0.1:9/api/\"}}"))
+            {
+                GameHarness.Run(GameApp.GetGameStatus());
+
+                Assert.Equal(new[] { "/down/common_api/game_status", "/up/common_api/game_status" }, server.Requests.Select(r => r.Key));
+                Assert.InRange(GameApp.TimeSyncer.MillisecondsTimeStamp() - serverTime, 0, 5000);
+                Assert.Equal("soon", GameApp.Maintainer.MaintenanceData.Description);
+                Assert.Equal("http://127.0.0.1:9/api", GameApp.BaseUrl);
+                Assert.Equal(GameApp.BaseUrl, ((WWWFetcher)GameApp.Fetcher).BaseUrl);
+                Assert.True(GameApp.HasGameConfig);
+            }
+        }
+
+        [Fact]
+        public void J02_WhenNoUrlAnswers_TheStatusFails_AndNoApiUrlIsKept()
+        {
+            GameHarness.NewDevice();
+            using (var server = StatusServer(null))
+            {
+                var status = GameApp.GetGameStatus();
+                Assert.True(FrameLoop.RunUntil(() => status.IsCompleted, 30));
+
+                Assert.True(status.IsFaulted);
+                Assert.Equal(2, server.Requests.Count);
+                Assert.Null(GameApp.BaseUrl);
+                Assert.False(GameApp.HasGameConfig);
+            }
+        }
+
+        [Fact]
+        public void J15_AMaintenanceWindowAndAnUpdateInTheStatus_ArePassedOn()
+        {
+            GameHarness.NewDevice();
+            var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            var logged = new List<string>();
+            Application.LogCallback log = (text, trace, type) => logged.Add(text);
+            Application.logMessageReceived += log;
+            using (StatusServer("{\"ServerTimeUtc\":" + now * 1000 + ",\"Maintenance\":{\"StartDateTimeUtc\":" + (now - 60) + ",\"EndDateTimeUtc\":" + (now + 3600) + "},\"GameUpdate\":{\"UpdateUrl\":\"store\",\"IsForce\":true}}"))
+            {
+                var status = GameHarness.Run(GameApp.GetGameStatus());
+                Application.logMessageReceived -= log;
+
+                Assert.True(status.GameUpdate.IsForce);
+                Assert.Equal("store", status.GameUpdate.UpdateUrl);
+                Assert.False(GameApp.HasGameConfig);
+                Assert.True(GameApp.Maintainer.IsMaintenanceTime(GameApp.TimeSyncer.SecondsTimeStamp()));
+                Assert.False(GameApp.Maintainer.IsMaintenanceTime((int)now + 3601));
+                // GameLogic.CheckMaintenance sends the player back to the loading scene.
+                Assert.Contains(logged, l => l.Contains("'" + GameLogic.SceneNames.Loading + "'"));
+            }
+            GameHarness.Restart();
+            Assert.True(GameApp.Maintainer.IsMaintenanceTime(GameApp.TimeSyncer.SecondsTimeStamp()));
+        }
+
+        /// <summary>
+        /// A server whose "/down" url fails and whose "/up" url answers the status (when given),
+        /// with GameApp's fetcher built as GameApp.Init builds it.
+        /// </summary>
+        private static LoopbackServer StatusServer(string status)
+        {
+            var files = new Dictionary<string, byte[]>();
+            if (status != null)
+            {
+                files["/up/common_api/game_status"] = Encoding.UTF8.GetBytes("{\"Data\":" + status + "}");
+            }
+            var server = new LoopbackServer(files);
+            GameApp.UrlList = new List<string> { server.Url + "down", server.Url + "up" };
+            GameApp.Fetcher = new WWWFetcher(GameApp.JsonConvertor, null, new Dictionary<string, string>(), new ResponseParser1(GameApp.JsonConvertor));
+            return server;
         }
     }
 }
