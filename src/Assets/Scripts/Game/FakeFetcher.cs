@@ -30,6 +30,16 @@ namespace Assets.Scripts.Game
     /// </summary>
     public class FakeFetcher : IFetcher
     {
+        /// <summary>
+        /// Facebook tokens registered on this server; they count as bound.
+        /// </summary>
+        private readonly HashSet<string> registeredFacebookTokens = new HashSet<string>();
+
+        /// <summary>
+        /// Promo codes already handed out; each code is available once.
+        /// </summary>
+        private readonly HashSet<string> claimedPromoCodes = new HashSet<string>();
+
         public FakeFetcher()
         {
         }
@@ -543,7 +553,7 @@ namespace Assets.Scripts.Game
                                 },
                                 new BonusConfigItem
                                 {
-                                    Name = "rateGame",
+                                    Name = "rateUs",
                                     Reward = new RewardItem
                                     {
                                         Coins = 10
@@ -1314,6 +1324,7 @@ namespace Assets.Scripts.Game
                 }
                 else if (inputObject is RegisterFacebookRequestModel)
                 {
+                    registeredFacebookTokens.Add((inputObject as RegisterFacebookRequestModel).Token);
                     // Same 500 ms delay as guest registration.
                     fun = WaitMilliseconds<TOutput>(500, () =>
                     {
@@ -1325,7 +1336,7 @@ namespace Assets.Scripts.Game
                             {
                                 AccessToken = "123",
                                 FacebookId = "myId",
-                                IsGuest = true,
+                                IsGuest = false,
                                 UserId = "123",
                                 UserName = "dev user",
                                 Settings = new UserSettingsData
@@ -1481,7 +1492,7 @@ namespace Assets.Scripts.Game
                     return new SetPlayerDataResponseModel() as TOutput;
                 });
             }
-            else if (url.EndsWith("/common_api/contact_us"))
+            else if (url.EndsWith("/feedback_api/contact_us"))
             {
                 // Support messages wait 1000 ms, twice the delay of the other player requests,
                 // then succeed with an empty response.
@@ -1490,14 +1501,28 @@ namespace Assets.Scripts.Game
                     return new ContactUsResponseModel() as TOutput;
                 });
             }
+            else if (url.EndsWith("/common_api/get_freebie_data"))
+            {
+                // A code is available the first time it is asked for; later asks find it handed
+                // out.
+                bool isAvailable = claimedPromoCodes.Add((inputObject as GetFreebieDataRequestModel).PromoCode);
+                fun = WaitMilliseconds<TOutput>(500, () =>
+                {
+                    return new GetFreebieDataResponceModel
+                    {
+                        IsAvailable = isAvailable
+                    } as TOutput;
+                });
+            }
             else if (url.EndsWith("/players_api/is_token_bound"))
             {
-                // The token is always reported as not bound, whatever the input.
+                // A token is bound once a Facebook registration has used it.
+                bool isTokenBound = registeredFacebookTokens.Contains((inputObject as IsTokenBoundRequestModel).Token);
                 fun = WaitMilliseconds<TOutput>(1000, () =>
                 {
                     return new IsTokenBoundResponseModel
                     {
-                        IsTokenBound = false
+                        IsTokenBound = isTokenBound
                     } as TOutput;
                 });
             }
