@@ -54,7 +54,7 @@ namespace Game.Tests
             Assert.IsType<UnityLogProvider>(LLogger.CurrentProvider);
             Assert.False(PlayerPrefs.HasKey("PlayerAuthData"));
             Assert.Equal("kept", GameApp.Auther.GetAccessToken());
-            Assert.Equal(7, GameApp.TimeSyncer.LocalSecondsTimeStamp() - GameApp.TimeSyncer.SecondsTimeStamp());
+            Assert.InRange(GameApp.TimeSyncer.LocalMillisecondsTimeStamp() - GameApp.TimeSyncer.MillisecondsTimeStamp(), 6900, 7000);
             Assert.Equal("kept", GameApp.Maintainer.MaintenanceData.Description);
             Assert.Equal(0.25f, GameApp.Sounder.SoundSetting.BackgroundMusic);
             Assert.NotNull(GameApp.NotificationSettings.NotificationData);
