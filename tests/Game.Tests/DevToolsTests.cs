@@ -1,22 +1,198 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Assets.Scripts;
+using Assets.Scripts.UI;
 using Assets.Scripts.UI.Dev;
+using Assets.Scripts.Validator;
+using Context;
+using TalreBex.UI;
+using TalreBex.UI.Canvas;
+using TeldaRen;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// J17: the dev console's commands, as CommandManager runs them.
+    /// J17: the dev console's commands as ConsoleDevMenu registers them, and the validator.
     /// </summary>
-    public class DevToolsTests
+    public class DevToolsTests : IDisposable
     {
-        [Fact]
-        public void CommandManager_RunsACommandByNameInAnyCase_AndAnswersAnUnknownOne()
-        {
-            var manager = new CommandManager();
-            manager.RegisterCommand("exp", args => "exp " + args[1]);
+        private readonly ILogProvider previousProvider = LLogger.CurrentProvider;
 
-            Assert.Equal("exp 25", manager.ExecuteCommand("EXP 25"));
-            Assert.Equal("command not found", manager.ExecuteCommand("nothing 1"));
-            Assert.Equal(string.Empty, manager.ExecuteCommand(""));
+        public void Dispose()
+        {
+            LLogger.CurrentProvider = previousProvider;
+        }
+
+        [Fact]
+        public void J17_TheConsoleRunsEachCommandTyped()
+        {
+            var game = Scene.InLobby();
+            var popups = Scene.Popups(("PurchaseComplete", typeof(BasePopup)));
+            var fpsCounter = Scene.Wired<FpsCounter>("Fps");
+            fpsCounter.gameObject.SetActive(false);
+            Scene.Wired<DevPanel>("DevPanel", ("showHideMenuButton", Scene.UI<Button>()), ("backMenuButton", Scene.UI<Button>()),
+                ("fpsCounter", fpsCounter));
+            var console = new ConsolePanel();
+
+            Assert.Contains("deeplink", console.Type("help"));
+            Assert.Contains("PurchaseComplete", console.Type("pKeys"));
+            Assert.Contains("anti_cooldown_booster", console.Type("bKeys"));
+
+            console.Type("exp 50");
+            console.Type("booster double_xp_booster 3");
+            Assert.Equal(50, game.PlayerStorage.Experience);
+            Assert.Equal(3, game.PlayerStorage.BoosterBalance["double_xp_booster"]);
+
+            Assert.Contains("! show popup 'PurchaseComplete' done", console.Type("popup PurchaseComplete"));
+            Assert.True(popups["PurchaseComplete"].gameObject.activeSelf);
+            console.Type("fps");
+            Assert.True(fpsCounter.gameObject.activeSelf);
+
+            AppsFlyerTrackerCallbacks.Instance.onAppOpenAttribution("{\"link\":\"https://game.example/open/bonus?c=spring\"}");
+            Assert.Contains("uri.Query: ?c=spring", console.Type("deeplink"));
+
+            console.Type("logout");
+            Assert.True(FrameLoop.RunUntil(() => !GameLogic.IsLogged, 10));
+            var engineLog = new List<string>();
+            Application.LogCallback record = (text, trace, type) => engineLog.Add(text);
+            Application.logMessageReceived += record;
+            Assert.Contains("! restart invoke done", console.Type("restart"));
+            Application.logMessageReceived -= record;
+            Assert.Contains(engineLog, e => e.StartsWith("Scene 'LoadingScene'"));
+        }
+
+        [Fact]
+        public void J17_AnUnknownCommandIsAnswered_AndAMissingArgumentThrowsFromItsHandler()
+        {
+            var game = Scene.InLobby();
+            var console = new ConsolePanel();
+
+            Assert.Equal("\n> nothing 1\ncommand not found", console.Type("nothing 1"));
+            Assert.Contains("! show all actions done", console.Type("HELP"));
+            // "exp" alone is bad input: the handler reads a second word that is not there.
+            Assert.Throws<IndexOutOfRangeException>(() => console.Type("exp"));
+            Assert.Equal(0, game.PlayerStorage.Experience);
+        }
+
+        [Fact]
+        public void J17_TheValidatorReportsAFaultOfTheConfigurationInTheErrorLog()
+        {
+            var game = Scene.InLobby();
+            Scene.Popups();
+            var log = new RecordingLogProvider();
+            LLogger.CurrentProvider = log;
+            game.AppFetcher.GameConfiguration.LevelsConfigurations[2].Level = 2;
+
+            Validate.Run();
+
+            Assert.True(FrameLoop.RunUntil(() => log.Errors.Count > 0, 10));
+            var report = log.Errors[0];
+            Assert.Contains("GameConfiguration.LevelsConfigurations[2].Level == 2 but expexted '> prev.Level'", report);
+            Assert.Contains("BingoConfiguration[dev_first]:", report);
+        }
+
+        /// <summary>
+        /// The console panel as the dev scene wires it: an input field and a text log; its
+        /// commands are registered in Start.
+        /// </summary>
+        private class ConsolePanel
+        {
+            private readonly InputField input = Scene.UI<InputField>();
+            private readonly Text log = Scene.UI<Text>();
+            private readonly ConsoleDevMenu menu;
+
+            public ConsolePanel()
+            {
+                menu = Scene.Wired<ConsoleDevMenu>("Console", ("inputField", input), ("receivedMessages", log));
+                FrameLoop.Step();
+            }
+
+            /// <summary>The run button pressed on typed text; the log it leaves.</summary>
+            public string Type(string text)
+            {
+                log.text = string.Empty;
+                input.text = text;
+                menu.OnRunClickButton();
+                return log.text;
+            }
+        }
+    }
+
+    /// <summary>
+    /// What the game's scenes would hold, made in code: components get their [SerializeField]
+    /// references before they wake, as a loaded scene gives them.
+    /// </summary>
+    internal class RecordingLogProvider : ILogProvider
+    {
+        public readonly List<string> Errors = new List<string>();
+
+        public void Log(LogLevel logLevel, string tag, string text, Dictionary<string, string> meta)
+        {
+            if (logLevel == LogLevel.Error) Errors.Add(text);
+        }
+    }
+
+    internal static class Scene
+    {
+        /// <summary>A guest signed in and the game configuration applied, as GameLogic.GoToLobby does.</summary>
+        public static GameLogic InLobby()
+        {
+            var game = GameHarness.NewDevice();
+            GameHarness.Run(game.AppFetcher.RegisterGuest());
+            GameHarness.Run(game.AppFetcher.GetGameConfiguration());
+            ContextLogic.GameConfiguration = game.AppFetcher.GameConfiguration;
+            game.PlayerStorage.ApplyGameConfiguration(game.AppFetcher.GameConfiguration);
+            game.PlayerStorage.ApplyPlayer(game.AppFetcher.PlayerData);
+            GameHarness.Run(game.PlayerStorage.Restore());
+            return game;
+        }
+
+        public static T UI<T>() where T : Component
+        {
+            return new GameObject(typeof(T).Name, typeof(RectTransform)).AddComponent<T>();
+        }
+
+        public static T Wired<T>(string name, params (string field, object value)[] refs) where T : Component
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.SetActive(false);
+            var component = go.AddComponent<T>();
+            foreach (var (field, value) in refs)
+            {
+                Field(typeof(T), field).SetValue(component, value);
+            }
+            go.SetActive(true);
+            return component;
+        }
+
+        /// <summary>The popups container with these popups (key, type) registered once it starts.</summary>
+        public static Dictionary<string, BasePopup> Popups(params (string key, Type type)[] popups)
+        {
+            var container = Wired<PopupsContainer>("Popups");
+            var result = new Dictionary<string, BasePopup>();
+            foreach (var (key, type) in popups)
+            {
+                var popup = (BasePopup)new GameObject(key, typeof(RectTransform)).AddComponent(type);
+                popup.Key = key;
+                popup.transform.SetParent(container.transform);
+                result[key] = popup;
+            }
+            FrameLoop.Step();
+            return result;
+        }
+
+        private static FieldInfo Field(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field != null) return field;
+            }
+            throw new MissingFieldException(name);
         }
     }
 }
