@@ -6,10 +6,12 @@ using Assets.Scripts.UI;
 using Assets.Scripts.UI.Dev;
 using Assets.Scripts.Validator;
 using Context;
+using TalreBex.AssetsManagment;
 using TalreBex.UI;
 using TalreBex.UI.Canvas;
 using TeldaRen;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
 
@@ -31,7 +33,8 @@ namespace Game.Tests
         public void J17_TheConsoleRunsEachCommandTyped()
         {
             var game = Scene.InLobby();
-            var popups = Scene.Popups(("PurchaseComplete", typeof(BasePopup)));
+            var purchaseComplete = Scene.Wired<BasePopup>("PurchaseComplete");
+            Scene.Popups(purchaseComplete);
             var fpsCounter = Scene.Wired<FpsCounter>("Fps");
             fpsCounter.gameObject.SetActive(false);
             Scene.Wired<DevPanel>("DevPanel", ("showHideMenuButton", Scene.UI<Button>()), ("backMenuButton", Scene.UI<Button>()),
@@ -48,7 +51,7 @@ namespace Game.Tests
             Assert.Equal(3, game.PlayerStorage.BoosterBalance["double_xp_booster"]);
 
             Assert.Contains("! show popup 'PurchaseComplete' done", console.Type("popup PurchaseComplete"));
-            Assert.True(popups["PurchaseComplete"].gameObject.activeSelf);
+            Assert.True(purchaseComplete.gameObject.activeSelf);
             console.Type("fps");
             Assert.True(fpsCounter.gameObject.activeSelf);
 
@@ -138,10 +141,16 @@ namespace Game.Tests
 
     internal static class Scene
     {
-        /// <summary>A guest signed in and the game configuration applied, as GameLogic.GoToLobby does.</summary>
+        /// <summary>
+        /// A guest signed in and the game configuration applied, as GameLogic.GoToLobby does, with
+        /// the loading scene's sound host and the game scene's screens container showing a lobby
+        /// screen.
+        /// </summary>
         public static GameLogic InLobby()
         {
             var game = GameHarness.NewDevice();
+            Wired<AudioGlobalManager>("AudioGlobalManager", ("AudioMixer", new AudioMixer("Background", "Voice", "Effect")));
+            Wired<ScreensContainer>("Screens").PushScreen(Wired<BaseScreen>("Screen.Lobby"));
             GameHarness.Run(game.AppFetcher.RegisterGuest());
             GameHarness.Run(game.AppFetcher.GetGameConfiguration());
             ContextLogic.GameConfiguration = game.AppFetcher.GameConfiguration;
@@ -169,20 +178,16 @@ namespace Game.Tests
             return component;
         }
 
-        /// <summary>The popups container with these popups (key, type) registered once it starts.</summary>
-        public static Dictionary<string, BasePopup> Popups(params (string key, Type type)[] popups)
+        /// <summary>The popups container; each popup is registered under its object's name once it starts.</summary>
+        public static void Popups(params BasePopup[] popups)
         {
             var container = Wired<PopupsContainer>("Popups");
-            var result = new Dictionary<string, BasePopup>();
-            foreach (var (key, type) in popups)
+            foreach (var popup in popups)
             {
-                var popup = (BasePopup)new GameObject(key, typeof(RectTransform)).AddComponent(type);
-                popup.Key = key;
+                popup.Key = popup.name;
                 popup.transform.SetParent(container.transform);
-                result[key] = popup;
             }
             FrameLoop.Step();
-            return result;
         }
 
         private static FieldInfo Field(Type type, string name)

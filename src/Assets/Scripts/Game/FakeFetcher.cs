@@ -341,6 +341,44 @@ namespace Assets.Scripts.Game
                                             }
                                         },
                                     }
+                                },
+                                new PopupConfiguration {
+                                    // The pawn shop (JoeInLobby, PawnShopPopup): three spare
+                                    // items of one quality, with 10 coins, buy one of the next
+                                    // quality. One reroll is free, then they cost 10, 20, 40.
+                                    Id = "pawn_shop",
+                                    Type = "pawn_shop",
+                                    OfferList = new List<OfferItemConfiguration>
+                                    {
+                                        new OfferItemConfiguration
+                                        {
+                                            OfferId = 1,
+                                            Title = "1",
+                                            IsCollectionExchangeOffer = true,
+                                            PriceCommonQualityCollection = 3,
+                                            Coins = 10,
+                                            Reward = new RewardItem
+                                            {
+                                                RewardRareQualityCollection = 1
+                                            },
+                                            FreeRerollsCount = 1,
+                                            RerollPurchaseCoinsPrice = new List<int> { 10, 20, 40 }
+                                        },
+                                        new OfferItemConfiguration
+                                        {
+                                            OfferId = 2,
+                                            Title = "2",
+                                            IsCollectionExchangeOffer = true,
+                                            PriceRareQualityCollection = 3,
+                                            Coins = 10,
+                                            Reward = new RewardItem
+                                            {
+                                                RewardUniqueQualityCollection = 1
+                                            },
+                                            FreeRerollsCount = 1,
+                                            RerollPurchaseCoinsPrice = new List<int> { 10, 20, 40 }
+                                        }
+                                    }
                                 }
                             },
                             BingoLobby = new List<BingoLobbyConfigItem>

@@ -271,8 +271,10 @@ namespace Assets.Scripts.UI.Popups
             var pawnShopPopup = PopupsContainer.Get<PawnShopPopup>("Popup.PawnShop");
             pawnShopPopup.DisableTradeButtons();
                 
-            GameLogic.Instance.BuyShopOffer(currentOffer, null, true).OkVoid(() =>
+            GameLogic.Instance.BuyShopOffer(currentOffer, null, true).OkVoid(bought =>
             {
+                if (!bought)
+                    return;
                 var itemQualityPayed = currentOffer.PawnShopGetPayItemQuality();
                 var itemQualityPayedAmount = currentOffer.PawnShopGetPayItemValue();
                 
