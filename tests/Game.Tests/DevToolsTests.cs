@@ -4,6 +4,7 @@ using System.Reflection;
 using Assets.Scripts;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Dev;
+using Assets.Scripts.UI.Popups;
 using Assets.Scripts.Validator;
 using Context;
 using TalreBex.AssetsManagment;
@@ -82,10 +83,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_TheValidatorReportsAFaultOfTheConfigurationInTheErrorLog()
+        public void J17_TheValidatorReportsAFaultOfTheConfigurationInTheErrorPopupAndLog()
         {
             var game = Scene.InLobby();
-            Scene.Popups();
+            var errorPopup = Scene.Wired<ErrorPopup>("Popup.Error", ("TextFild", Scene.UI<Text>()));
+            Scene.Popups(errorPopup);
             var log = new RecordingLogProvider();
             LLogger.CurrentProvider = log;
             game.AppFetcher.GameConfiguration.LevelsConfigurations[2].Level = 2;
@@ -93,7 +95,8 @@ namespace Game.Tests
             Validate.Run();
 
             Assert.True(FrameLoop.RunUntil(() => log.Errors.Count > 0, 10));
-            var report = log.Errors[0];
+            var report = errorPopup.TextFild.text;
+            Assert.Equal(report, log.Errors[0]);
             Assert.Contains("GameConfiguration.LevelsConfigurations[2].Level == 2 but expexted '> prev.Level'", report);
             Assert.Contains("BingoConfiguration[dev_first]:", report);
         }
@@ -125,10 +128,7 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>
-    /// What the game's scenes would hold, made in code: components get their [SerializeField]
-    /// references before they wake, as a loaded scene gives them.
-    /// </summary>
+    /// <summary>Keeps the texts of the error log.</summary>
     internal class RecordingLogProvider : ILogProvider
     {
         public readonly List<string> Errors = new List<string>();
@@ -139,6 +139,10 @@ namespace Game.Tests
         }
     }
 
+    /// <summary>
+    /// What the game's scenes would hold, made in code: components get their [SerializeField]
+    /// references before they wake, as a loaded scene gives them.
+    /// </summary>
     internal static class Scene
     {
         /// <summary>
