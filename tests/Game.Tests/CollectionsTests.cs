@@ -25,7 +25,7 @@ namespace Game.Tests
         [Fact]
         public void J11_RoundItemsCompleteACollection_ThenSparesAreTradedAndRerolled()
         {
-            var game = Scene.InLobby();
+            var game = WiredScene.InLobby();
             var island = Island(game);
             var collections = game.CollectionsController;
 
@@ -64,19 +64,20 @@ namespace Game.Tests
         [Fact]
         public void J11_ATradeWhosePurchaseIsRefusedTakesNoSparesAndGrantsNothing()
         {
-            var game = Scene.InLobby();
+            var game = WiredScene.InLobby();
             Island(game);
-            var failed = Scene.Wired<PurchaseFailedPopup>("PurchaseFailed",
-                ("tryAgainButton", Scene.UI<Button>()), ("supportButton", Scene.UI<Button>()));
-            Scene.Popups(Scene.Wired<PawnShopPopup>("Popup.PawnShop"), failed);
+            var failed = WiredScene.Wired<PurchaseFailedPopup>("PurchaseFailed",
+                ("tryAgainButton", WiredScene.UI<Button>()), ("supportButton", WiredScene.UI<Button>()));
+            WiredScene.Popups(WiredScene.Wired<PawnShopPopup>("Popup.PawnShop"), failed);
             game.PlayerStorage.ApplyReward(new RewardItem { Coins = -40, Collections = Items(("shell", 3), ("pearl", 2)) });
 
             // The first trade's 10 coins are more than the 3 left, so BuyShopOffer answers false.
             // (The trade button's OnExchangeButton opens the shop on a short balance instead, so
             // the trade is started directly here; a failed store purchase ends the same way.)
             var item = new GameObject("Trade").AddComponent<PawnShopItem>();
-            typeof(PawnShopItem).GetField("currentOffer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item, PawnShop(game).OfferList[0]);
-            typeof(PawnShopItem).GetMethod("ExchangeCollectionOffer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(item, null);
+            const BindingFlags hidden = BindingFlags.Instance | BindingFlags.NonPublic;
+            typeof(PawnShopItem).GetField("currentOffer", hidden).SetValue(item, PawnShop(game).OfferList[0]);
+            typeof(PawnShopItem).GetMethod("ExchangeCollectionOffer", hidden).Invoke(item, null);
 
             Assert.True(FrameLoop.RunUntil(() => failed.gameObject.activeSelf, 5));
             failed.OnCloseButtonPress();

@@ -33,13 +33,13 @@ namespace Game.Tests
         [Fact]
         public void J17_TheConsoleRunsEachCommandTyped()
         {
-            var game = Scene.InLobby();
-            var purchaseComplete = Scene.Wired<BasePopup>("PurchaseComplete");
-            Scene.Popups(purchaseComplete);
-            var fpsCounter = Scene.Wired<FpsCounter>("Fps");
+            var game = WiredScene.InLobby();
+            var purchaseComplete = WiredScene.Wired<BasePopup>("PurchaseComplete");
+            WiredScene.Popups(purchaseComplete);
+            var fpsCounter = WiredScene.Wired<FpsCounter>("Fps");
             fpsCounter.gameObject.SetActive(false);
-            Scene.Wired<DevPanel>("DevPanel", ("showHideMenuButton", Scene.UI<Button>()), ("backMenuButton", Scene.UI<Button>()),
-                ("fpsCounter", fpsCounter));
+            WiredScene.Wired<DevPanel>("DevPanel", ("showHideMenuButton", WiredScene.UI<Button>()),
+                ("backMenuButton", WiredScene.UI<Button>()), ("fpsCounter", fpsCounter));
             var console = new ConsolePanel();
 
             Assert.Contains("deeplink", console.Type("help"));
@@ -72,7 +72,7 @@ namespace Game.Tests
         [Fact]
         public void J17_AnUnknownCommandIsAnswered_AndAMissingArgumentThrowsFromItsHandler()
         {
-            var game = Scene.InLobby();
+            var game = WiredScene.InLobby();
             var console = new ConsolePanel();
 
             Assert.Equal("\n> nothing 1\ncommand not found", console.Type("nothing 1"));
@@ -85,10 +85,10 @@ namespace Game.Tests
         [Fact]
         public void J17_TheValidatorReportsAFaultOfTheConfigurationInTheErrorPopupAndLog()
         {
-            var game = Scene.InLobby();
-            var errorPopup = Scene.Wired<ErrorPopup>("Popup.Error", ("TextFild", Scene.UI<Text>()));
-            Scene.Popups(errorPopup);
-            var log = new RecordingLogProvider();
+            var game = WiredScene.InLobby();
+            var errorPopup = WiredScene.Wired<ErrorPopup>("Popup.Error", ("TextFild", WiredScene.UI<Text>()));
+            WiredScene.Popups(errorPopup);
+            var log = new ErrorLog();
             LLogger.CurrentProvider = log;
             game.AppFetcher.GameConfiguration.LevelsConfigurations[2].Level = 2;
 
@@ -107,13 +107,13 @@ namespace Game.Tests
         /// </summary>
         private class ConsolePanel
         {
-            private readonly InputField input = Scene.UI<InputField>();
-            private readonly Text log = Scene.UI<Text>();
+            private readonly InputField input = WiredScene.UI<InputField>();
+            private readonly Text log = WiredScene.UI<Text>();
             private readonly ConsoleDevMenu menu;
 
             public ConsolePanel()
             {
-                menu = Scene.Wired<ConsoleDevMenu>("Console", ("inputField", input), ("receivedMessages", log));
+                menu = WiredScene.Wired<ConsoleDevMenu>("Console", ("inputField", input), ("receivedMessages", log));
                 FrameLoop.Step();
             }
 
@@ -129,7 +129,7 @@ namespace Game.Tests
     }
 
     /// <summary>Keeps the texts of the error log.</summary>
-    internal class RecordingLogProvider : ILogProvider
+    internal class ErrorLog : ILogProvider
     {
         public readonly List<string> Errors = new List<string>();
 
@@ -143,7 +143,7 @@ namespace Game.Tests
     /// What the game's scenes would hold, made in code: components get their [SerializeField]
     /// references before they wake, as a loaded scene gives them.
     /// </summary>
-    internal static class Scene
+    internal static class WiredScene
     {
         /// <summary>
         /// A guest signed in and the game configuration applied, as GameLogic.GoToLobby does, with
