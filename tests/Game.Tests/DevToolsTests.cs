@@ -1,22 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Assets.Scripts;
+using Assets.Scripts.UI;
 using Assets.Scripts.UI.Dev;
+using Assets.Scripts.UI.Popups;
+using Assets.Scripts.Validator;
+using Context;
+using TalreBex.AssetsManagment;
+using TalreBex.UI;
+using TalreBex.UI.Canvas;
+using TeldaRen;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// J17: the dev console's commands, as CommandManager runs them.
+    /// J17: the dev console's commands as ConsoleDevMenu registers them, and the validator.
     /// </summary>
-    public class DevToolsTests
+    public class DevToolsTests : IDisposable
     {
-        [Fact]
-        public void CommandManager_RunsACommandByNameInAnyCase_AndAnswersAnUnknownOne()
-        {
-            var manager = new CommandManager();
-            manager.RegisterCommand("exp", args => "exp " + args[1]);
+        private readonly ILogProvider previousProvider = LLogger.CurrentProvider;
 
-            Assert.Equal("exp 25", manager.ExecuteCommand("EXP 25"));
-            Assert.Equal("command not found", manager.ExecuteCommand("nothing 1"));
-            Assert.Equal(string.Empty, manager.ExecuteCommand(""));
+        public void Dispose()
+        {
+            LLogger.CurrentProvider = previousProvider;
+        }
+
+        [Fact]
+        public void J17_TheConsoleRunsEachCommandTyped()
+        {
+            var game = WiredScene.InLobby();
+            var purchaseComplete = WiredScene.Wired<BasePopup>("PurchaseComplete");
+            WiredScene.Popups(purchaseComplete);
+            var fpsCounter = WiredScene.Wired<FpsCounter>("Fps");
+            fpsCounter.gameObject.SetActive(false);
+            WiredScene.Wired<DevPanel>("DevPanel", ("showHideMenuButton", WiredScene.UI<Button>()),
+                ("backMenuButton", WiredScene.UI<Button>()), ("fpsCounter", fpsCounter));
+            var console = new ConsolePanel();
+
+            Assert.Contains("deeplink", console.Type("help"));
+            Assert.Contains("PurchaseComplete", console.Type("pKeys"));
+            Assert.Contains("anti_cooldown_booster", console.Type("bKeys"));
+
+            console.Type("exp 50");
+            console.Type("booster double_xp_booster 3");
+            Assert.Equal(50, game.PlayerStorage.Experience);
+            Assert.Equal(3, game.PlayerStorage.BoosterBalance["double_xp_booster"]);
+
+            Assert.Contains("! show popup 'PurchaseComplete' done", console.Type("popup PurchaseComplete"));
+            Assert.True(purchaseComplete.gameObject.activeSelf);
+            console.Type("fps");
+            Assert.True(fpsCounter.gameObject.activeSelf);
+
+            AppsFlyerTrackerCallbacks.Instance.onAppOpenAttribution("{\"link\":\"https://game.example/open/bonus?c=spring\"}");
+            Assert.Contains("uri.Query: ?c=spring", console.Type("deeplink"));
+
+            console.Type("logout");
+            Assert.True(FrameLoop.RunUntil(() => !GameLogic.IsLogged, 10));
+            var engineLog = new List<string>();
+            Application.LogCallback record = (text, trace, type) => engineLog.Add(text);
+            Application.logMessageReceived += record;
+            Assert.Contains("! restart invoke done", console.Type("restart"));
+            Application.logMessageReceived -= record;
+            Assert.Contains(engineLog, e => e.StartsWith("Scene 'LoadingScene'"));
+        }
+
+        [Fact]
+        public void J17_AnUnknownCommandIsAnswered_AndAMissingArgumentThrowsFromItsHandler()
+        {
+            var game = WiredScene.InLobby();
+            var console = new ConsolePanel();
+
+            Assert.Equal("\n> nothing 1\ncommand not found", console.Type("nothing 1"));
+            Assert.Contains("! show all actions done", console.Type("HELP"));
+            // "exp" alone is bad input: the handler reads a second word that is not there.
+            Assert.Throws<IndexOutOfRangeException>(() => console.Type("exp"));
+            Assert.Equal(0, game.PlayerStorage.Experience);
+        }
+
+        [Fact]
+        public void J17_TheValidatorReportsAFaultOfTheConfigurationInTheErrorPopupAndLog()
+        {
+            var game = WiredScene.InLobby();
+            var errorPopup = WiredScene.Wired<ErrorPopup>("Popup.Error", ("TextFild", WiredScene.UI<Text>()));
+            WiredScene.Popups(errorPopup);
+            var log = new ErrorLog();
+            LLogger.CurrentProvider = log;
+            game.AppFetcher.GameConfiguration.LevelsConfigurations[2].Level = 2;
+
+            Validate.Run();
+
+            Assert.True(FrameLoop.RunUntil(() => log.Errors.Count > 0, 10));
+            var report = errorPopup.TextFild.text;
+            Assert.Equal(report, log.Errors[0]);
+            Assert.Contains("GameConfiguration.LevelsConfigurations[2].Level == 2 but expexted '> prev.Level'", report);
+            Assert.Contains("BingoConfiguration[dev_first]:", report);
+        }
+
+        /// <summary>
+        /// The console panel as the dev scene wires it: an input field and a text log; its
+        /// commands are registered in Start.
+        /// </summary>
+        private class ConsolePanel
+        {
+            private readonly InputField input = WiredScene.UI<InputField>();
+            private readonly Text log = WiredScene.UI<Text>();
+            private readonly ConsoleDevMenu menu;
+
+            public ConsolePanel()
+            {
+                menu = WiredScene.Wired<ConsoleDevMenu>("Console", ("inputField", input), ("receivedMessages", log));
+                FrameLoop.Step();
+            }
+
+            /// <summary>The run button pressed on typed text; the log it leaves.</summary>
+            public string Type(string text)
+            {
+                log.text = string.Empty;
+                input.text = text;
+                menu.OnRunClickButton();
+                return log.text;
+            }
+        }
+    }
+
+    /// <summary>Keeps the texts of the error log.</summary>
+    internal class ErrorLog : ILogProvider
+    {
+        public readonly List<string> Errors = new List<string>();
+
+        public void Log(LogLevel logLevel, string tag, string text, Dictionary<string, string> meta)
+        {
+            if (logLevel == LogLevel.Error) Errors.Add(text);
+        }
+    }
+
+    /// <summary>
+    /// What the game's scenes would hold, made in code: components get their [SerializeField]
+    /// references before they wake, as a loaded scene gives them.
+    /// </summary>
+    internal static class WiredScene
+    {
+        /// <summary>
+        /// A guest signed in and the game configuration applied, as GameLogic.GoToLobby does, with
+        /// the loading scene's sound host and the game scene's screens container showing a lobby
+        /// screen.
+        /// </summary>
+        public static GameLogic InLobby()
+        {
+            var game = GameHarness.NewDevice();
+            Wired<AudioGlobalManager>("AudioGlobalManager", ("AudioMixer", new AudioMixer("Background", "Voice", "Effect")));
+            Wired<ScreensContainer>("Screens").PushScreen(Wired<BaseScreen>("Screen.Lobby"));
+            GameHarness.Run(game.AppFetcher.RegisterGuest());
+            GameHarness.Run(game.AppFetcher.GetGameConfiguration());
+            ContextLogic.GameConfiguration = game.AppFetcher.GameConfiguration;
+            game.PlayerStorage.ApplyGameConfiguration(game.AppFetcher.GameConfiguration);
+            game.PlayerStorage.ApplyPlayer(game.AppFetcher.PlayerData);
+            GameHarness.Run(game.PlayerStorage.Restore());
+            return game;
+        }
+
+        public static T UI<T>() where T : Component
+        {
+            return new GameObject(typeof(T).Name, typeof(RectTransform)).AddComponent<T>();
+        }
+
+        public static T Wired<T>(string name, params (string field, object value)[] refs) where T : Component
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.SetActive(false);
+            var component = go.AddComponent<T>();
+            foreach (var (field, value) in refs)
+            {
+                Field(typeof(T), field).SetValue(component, value);
+            }
+            go.SetActive(true);
+            return component;
+        }
+
+        /// <summary>The popups container; each popup is registered under its object's name once it starts.</summary>
+        public static void Popups(params BasePopup[] popups)
+        {
+            var container = Wired<PopupsContainer>("Popups");
+            foreach (var popup in popups)
+            {
+                popup.Key = popup.name;
+                popup.transform.SetParent(container.transform);
+            }
+            FrameLoop.Step();
+        }
+
+        private static FieldInfo Field(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field != null) return field;
+            }
+            throw new MissingFieldException(name);
         }
     }
 }
