@@ -134,6 +134,72 @@ namespace Assets.Scripts.Game
                             },
                             Popups = new List<PopupConfiguration>
                             {
+                                new PopupConfiguration
+                                {
+                                    // Offered at login, once a day, to players of level 1 and up
+                                    // who have not paid yet; its offer runs out an hour after it
+                                    // opens.
+                                    Id = "101",
+                                    Type = "starter_pack",
+                                    Name = "Starter pack",
+                                    Priority = 1,
+                                    TriggerIds = new List<int> { 1 },
+                                    PresentToUser = "onceOfDay",
+                                    Conditions = new ConditionsConfiguration
+                                    {
+                                        MinLevel = 1,
+                                        Time = 3600
+                                    },
+                                    HasTimer = true,
+                                    Resources = new List<ResourceItemData>(),
+                                    OfferList = new List<OfferItemConfiguration>
+                                    {
+                                        new OfferItemConfiguration
+                                        {
+                                            Title = "Starter pack",
+                                            PriceText = "1.99",
+                                            BundleId = "101",
+                                            Reward = new RewardItem
+                                            {
+                                                Coins = 1000,
+                                                BingoCredits = 100
+                                            }
+                                        }
+                                    },
+                                    Actions = new List<ActionItem>
+                                    {
+                                        new ActionItem
+                                        {
+                                            ButtonText = "Buy",
+                                            ActionName = "buy"
+                                        }
+                                    }
+                                },
+                                new PopupConfiguration
+                                {
+                                    // Sends a player of level 2 and up who is short of bingo
+                                    // credits to the shop, once a session.
+                                    Id = "102",
+                                    Type = "general",
+                                    Name = "Out of credits",
+                                    Priority = 2,
+                                    TriggerIds = new List<int> { 2 },
+                                    PresentToUser = "onceSession",
+                                    Conditions = new ConditionsConfiguration
+                                    {
+                                        MinLevel = 2
+                                    },
+                                    Resources = new List<ResourceItemData>(),
+                                    Actions = new List<ActionItem>
+                                    {
+                                        new ActionItem
+                                        {
+                                            ButtonText = "Shop",
+                                            ActionName = "openShop",
+                                            ActionParameter = "bingoCredits"
+                                        }
+                                    }
+                                },
                                 new PopupConfiguration {
                                     // Three shop popups follow: coins, bingo credits and boosters.
                                     // Each offer is told apart only by BundleId, since its text
@@ -604,6 +670,133 @@ namespace Assets.Scripts.Game
                                     {
                                         Coins = 10
                                     }
+                                }
+                            },
+                            AchievementData = new List<AchievementConfigType>
+                            {
+                                new AchievementConfigType
+                                {
+                                    // One step: opening the second island, which needs level 2.
+                                    Id = "1",
+                                    MetaType = "exploration",
+                                    SubType = "unlockBingoIslandByAlias",
+                                    ConditionAlias = "dev_second",
+                                    IsActive = true,
+                                    Position = 1,
+                                    XValues = new List<int> { 1 },
+                                    Title = new List<string> { "Explorer" },
+                                    Description = new List<string> { "Unlock dev_second" },
+                                    Reward = new List<RewardItem>
+                                    {
+                                        new RewardItem
+                                        {
+                                            Coins = 100
+                                        }
+                                    }
+                                },
+                                new AchievementConfigType
+                                {
+                                    // Three steps, each counted from zero: 10, then 50, then 100
+                                    // daubs.
+                                    Id = "2",
+                                    MetaType = "bingoRound",
+                                    SubType = "daubXSpots",
+                                    IsTripple = true,
+                                    IsActive = true,
+                                    Position = 2,
+                                    XValues = new List<int> { 10, 50, 100 },
+                                    Title = new List<string> { "Dauber I", "Dauber II", "Dauber III" },
+                                    Description = new List<string> { "Daub 10 spots", "Daub 50 spots", "Daub 100 spots" },
+                                    Reward = new List<RewardItem>
+                                    {
+                                        new RewardItem
+                                        {
+                                            Coins = 50
+                                        },
+                                        new RewardItem
+                                        {
+                                            Coins = 100
+                                        },
+                                        new RewardItem
+                                        {
+                                            BingoCredits = 20
+                                        }
+                                    }
+                                },
+                                new AchievementConfigType
+                                {
+                                    Id = "3",
+                                    MetaType = "slots",
+                                    SubType = "spinXSpinsInAllSlots",
+                                    IsTripple = true,
+                                    IsActive = true,
+                                    Position = 3,
+                                    XValues = new List<int> { 10, 100, 1000 },
+                                    Title = new List<string> { "Spinner I", "Spinner II", "Spinner III" },
+                                    Description = new List<string> { "Spin 10 times", "Spin 100 times", "Spin 1000 times" },
+                                    Reward = new List<RewardItem>
+                                    {
+                                        new RewardItem
+                                        {
+                                            Coins = 50
+                                        },
+                                        new RewardItem
+                                        {
+                                            Coins = 200
+                                        },
+                                        new RewardItem
+                                        {
+                                            Coins = 1000
+                                        }
+                                    }
+                                }
+                            },
+                            Triggers = new List<TriggerItem>
+                            {
+                                new TriggerItem
+                                {
+                                    // Popups list these ids in their TriggerIds.
+                                    TriggerName = "login",
+                                    TriggerId = 1,
+                                    MaxPopupsCount = 1
+                                },
+                                new TriggerItem
+                                {
+                                    // Fires while the bingo credits are below 10.
+                                    TriggerName = "bingoCreditsBelowX",
+                                    TriggerId = 2,
+                                    TriggerParameter = 10,
+                                    MaxPopupsCount = 1
+                                }
+                            },
+                            AdvertisingData = new List<AdvertisingItemData>
+                            {
+                                new AdvertisingItemData
+                                {
+                                    // Times are seconds: at most 3 hourly bonus videos a day, 5
+                                    // minutes apart.
+                                    Trigger = (int)AdvertisementTrigger.HourlyBonus,
+                                    MinimumLevel = 1,
+                                    DaysSinceInstall = 0,
+                                    TimeBetweenAds = 300,
+                                    AdsDayCount = 3
+                                },
+                                new AdvertisingItemData
+                                {
+                                    Trigger = (int)AdvertisementTrigger.CoinShop,
+                                    MinimumLevel = 1,
+                                    DaysSinceInstall = 0,
+                                    TimeBetweenAds = 600,
+                                    AdsDayCount = 2
+                                },
+                                new AdvertisingItemData
+                                {
+                                    // Interstitials at login from level 3, a day after install.
+                                    Trigger = (int)AdvertisementTrigger.Login,
+                                    MinimumLevel = 3,
+                                    DaysSinceInstall = 1,
+                                    TimeBetweenAds = 3600,
+                                    AdsDayCount = 1
                                 }
                             }
                         }
@@ -1425,6 +1618,54 @@ namespace Assets.Scripts.Game
                     return new LogPaymentResponseModel() as TOutput;
                 });
             }
+            else if (url.EndsWith("/payments_api/init_payment"))
+            {
+                // Every payment gets the next request id, 1 for the first.
+                var res = new InitPaymentResponseModel
+                {
+                    RequestId = ++lastPaymentRequestId
+                } as TOutput;
+                fun = WaitMilliseconds<TOutput>(500, () => { return res; });
+            }
+            else if (url.EndsWith("/payments_api/update_status"))
+            {
+                // The status is recorded as the request is sent: 1 paid, 2 failed.
+                UpdatePaymentRequestModel req = inputObject as UpdatePaymentRequestModel;
+                PaymentStatuses[req.RequestId] = req.Status;
+                fun = WaitMilliseconds<TOutput>(500, () =>
+                {
+                    return new UpdatePaymentResponseModel() as TOutput;
+                });
+            }
+            else if (url.EndsWith("/payments_api/validate"))
+            {
+                // Valid when the signed data is the Base64 of a receipt JSON naming the product,
+                // e.g. {"orderId":"GPA.1","productId":"1"}; anything else is invalid.
+                ValidatePaymentRequestModel req = inputObject as ValidatePaymentRequestModel;
+                fun = WaitMilliseconds<TOutput>(500, () =>
+                {
+                    Newtonsoft.Json.Linq.JObject receipt = null;
+                    try
+                    {
+                        receipt = Newtonsoft.Json.Linq.JObject.Parse(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(req.SignedData)));
+                    }
+                    catch (FormatException)
+                    {
+                    }
+                    catch (Newtonsoft.Json.JsonReaderException)
+                    {
+                    }
+                    return new ValidatePaymentResponseModel
+                    {
+                        ValidatePaymentResult = new ValidatePaymentResult
+                        {
+                            IsValid = receipt != null && !string.IsNullOrEmpty((string)receipt["productId"]),
+                            OrderId = receipt == null ? null : (string)receipt["orderId"],
+                            TransactionId = req.Transaction_id
+                        }
+                    } as TOutput;
+                });
+            }
             else if (url.EndsWith("/common_api/get_avatars"))
             {
                 // Each id is substituted for {0}, giving one square picture url per id.
@@ -1535,6 +1776,13 @@ namespace Assets.Scripts.Game
                 return taskResult;
             });
         }
+
+        private int lastPaymentRequestId;
+
+        /// <summary>
+        /// The last status sent to /payments_api/update_status for each payment request id.
+        /// </summary>
+        public readonly Dictionary<int, int> PaymentStatuses = new Dictionary<int, int>();
 
         /// <summary>
         /// Wraps a builder so that calling the result first blocks the current thread for the given

@@ -1,0 +1,123 @@
+using System;
+using Assets.Scripts;
+using Assets.Scripts.Game;
+using Assets.Scripts.Game.ApiModels.Data;
+using Assets.Scripts.Game.Popups;
+using Context;
+using RewardItem = Assets.Scripts.Game.ApiModels.Data.RewardItem;
+using DeltaDNA;
+using Newtonsoft.Json;
+using TalreBex.UI.Canvas;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The lobby as GameLogic.GoToLobby sets it up once the configuration is in, without its
+    /// screens: a guest (43 coins, 23 bingo credits) registered, the configuration applied, ads and
+    /// billing started. A bare screen stands for the lobby screen, as the analytics read the screen shown.
+    /// </summary>
+    internal static class Lobby
+    {
+        public static GameLogic Enter()
+        {
+            var game = GameHarness.NewDevice();
+            new GameObject("ScreensContainer", typeof(RectTransform)).AddComponent<ScreensContainer>();
+            ScreensContainer.Instance.PushScreen(new GameObject("LobbyScreen").AddComponent<BaseUI>());
+            GameHarness.Run(game.AppFetcher.RegisterGuest());
+            GameHarness.Run(game.AppFetcher.GetGameConfiguration());
+            var config = game.AppFetcher.GameConfiguration;
+            game.PopupsManager = new PopupsManager(config.Popups, config.Triggers);
+            ContextLogic.GameConfiguration = config;
+            game.PlayerStorage.ApplyGameConfiguration(config);
+            game.PlayerStorage.ApplyPlayer(game.AppFetcher.PlayerData);
+            GameHarness.Run(game.PlayerStorage.Restore());
+            Singleton<AdvertisementManager>.Instance.Init();
+            GameHarness.Run(game.Payment.InitPayment());
+            return game;
+        }
+
+        public static OfferItemConfiguration Offer(GameLogic game, string bundleId)
+        {
+            return game.Payment.GetProductById(bundleId);
+        }
+    }
+
+    /// <summary>
+    /// J08: shop offers bought through GameLogic.BuyShopOffer.
+    /// </summary>
+    public class ShopTests
+    {
+        [Fact]
+        public void J08_ACoinPricedOffer_DeductsItsPrice_AndGrantsItsReward()
+        {
+            var game = Lobby.Enter();
+            game.PlayerStorage.ApplyReward(new RewardItem { Coins = 100 });
+
+            // Offer "21" costs 100 coins and gives 5 bingo credits.
+            var bought = GameHarness.Run(game.BuyShopOffer(Lobby.Offer(game, "21"), null, true));
+
+            Assert.True(bought.Value);
+            Assert.Equal(43, game.PlayerStorage.CoinsBalance);
+            Assert.Equal(28, game.PlayerStorage.BingoCreditsBalance);
+        }
+
+        [Fact]
+        public void J08_ACoinPricedOffer_IsRefusedOnTooLittleBalance()
+        {
+            var game = Lobby.Enter();
+
+            // 43 coins are too few for 100: nothing changes and the game turns to its
+            // "PurchaseFailed" popup, which only a scene holds.
+            var offer = Lobby.Offer(game, "21");
+            Assert.IsType<NullReferenceException>(Record.Exception(() => { game.BuyShopOffer(offer); }));
+            Assert.Equal(43, game.PlayerStorage.CoinsBalance);
+            Assert.Equal(23, game.PlayerStorage.BingoCreditsBalance);
+        }
+
+        [Fact]
+        public void J08_ARealMoneyOffer_FailsUnpaid_AndGrantsNothing()
+        {
+            var game = Lobby.Enter();
+            var fetcher = (FakeFetcher)GameApp.Fetcher;
+
+            // Offer "3" is bought in the store for 500 coins; the store stand-in leaves it unpaid.
+            var buying = game.BuyShopOffer(Lobby.Offer(game, "3"));
+            Assert.True(FrameLoop.RunUntil(() => buying.IsCompleted));
+
+            Assert.Equal(2, fetcher.PaymentStatuses[1]);
+            Assert.Equal(43, game.PlayerStorage.CoinsBalance);
+            // It then ends at the "PurchaseFailed" popup, which only a scene holds.
+            Assert.IsType<NullReferenceException>(buying.Exception.InnerException);
+        }
+
+        [Fact]
+        public void J08_APaidPurchase_IsGrantedOnce_WhenItsReceiptNamesTheProduct()
+        {
+            var game = Lobby.Enter();
+            var fetcher = (FakeFetcher)GameApp.Fetcher;
+
+            FakeStore.PayNextPurchase(Receipt(new { orderId = "GPA.1" }));
+            Assert.False(GameHarness.Run(game.Payment.BuyShopOffer(Lobby.Offer(game, "3"))).Value);
+
+            FakeStore.PayNextPurchase(Receipt(new { orderId = "GPA.2", productId = "3" }));
+            Assert.True(GameHarness.Run(game.BuyShopOffer(Lobby.Offer(game, "3"), null, true)).Value);
+            Assert.True(FrameLoop.RunUntil(() => fetcher.PaymentStatuses.ContainsKey(2)));
+
+            Assert.Equal(1, fetcher.PaymentStatuses[2]);
+            Assert.Equal(543, game.PlayerStorage.CoinsBalance);
+            Assert.Equal(1, game.PlayerStorage.TransactionCount);
+        }
+
+        /// <summary>
+        /// A store receipt as Unity IAP gives it: the purchase data, signed, in its payload.
+        /// </summary>
+        private static string Receipt(object purchaseData)
+        {
+            var payload = JsonConvert.SerializeObject(new { json = JsonConvert.SerializeObject(purchaseData), signature = "signed" });
+            return JsonConvert.SerializeObject(new { Store = "GooglePlay", TransactionID = "GPA", Payload = payload });
+        }
+    }
+}
