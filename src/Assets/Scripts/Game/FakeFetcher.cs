@@ -676,16 +676,16 @@ namespace Assets.Scripts.Game
                             {
                                 new AchievementConfigType
                                 {
-                                    // One step: opening the second island, which needs level 2.
+                                    // One step: opening the island dev_4, which needs level 5.
                                     Id = "1",
                                     MetaType = "exploration",
                                     SubType = "unlockBingoIslandByAlias",
-                                    ConditionAlias = "dev_second",
+                                    ConditionAlias = "dev_4",
                                     IsActive = true,
                                     Position = 1,
                                     XValues = new List<int> { 1 },
                                     Title = new List<string> { "Explorer" },
-                                    Description = new List<string> { "Unlock dev_second" },
+                                    Description = new List<string> { "Unlock dev_4" },
                                     Reward = new List<RewardItem>
                                     {
                                         new RewardItem
@@ -696,7 +696,7 @@ namespace Assets.Scripts.Game
                                 },
                                 new AchievementConfigType
                                 {
-                                    // Three steps, each counted from zero: 10, then 50, then 100
+                                    // Three steps, each counted from zero: 50, then 250, then 1000
                                     // daubs.
                                     Id = "2",
                                     MetaType = "bingoRound",
@@ -704,9 +704,9 @@ namespace Assets.Scripts.Game
                                     IsTripple = true,
                                     IsActive = true,
                                     Position = 2,
-                                    XValues = new List<int> { 10, 50, 100 },
+                                    XValues = new List<int> { 50, 250, 1000 },
                                     Title = new List<string> { "Dauber I", "Dauber II", "Dauber III" },
-                                    Description = new List<string> { "Daub 10 spots", "Daub 50 spots", "Daub 100 spots" },
+                                    Description = new List<string> { "Daub 50 spots", "Daub 250 spots", "Daub 1000 spots" },
                                     Reward = new List<RewardItem>
                                     {
                                         new RewardItem
@@ -731,9 +731,9 @@ namespace Assets.Scripts.Game
                                     IsTripple = true,
                                     IsActive = true,
                                     Position = 3,
-                                    XValues = new List<int> { 10, 100, 1000 },
+                                    XValues = new List<int> { 100, 1000, 10000 },
                                     Title = new List<string> { "Spinner I", "Spinner II", "Spinner III" },
-                                    Description = new List<string> { "Spin 10 times", "Spin 100 times", "Spin 1000 times" },
+                                    Description = new List<string> { "Spin 100 times", "Spin 1000 times", "Spin 10000 times" },
                                     Reward = new List<RewardItem>
                                     {
                                         new RewardItem

@@ -52,7 +52,7 @@ namespace Assets.Scripts.Game.Popups {
             if (Config == null)
                 return false;
             
-            foreach (ActionItem actionItem in Config.Actions) {
+            foreach (ActionItem actionItem in Config.Actions ?? new List<ActionItem>()) {
                 // Uses the per-action counts from PopupsManager, which start at 0 on the first
                 // show.
                 if (opened.ContainsKey(actionItem.ActionName) && opened[actionItem.ActionName] >= trigger.MaxPopupsCount) {
