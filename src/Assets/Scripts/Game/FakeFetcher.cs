@@ -609,7 +609,7 @@ namespace Assets.Scripts.Game
                                 },
                                 new BonusConfigItem
                                 {
-                                    Name = "rateGame",
+                                    Name = "rateUs",
                                     Reward = new RewardItem
                                     {
                                         Coins = 10
