@@ -4,20 +4,21 @@ using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels.Data;
 using Assets.Scripts.Game.Popups;
 using Context;
-using RewardItem = Assets.Scripts.Game.ApiModels.Data.RewardItem;
 using DeltaDNA;
 using Newtonsoft.Json;
 using TalreBex.UI.Canvas;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using RewardItem = Assets.Scripts.Game.ApiModels.Data.RewardItem;
 
 namespace Game.Tests
 {
     /// <summary>
     /// The lobby as GameLogic.GoToLobby sets it up once the configuration is in, without its
     /// screens: a guest (43 coins, 23 bingo credits) registered, the configuration applied, ads and
-    /// billing started. A bare screen stands for the lobby screen, as the analytics read the screen shown.
+    /// billing started. A bare screen stands for the lobby screen: the analytics read the screen
+    /// shown.
     /// </summary>
     internal static class Lobby
     {
@@ -83,7 +84,7 @@ namespace Game.Tests
             var game = Lobby.Enter();
             var fetcher = (FakeFetcher)GameApp.Fetcher;
 
-            // Offer "3" is bought in the store for 500 coins; the store stand-in leaves it unpaid.
+            // Offer "3" sells 500 coins for real money; the store stand-in leaves it unpaid.
             var buying = game.BuyShopOffer(Lobby.Offer(game, "3"));
             Assert.True(FrameLoop.RunUntil(() => buying.IsCompleted));
 

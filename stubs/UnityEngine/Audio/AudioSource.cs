@@ -93,7 +93,7 @@ namespace UnityEngine
         {
             if (playing)
             {
-                pausedLeft = endTime - Time.time;
+                pausedLeft = System.Math.Max(0f, endTime - Time.time);
                 playing = false;
             }
         }

@@ -1777,6 +1777,9 @@ namespace Assets.Scripts.Game
             });
         }
 
+        /// <summary>
+        /// The request id given to the last /payments_api/init_payment; 0 before any.
+        /// </summary>
         private int lastPaymentRequestId;
 
         /// <summary>
