@@ -88,12 +88,10 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The first room with its collection and reward: FakeFetcher's rooms carry none, and its
-        /// configuration no achievements, which collection items count towards.
+        /// The first room with its collection and reward: FakeFetcher's rooms carry none.
         /// </summary>
         private static BingoConfigurationData Island(GameLogic game)
         {
-            game.AppFetcher.GameConfiguration.AchievementData = new List<AchievementConfigType>();
             var island = GameHarness.Run(game.AppFetcher.GetBingoConfiguration("dev_first"));
             island.CollectionsSpawnProbability = new List<CollectionsSpawnProbabilityData>
             {

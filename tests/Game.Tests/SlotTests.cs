@@ -30,8 +30,6 @@ namespace Game.Tests
             GameHarness.Run(game.AppFetcher.GetGameConfiguration());
             GameHarness.Run(Slot.SetUp());
             ContextLogic.GameConfiguration = game.AppFetcher.GameConfiguration;
-            // FakeFetcher serves no achievements yet, and MakeSpin counts spins toward them.
-            game.AppFetcher.GameConfiguration.AchievementData = game.AppFetcher.GameConfiguration.AchievementData ?? new List<AchievementConfigType>();
             game.PlayerStorage.ApplyGameConfiguration(game.AppFetcher.GameConfiguration);
             game.PlayerStorage.ApplyPlayer(game.AppFetcher.PlayerData);
             GameHarness.Run(game.PlayerStorage.Restore());
