@@ -968,8 +968,8 @@ namespace Assets.Scripts.Game
                                 new ChestPayoutConfigData
                                 {
                                     // Chest counts fall with position: 4, 3, 2, 1 and 1 for
-                                    // positions 1 to 5. Positions 6 to 10 have no payout entry
-                                    // here.
+                                    // positions 1 to 5, then 1 for each of positions 6 to 10, so
+                                    // every place the win lottery draws pays a chest.
                                     position = 1,
                                     reward = new ChestPayoutRewardData
                                     {
@@ -1007,7 +1007,12 @@ namespace Assets.Scripts.Game
                                     {
                                         treasure_chests = 1
                                     }
-                                }
+                                },
+                                new ChestPayoutConfigData { position = 6, reward = new ChestPayoutRewardData { treasure_chests = 1 } },
+                                new ChestPayoutConfigData { position = 7, reward = new ChestPayoutRewardData { treasure_chests = 1 } },
+                                new ChestPayoutConfigData { position = 8, reward = new ChestPayoutRewardData { treasure_chests = 1 } },
+                                new ChestPayoutConfigData { position = 9, reward = new ChestPayoutRewardData { treasure_chests = 1 } },
+                                new ChestPayoutConfigData { position = 10, reward = new ChestPayoutRewardData { treasure_chests = 1 } }
                             },
                             BonusSpotAmountsLottery = new List<BonusSpotAmountsLotteryData>
                             {
@@ -1250,6 +1255,54 @@ namespace Assets.Scripts.Game
                                         probability = 0.1,
                                         spot_name = "coins_spot"
                                     }
+                                }
+                            },
+                            XpPerDaub = 10,
+                            DaubsPerBoosterSpawn = 5,
+                            CooldownBallCalls = 3,
+                            AntiCooldownBallCalls = 1,
+                            BadBingoLimit = 1,
+                            DaubAlertBallCount = 3,
+                            CollectionsSpawnProbability = new List<Context.Collections.CollectionsSpawnProbabilityData>
+                            {
+                                // Chests and spots turn a collection quality into one of these
+                                // items by weight.
+                                new Context.Collections.CollectionsSpawnProbabilityData
+                                {
+                                    collection_name = "collection_compass",
+                                    collection_quality = "common_quality_collection",
+                                    probability = 0.7
+                                },
+                                new Context.Collections.CollectionsSpawnProbabilityData
+                                {
+                                    collection_name = "collection_map",
+                                    collection_quality = "rare_quality_collection",
+                                    probability = 0.3
+                                }
+                            },
+                            ChestConfig = new Context.TreasureChest.ChestConfigData
+                            {
+                                // Every chest type of ChestTypeLottery pays coins and a common
+                                // collection item; better chests pay more coins.
+                                ChestTypeConfig = new List<Context.TreasureChest.ChestTypeConfigData>
+                                {
+                                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "wooden", quality = "wooden", chest_value_from = 1, chest_value_to = 1, reward = new List<string> { "coins", "collections" } },
+                                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "bronze", quality = "bronze", chest_value_from = 2, chest_value_to = 2, reward = new List<string> { "coins", "collections" } },
+                                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "silver", quality = "silver", chest_value_from = 3, chest_value_to = 3, reward = new List<string> { "coins", "collections" } },
+                                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "gold", quality = "gold", chest_value_from = 4, chest_value_to = 4, reward = new List<string> { "coins", "collections" } },
+                                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "rainbow", quality = "rainbow", chest_value_from = 5, chest_value_to = 5, reward = new List<string> { "coins", "collections" } }
+                                },
+                                ChestRewardsLottery = new Dictionary<string, List<Context.TreasureChest.TreasureChestRewardStepData>>
+                                {
+                                    {"coins", new List<Context.TreasureChest.TreasureChestRewardStepData>
+                                    {
+                                        new Context.TreasureChest.TreasureChestRewardStepData { value = 1, probability = 1, reward = new List<Context.TreasureChest.RewardData> { new Context.TreasureChest.RewardData { type = "coins", value_from = 10, value_to = 20 } } },
+                                        new Context.TreasureChest.TreasureChestRewardStepData { value = 3, probability = 1, reward = new List<Context.TreasureChest.RewardData> { new Context.TreasureChest.RewardData { type = "coins", value_from = 50, value_to = 100 } } }
+                                    }},
+                                    {"collections", new List<Context.TreasureChest.TreasureChestRewardStepData>
+                                    {
+                                        new Context.TreasureChest.TreasureChestRewardStepData { value = 0, probability = 1, reward = new List<Context.TreasureChest.RewardData> { new Context.TreasureChest.RewardData { type = "common_quality_collection", value_from = 1, value_to = 1 } } }
+                                    }}
                                 }
                             }
                         }

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts;
+using Assets.Scripts.Game;
+using Bingo;
+using Context;
+using TalreBex;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// J06: a bingo round of a lobby room played through, as the room, card and bingo screens
+    /// drive it, with the rewards applied to the player.
+    /// </summary>
+    public class BingoTests
+    {
+        /// <summary>
+        /// What a round's spots, chests, collection items and level-up read from the game
+        /// configuration (boosters' qualities and lottery, achievements, slot lobby and bets),
+        /// where FakeFetcher's common configuration leaves it out.
+        /// </summary>
+        private static void FillGameConfiguration(Assets.Scripts.Game.ApiModels.Data.GameConfigurationData configuration)
+        {
+            configuration.BoostersConfig ??= new[] { "common", "uncommon", "rare" }
+                .Select(q => new Context.Boosters.BoostersConfigData { booster_name = "free_spot_booster", booster_quality = q + "_quality_booster" }).ToList();
+            configuration.BoostersByGoldenBagLottery ??= new List<Context.BoostersByGoldenBag.BoostersByGoldenBagLotteryData>
+            {
+                new Context.BoostersByGoldenBag.BoostersByGoldenBagLotteryData { booster_name = "free_spot_booster", chance_to_earn = 1 }
+            };
+            configuration.AchievementData ??= new List<Assets.Scripts.Game.ApiModels.Data.AchievementConfigType>();
+            configuration.SlotmachineLobby ??= new List<Slotmachine.Loby.Models.LobbyConfigItem>();
+            configuration.Bets ??= new List<Slotmachine.Loby.Models.BetConfigItem> { new Slotmachine.Loby.Models.BetConfigItem { Value = 1 } };
+        }
+
+        [Fact]
+        public void J06_ARoundIsBoughtDaubedAndWon_AndItsRewardsGoToThePlayer()
+        {
+            var game = GameHarness.NewDevice();
+            GameHarness.Run(game.AppFetcher.RegisterGuest());
+            GameHarness.Run(game.AppFetcher.GetGameConfiguration());
+            ContextLogic.GameConfiguration = game.AppFetcher.GameConfiguration;
+            FillGameConfiguration(game.AppFetcher.GameConfiguration);
+            GameHarness.Run(Assets.Scripts.Game.Slot.Slot.SetUp());
+            game.PlayerStorage.ApplyGameConfiguration(game.AppFetcher.GameConfiguration);
+            game.PlayerStorage.ApplyPlayer(game.AppFetcher.PlayerData);
+            GameHarness.Run(game.PlayerStorage.Restore());
+
+            // GameLogic.CreateBingo: the room's configuration, then the island.
+            string alias = game.AppFetcher.GameConfiguration.BingoLobby[0].Alias;
+            ContextLogic.IslandConfiguration = GameHarness.Run(game.AppFetcher.GetBingoConfiguration(alias));
+            game.BingoIsland = game.BingoRoomsManager.GetBingoIsland(game.BingoPausableTime.MillisecondsTimeStamp());
+
+            // BuyCardScreen.OnCardBought: the pack is paid, the round joined on the pausable clock.
+            var pack = ContextLogic.IslandConfiguration.BuyCardOptions.Last();
+            int credits = game.PlayerStorage.BingoCreditsBalance;
+            game.PlayerStorage.DecreaseBingoCredits(pack.price.bingo_credits);
+            Assert.Equal(credits - pack.price.bingo_credits, game.PlayerStorage.BingoCreditsBalance);
+            BingoRound round = game.BingoIsland.ActiveBingoRound;
+            round.Join(pack.cards_count, game.BingoPausableTime.MillisecondsTimeStamp());
+
+            // The screens update the island each frame: a bingo called before any pattern is a
+            // bad one, then every called number is daubed, bingo is called on a daubed pattern and
+            // the booster is used as it comes.
+            var runner = new CollectExceptionBeforeThrow(new Dictionary<Type, int> { { typeof(Exception), 100 } });
+            while (!runner.Run(() => game.BingoIsland.Update(round.RoundStartMilliseconds)))
+            {
+                // BuyCardScreen.Update draws the round again at its next frame when no ball order
+                // meets the cards' outcomes.
+            }
+            var cards = round.PlayerCards;
+            Assert.Single(round.CalledBalls);
+            Assert.Equal(-1, round.SayBingo(cards[0], round.RoundStartMilliseconds));
+            cards[0].BadBingoCount++;
+            Assert.All(cards.SelectMany(c => Cells(c)), x => Assert.True(x.Cell.IsFree ? x.R == 2 && x.C == 2 : (x.Cell.Number - 1) / 15 == x.C));
+            int coins = game.PlayerStorage.CoinsBalance, wins = 0, boosters = 0;
+            long time = round.RoundStartMilliseconds;
+            for (; !round.IsRoundEnded; time += 250)
+            {
+                game.BingoIsland.Update(time);
+                Assert.Equal(Math.Min(75, (time - round.RoundStartMilliseconds) / round.CallsIntervalMilliseconds + 1), round.CalledBalls.Count);
+                foreach (var card in cards.Where(c => c.IsPlayable))
+                {
+                    foreach (var x in Cells(card).Where(x => !x.Cell.IsFree && !x.Cell.IsMarked && round.CalledBalls.Any(b => b.Number == x.Cell.Number)))
+                    {
+                        Assert.Equal("xp", round.Daub(x.Cell, time).DaubRewards[0].type);
+                    }
+                    if (round.IsMatchBingo(card, true))
+                    {
+                        Assert.True(round.SayBingo(card, time) > 0);
+                        wins++;
+                    }
+                }
+                if (round.ActiveBooster != null)
+                {
+                    Assert.NotNull(round.UseActiveBooster(time));
+                    boosters++;
+                }
+            }
+            Assert.Equal(pack.cards_count, wins);
+            Assert.True(boosters > 0);
+
+            // BingoScreen.GameFinishedView and GameResultPopup.ApplyAllRewardsToPlayer.
+            var data = ContextLogic.GetBingoRewardData(round.CollectRewardAndQuit(time));
+            game.PlayerStorage.ApplyReward(data.Reward);
+            foreach (var chest in data.PayoutRewards.SelectMany(p => p.TreasureChests))
+            {
+                game.PlayerStorage.ApplyReward(ContextLogic.GetRewardItemFromTreasureChest(chest.Rewards));
+            }
+            Assert.NotEmpty(data.PayoutRewards.SelectMany(p => p.TreasureChests));
+            Assert.True(game.PlayerStorage.CoinsBalance > coins);
+            Assert.NotEmpty(game.PlayerStorage.Collections);
+            Assert.True(game.PlayerStorage.Level > 1);
+            Assert.NotEmpty(game.PlayerStorage.LevelController.LelelUpItems);
+        }
+
+        private static IEnumerable<(BingoRoundLogic.CardCell Cell, int R, int C)> Cells(BingoRoundLogic.Card card)
+        {
+            return Enumerable.Range(0, 25).Select(i => (card.Cells[i / 5, i % 5], i / 5, i % 5));
+        }
+    }
+}
