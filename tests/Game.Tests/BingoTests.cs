@@ -34,23 +34,46 @@ namespace Game.Tests
             configuration.Bets ??= new List<Slotmachine.Loby.Models.BetConfigItem> { new Slotmachine.Loby.Models.BetConfigItem { Value = 1 } };
         }
 
-        [Fact]
-        public void J06_ARoundIsBoughtDaubedAndWon_AndItsRewardsGoToThePlayer()
+        /// <summary>
+        /// A guest in a room of the lobby: the configuration applied as GameLogic.GoToLobby
+        /// applies it, then the room's configuration and island as GameLogic.CreateBingo gets them
+        /// (its bucket download aside).
+        /// </summary>
+        internal static GameLogic EnterRoom()
         {
             var game = GameHarness.NewDevice();
             GameHarness.Run(game.AppFetcher.RegisterGuest());
             GameHarness.Run(game.AppFetcher.GetGameConfiguration());
-            ContextLogic.GameConfiguration = game.AppFetcher.GameConfiguration;
             FillGameConfiguration(game.AppFetcher.GameConfiguration);
             GameHarness.Run(Assets.Scripts.Game.Slot.Slot.SetUp());
+            ContextLogic.GameConfiguration = game.AppFetcher.GameConfiguration;
             game.PlayerStorage.ApplyGameConfiguration(game.AppFetcher.GameConfiguration);
             game.PlayerStorage.ApplyPlayer(game.AppFetcher.PlayerData);
             GameHarness.Run(game.PlayerStorage.Restore());
 
-            // GameLogic.CreateBingo: the room's configuration, then the island.
             string alias = game.AppFetcher.GameConfiguration.BingoLobby[0].Alias;
             ContextLogic.IslandConfiguration = GameHarness.Run(game.AppFetcher.GetBingoConfiguration(alias));
             game.BingoIsland = game.BingoRoomsManager.GetBingoIsland(game.BingoPausableTime.MillisecondsTimeStamp());
+            return game;
+        }
+
+        /// <summary>
+        /// BuyCardScreen.Update: the island updated at the round's start until the round is drawn;
+        /// a draw no ball order meets is tried again at the next frame.
+        /// </summary>
+        internal static void StartRound(GameLogic game)
+        {
+            var runner = new CollectExceptionBeforeThrow(new Dictionary<Type, int> { { typeof(Exception), 100 } });
+            long start = game.BingoIsland.ActiveBingoRound.RoundStartMilliseconds;
+            while (!runner.Run(() => game.BingoIsland.Update(start)))
+            {
+            }
+        }
+
+        [Fact]
+        public void J06_ARoundIsBoughtDaubedAndWon_AndItsRewardsGoToThePlayer()
+        {
+            var game = EnterRoom();
 
             // BuyCardScreen.OnCardBought: the pack is paid, the round joined on the pausable clock.
             var pack = ContextLogic.IslandConfiguration.BuyCardOptions.Last();
@@ -63,12 +86,7 @@ namespace Game.Tests
             // The screens update the island each frame: a bingo called before any pattern is a
             // bad one, then every called number is daubed, bingo is called on a daubed pattern and
             // the booster is used as it comes.
-            var runner = new CollectExceptionBeforeThrow(new Dictionary<Type, int> { { typeof(Exception), 100 } });
-            while (!runner.Run(() => game.BingoIsland.Update(round.RoundStartMilliseconds)))
-            {
-                // BuyCardScreen.Update draws the round again at its next frame when no ball order
-                // meets the cards' outcomes.
-            }
+            StartRound(game);
             var cards = round.PlayerCards;
             Assert.Single(round.CalledBalls);
             Assert.Equal(-1, round.SayBingo(cards[0], round.RoundStartMilliseconds));
@@ -115,7 +133,7 @@ namespace Game.Tests
             Assert.NotEmpty(game.PlayerStorage.LevelController.LelelUpItems);
         }
 
-        private static IEnumerable<(BingoRoundLogic.CardCell Cell, int R, int C)> Cells(BingoRoundLogic.Card card)
+        internal static IEnumerable<(BingoRoundLogic.CardCell Cell, int R, int C)> Cells(BingoRoundLogic.Card card)
         {
             return Enumerable.Range(0, 25).Select(i => (card.Cells[i / 5, i % 5], i / 5, i % 5));
         }
