@@ -36,49 +36,6 @@ namespace Game.Tests
             return round;
         }
 
-        /// <summary>
-        /// A frame each call, half an interval after it: the island updated, every called number
-        /// daubed on the playable cards, the booster that comes used when useBooster says so (its
-        /// instant spot daubed too), then bingo called on a daubed pattern. Returns the time the
-        /// round ended.
-        /// </summary>
-        private static long PlayToEnd(GameLogic game, BingoRound round, Func<string, bool> useBooster, Action<long> eachFrame = null)
-        {
-            long time = round.RoundStartMilliseconds + 500;
-            for (; !round.IsRoundEnded; time += round.CallsIntervalMilliseconds)
-            {
-                game.BingoIsland.Update(time);
-                Daub(round, time);
-                if (round.ActiveBooster != null && useBooster(round.ActiveBooster))
-                {
-                    round.UseActiveBooster(time);
-                    Daub(round, time);
-                }
-                foreach (var card in round.PlayerCards.Where(c => c.IsPlayable && round.IsMatchBingo(c, true)))
-                {
-                    round.SayBingo(card, time);
-                }
-                eachFrame?.Invoke(time);
-            }
-            return time;
-        }
-
-        private static void Daub(BingoRound round, long time)
-        {
-            foreach (var card in round.PlayerCards.Where(c => c.IsPlayable))
-            {
-                foreach (var x in BingoTests.Cells(card).Where(x => !x.Cell.IsFree && !x.Cell.IsMarked && (x.Cell.SpotType == "instant_spot" || IsCalled(round, x.Cell))))
-                {
-                    round.Daub(x.Cell, time);
-                }
-            }
-        }
-
-        private static bool IsCalled(BingoRound round, BingoRoundLogic.CardCell cell)
-        {
-            return round.CalledBalls.Any(b => b.Number == cell.Number);
-        }
-
         [Fact]
         public void J06_EachCardGetsTheOutcomeDrawnForIt_OverManyRounds()
         {
@@ -98,7 +55,7 @@ namespace Game.Tests
                     : new[] { (random.Next(2) == 0 ? "win_win_" : "lose_win_") + Boosters[random.Next(Boosters.Length)] };
                 BingoRound round = Join(game, time, position, improve, kinds);
                 bool used = false;
-                time = PlayToEnd(game, round, name => name == CardResultHelper.Parse(kinds[0]).win_booster_name && !used && (used = true));
+                time = BingoTests.PlayToEnd(game, round, name => name == CardResultHelper.Parse(kinds[0]).win_booster_name && !used && (used = true));
 
                 // Cards drawn to the same place take it and the next ones in their order.
                 int place = position;
@@ -117,7 +74,7 @@ namespace Game.Tests
                     else
                     {
                         Assert.Null(card.Win);
-                        Assert.Equal(result.lose_miss_cells_count, BingoTests.Cells(card).Count(x => !x.Cell.IsFree && !IsCalled(round, x.Cell)));
+                        Assert.Equal(result.lose_miss_cells_count, BingoTests.Cells(card).Count(x => !x.Cell.IsFree && !BingoTests.IsCalled(round, x.Cell)));
                     }
                 }
                 round.CollectRewardAndQuit(time);
@@ -134,7 +91,7 @@ namespace Game.Tests
             long time = round.RoundStartMilliseconds;
 
             // A daub before its ball's call is false: no reward, the cell stays unmarked.
-            var early = BingoTests.Cells(daubed).First(x => !x.Cell.IsFree && !IsCalled(round, x.Cell)).Cell;
+            var early = BingoTests.Cells(daubed).First(x => !x.Cell.IsFree && !BingoTests.IsCalled(round, x.Cell)).Cell;
             Assert.Null(round.Daub(early, time));
             Assert.True(early.IsMarkedBeforeBallCalled);
             Assert.False(early.IsMarked);
@@ -144,7 +101,7 @@ namespace Game.Tests
             for (; daubed.Win == null; time += round.CallsIntervalMilliseconds)
             {
                 game.BingoIsland.Update(time);
-                foreach (var x in BingoTests.Cells(daubed).Where(x => !x.Cell.IsFree && !x.Cell.IsMarked && IsCalled(round, x.Cell)))
+                foreach (var x in BingoTests.Cells(daubed).Where(x => !x.Cell.IsFree && !x.Cell.IsMarked && BingoTests.IsCalled(round, x.Cell)))
                 {
                     Assert.NotNull(round.Daub(x.Cell, time));
                     daubs++;
@@ -175,7 +132,7 @@ namespace Game.Tests
             var game = BingoTests.EnterRoom();
             BingoRound round = Join(game, game.BingoPausableTime.MillisecondsTimeStamp(), 5, 1, "lose_far");
             var winsByCalls = new List<(int Calls, int Wins)>();
-            PlayToEnd(game, round, name => false, time => winsByCalls.Add((round.CalledBalls.Count, round.WonBingos.Count)));
+            BingoTests.PlayToEnd(game, round, name => false, now => winsByCalls.Add((round.CalledBalls.Count, round.WonBingos.Count)));
 
             // No line before the fourth ball; the places are taken in order, the last at the last
             // win ball, which ends the round.

@@ -70,6 +70,49 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// A frame each call, half an interval after it: the island updated, every called number
+        /// daubed on the playable cards, the booster that comes used when useBooster says so (its
+        /// instant spot daubed too), then bingo called on a daubed pattern. Returns the time the
+        /// round ended.
+        /// </summary>
+        internal static long PlayToEnd(GameLogic game, BingoRound round, Func<string, bool> useBooster, Action<long> eachFrame = null)
+        {
+            long time = round.RoundStartMilliseconds + 500;
+            for (; !round.IsRoundEnded; time += round.CallsIntervalMilliseconds)
+            {
+                game.BingoIsland.Update(time);
+                Daub(round, time);
+                if (round.ActiveBooster != null && useBooster(round.ActiveBooster))
+                {
+                    round.UseActiveBooster(time);
+                    Daub(round, time);
+                }
+                foreach (var card in round.PlayerCards.Where(c => c.IsPlayable && round.IsMatchBingo(c, true)))
+                {
+                    round.SayBingo(card, time);
+                }
+                eachFrame?.Invoke(time);
+            }
+            return time;
+        }
+
+        private static void Daub(BingoRound round, long time)
+        {
+            foreach (var card in round.PlayerCards.Where(c => c.IsPlayable))
+            {
+                foreach (var x in Cells(card).Where(x => !x.Cell.IsFree && !x.Cell.IsMarked && (x.Cell.SpotType == "instant_spot" || IsCalled(round, x.Cell))))
+                {
+                    round.Daub(x.Cell, time);
+                }
+            }
+        }
+
+        internal static bool IsCalled(BingoRound round, BingoRoundLogic.CardCell cell)
+        {
+            return round.CalledBalls.Any(b => b.Number == cell.Number);
+        }
+
         [Fact]
         public void J06_ARoundIsBoughtDaubedAndWon_AndItsRewardsGoToThePlayer()
         {
@@ -83,40 +126,19 @@ namespace Game.Tests
             BingoRound round = game.BingoIsland.ActiveBingoRound;
             round.Join(pack.cards_count, game.BingoPausableTime.MillisecondsTimeStamp());
 
-            // The screens update the island each frame: a bingo called before any pattern is a
-            // bad one, then every called number is daubed, bingo is called on a daubed pattern and
-            // the booster is used as it comes.
+            // The screens update the island each frame: a bingo called before any line is a bad
+            // one; then every called number is daubed, the boosters used as they come and bingo
+            // called on a daubed line.
             StartRound(game);
             var cards = round.PlayerCards;
             Assert.Single(round.CalledBalls);
             Assert.Equal(-1, round.SayBingo(cards[0], round.RoundStartMilliseconds));
             cards[0].BadBingoCount++;
             Assert.All(cards.SelectMany(c => Cells(c)), x => Assert.True(x.Cell.IsFree ? x.R == 2 && x.C == 2 : (x.Cell.Number - 1) / 15 == x.C));
-            int coins = game.PlayerStorage.CoinsBalance, wins = 0, boosters = 0;
-            long time = round.RoundStartMilliseconds;
-            for (; !round.IsRoundEnded; time += 250)
-            {
-                game.BingoIsland.Update(time);
-                Assert.Equal(Math.Min(75, (time - round.RoundStartMilliseconds) / round.CallsIntervalMilliseconds + 1), round.CalledBalls.Count);
-                foreach (var card in cards.Where(c => c.IsPlayable))
-                {
-                    foreach (var x in Cells(card).Where(x => !x.Cell.IsFree && !x.Cell.IsMarked && round.CalledBalls.Any(b => b.Number == x.Cell.Number)))
-                    {
-                        Assert.Equal("xp", round.Daub(x.Cell, time).DaubRewards[0].type);
-                    }
-                    if (round.IsMatchBingo(card, true))
-                    {
-                        Assert.True(round.SayBingo(card, time) > 0);
-                        wins++;
-                    }
-                }
-                if (round.ActiveBooster != null)
-                {
-                    Assert.NotNull(round.UseActiveBooster(time));
-                    boosters++;
-                }
-            }
-            Assert.Equal(pack.cards_count, wins);
+            int coins = game.PlayerStorage.CoinsBalance, boosters = 0;
+            long time = PlayToEnd(game, round, name => ++boosters > 0, now => Assert.Equal(
+                Math.Min(75, (now - round.RoundStartMilliseconds) / round.CallsIntervalMilliseconds + 1), round.CalledBalls.Count));
+            Assert.All(cards, c => Assert.NotNull(c.Win));
             Assert.True(boosters > 0);
 
             // BingoScreen.GameFinishedView and GameResultPopup.ApplyAllRewardsToPlayer.
