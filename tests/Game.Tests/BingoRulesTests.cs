@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using Assets.Scripts;
 using RewardItem = Assets.Scripts.Game.ApiModels.Data.RewardItem;
 using Bingo;
@@ -55,9 +57,15 @@ namespace Game.Tests
                     : new[] { (random.Next(2) == 0 ? "win_win_" : "lose_win_") + Boosters[random.Next(Boosters.Length)] };
                 BingoRound round = Join(game, time, position, improve, kinds);
                 bool used = false;
-                time = BingoTests.PlayToEnd(game, round, name => name == CardResultHelper.Parse(kinds[0]).win_booster_name && !used && (used = true));
+                var winBalls = new Dictionary<BingoRoundLogic.Card, int>();
+                time = BingoTests.PlayToEnd(game, round, name => name == CardResultHelper.Parse(kinds[0]).win_booster_name && !used && (used = true),
+                    now => round.PlayerCards.Where(c => c.Win != null).ToList().ForEach(c => winBalls.TryAdd(c, round.CalledBalls.Count - 1)));
 
-                // Cards drawn to the same place take it and the next ones in their order.
+                // A card wins at the call of the place drawn for it (the dev menu's debug info lists
+                // them); cards drawn to the same place take it and the next ones in their order.
+                var debugInfo = new StringBuilder();
+                round.GetDebugInfo(debugInfo, time);
+                int[] placeBalls = Regex.Match(debugInfo.ToString(), "Bingo balls by place: (.*)").Groups[1].Value.Split(", ").Select(int.Parse).ToArray();
                 int place = position;
                 for (int c = 0; c < kinds.Length; c++)
                 {
@@ -66,10 +74,12 @@ namespace Game.Tests
                     if (result.is_win_with_booster)
                     {
                         Assert.Equal(position - improve, card.Win?.Place);
+                        Assert.Equal(placeBalls[position - improve], winBalls[card]);
                     }
                     else if (result.is_win_without_booster)
                     {
                         Assert.Equal(place++, card.Win?.Place);
+                        Assert.Equal(placeBalls[position], winBalls[card]);
                     }
                     else
                     {
