@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts;
+using Assets.Scripts.Game;
+using Bingo;
+using Context;
+using TalreBex;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// J06: a bingo round of a lobby room played through, as the room, card and bingo screens
+    /// drive it, with the rewards applied to the player.
+    /// </summary>
+    public class BingoTests
+    {
+        /// <summary>
+        /// What a round's spots, chests, collection items and level-up read from the game
+        /// configuration (boosters' qualities and lottery, achievements, slot lobby and bets),
+        /// where FakeFetcher's common configuration leaves it out.
+        /// </summary>
+        private static void FillGameConfiguration(Assets.Scripts.Game.ApiModels.Data.GameConfigurationData configuration)
+        {
+            configuration.BoostersConfig ??= new[] { "common", "uncommon", "rare" }
+                .Select(q => new Context.Boosters.BoostersConfigData { booster_name = "free_spot_booster", booster_quality = q + "_quality_booster" }).ToList();
+            configuration.BoostersByGoldenBagLottery ??= new List<Context.BoostersByGoldenBag.BoostersByGoldenBagLotteryData>
+            {
+                new Context.BoostersByGoldenBag.BoostersByGoldenBagLotteryData { booster_name = "free_spot_booster", chance_to_earn = 1 }
+            };
+            configuration.AchievementData ??= new List<Assets.Scripts.Game.ApiModels.Data.AchievementConfigType>();
+            configuration.SlotmachineLobby ??= new List<Slotmachine.Loby.Models.LobbyConfigItem>();
+            configuration.Bets ??= new List<Slotmachine.Loby.Models.BetConfigItem> { new Slotmachine.Loby.Models.BetConfigItem { Value = 1 } };
+        }
+
+        /// <summary>
+        /// A guest in a room of the lobby: the configuration applied as GameLogic.GoToLobby
+        /// applies it, then the room's configuration and island as GameLogic.CreateBingo gets them
+        /// (its bucket download aside).
+        /// </summary>
+        internal static GameLogic EnterRoom()
+        {
+            var game = GameHarness.NewDevice();
+            GameHarness.Run(game.AppFetcher.RegisterGuest());
+            GameHarness.Run(game.AppFetcher.GetGameConfiguration());
+            FillGameConfiguration(game.AppFetcher.GameConfiguration);
+            GameHarness.Run(Assets.Scripts.Game.Slot.Slot.SetUp());
+            ContextLogic.GameConfiguration = game.AppFetcher.GameConfiguration;
+            game.PlayerStorage.ApplyGameConfiguration(game.AppFetcher.GameConfiguration);
+            game.PlayerStorage.ApplyPlayer(game.AppFetcher.PlayerData);
+            GameHarness.Run(game.PlayerStorage.Restore());
+
+            string alias = game.AppFetcher.GameConfiguration.BingoLobby[0].Alias;
+            ContextLogic.IslandConfiguration = GameHarness.Run(game.AppFetcher.GetBingoConfiguration(alias));
+            game.BingoIsland = game.BingoRoomsManager.GetBingoIsland(game.BingoPausableTime.MillisecondsTimeStamp());
+            return game;
+        }
+
+        /// <summary>
+        /// BuyCardScreen.Update: the island updated at the round's start until the round is drawn;
+        /// a draw no ball order meets is tried again at the next frame.
+        /// </summary>
+        internal static void StartRound(GameLogic game)
+        {
+            var runner = new CollectExceptionBeforeThrow(new Dictionary<Type, int> { { typeof(Exception), 100 } });
+            long start = game.BingoIsland.ActiveBingoRound.RoundStartMilliseconds;
+            while (!runner.Run(() => game.BingoIsland.Update(start)))
+            {
+            }
+        }
+
+        /// <summary>
+        /// A frame each call, half an interval after it: the island updated, every called number
+        /// daubed on the playable cards, the booster that comes used when useBooster says so (its
+        /// instant spot daubed too), then bingo called on a daubed pattern. Returns the time the
+        /// round ended.
+        /// </summary>
+        internal static long PlayToEnd(GameLogic game, BingoRound round, Func<string, bool> useBooster, Action<long> eachFrame = null)
+        {
+            long time = round.RoundStartMilliseconds + 500;
+            for (; !round.IsRoundEnded; time += round.CallsIntervalMilliseconds)
+            {
+                game.BingoIsland.Update(time);
+                Daub(round, time);
+                if (round.ActiveBooster != null && useBooster(round.ActiveBooster))
+                {
+                    round.UseActiveBooster(time);
+                    Daub(round, time);
+                }
+                foreach (var card in round.PlayerCards.Where(c => c.IsPlayable && round.IsMatchBingo(c, true)))
+                {
+                    round.SayBingo(card, time);
+                }
+                eachFrame?.Invoke(time);
+            }
+            return time;
+        }
+
+        private static void Daub(BingoRound round, long time)
+        {
+            foreach (var card in round.PlayerCards.Where(c => c.IsPlayable))
+            {
+                foreach (var x in Cells(card).Where(x => !x.Cell.IsFree && !x.Cell.IsMarked && (x.Cell.SpotType == "instant_spot" || IsCalled(round, x.Cell))))
+                {
+                    round.Daub(x.Cell, time);
+                }
+            }
+        }
+
+        internal static bool IsCalled(BingoRound round, BingoRoundLogic.CardCell cell)
+        {
+            return round.CalledBalls.Any(b => b.Number == cell.Number);
+        }
+
+        [Fact]
+        public void J06_ARoundIsBoughtDaubedAndWon_AndItsRewardsGoToThePlayer()
+        {
+            var game = EnterRoom();
+
+            // BuyCardScreen.OnCardBought: the pack is paid, the round joined on the pausable clock.
+            var pack = ContextLogic.IslandConfiguration.BuyCardOptions.Last();
+            int credits = game.PlayerStorage.BingoCreditsBalance;
+            game.PlayerStorage.DecreaseBingoCredits(pack.price.bingo_credits);
+            Assert.Equal(credits - pack.price.bingo_credits, game.PlayerStorage.BingoCreditsBalance);
+            BingoRound round = game.BingoIsland.ActiveBingoRound;
+            round.Join(pack.cards_count, game.BingoPausableTime.MillisecondsTimeStamp());
+
+            // The screens update the island each frame: a bingo called before any line is a bad
+            // one; then every called number is daubed, the boosters used as they come and bingo
+            // called on a daubed line.
+            StartRound(game);
+            var cards = round.PlayerCards;
+            Assert.Single(round.CalledBalls);
+            Assert.Equal(-1, round.SayBingo(cards[0], round.RoundStartMilliseconds));
+            cards[0].BadBingoCount++;
+            Assert.All(cards.SelectMany(c => Cells(c)), x => Assert.True(x.Cell.IsFree ? x.R == 2 && x.C == 2 : (x.Cell.Number - 1) / 15 == x.C));
+            int coins = game.PlayerStorage.CoinsBalance, boosters = 0;
+            long time = PlayToEnd(game, round, name => ++boosters > 0, now => Assert.Equal(
+                Math.Min(75, (now - round.RoundStartMilliseconds) / round.CallsIntervalMilliseconds + 1), round.CalledBalls.Count));
+            Assert.All(cards, c => Assert.NotNull(c.Win));
+            Assert.True(boosters > 0);
+
+            // BingoScreen.GameFinishedView and GameResultPopup.ApplyAllRewardsToPlayer.
+            var data = ContextLogic.GetBingoRewardData(round.CollectRewardAndQuit(time));
+            game.PlayerStorage.ApplyReward(data.Reward);
+            foreach (var chest in data.PayoutRewards.SelectMany(p => p.TreasureChests))
+            {
+                game.PlayerStorage.ApplyReward(ContextLogic.GetRewardItemFromTreasureChest(chest.Rewards));
+            }
+            Assert.NotEmpty(data.PayoutRewards.SelectMany(p => p.TreasureChests));
+            Assert.True(game.PlayerStorage.CoinsBalance > coins);
+            Assert.NotEmpty(game.PlayerStorage.Collections);
+            Assert.True(game.PlayerStorage.Level > 1);
+            Assert.NotEmpty(game.PlayerStorage.LevelController.LelelUpItems);
+        }
+
+        internal static IEnumerable<(BingoRoundLogic.CardCell Cell, int R, int C)> Cells(BingoRoundLogic.Card card)
+        {
+            return Enumerable.Range(0, 25).Select(i => (card.Cells[i / 5, i % 5], i / 5, i % 5));
+        }
+    }
+}
