@@ -14,7 +14,7 @@ namespace Game.Tests
         [Fact]
         public void J10_PlayCountsTowardTheCurrentStep_AndACompletedStepIsRewardedOnce()
         {
-            var game = Lobby.Enter();
+            var game = GameHarness.InLobby();
             var achievements = game.AchievementsController;
 
             achievements.ApplyAchievementProgress(30, "daubXSpots", null, 0, false);

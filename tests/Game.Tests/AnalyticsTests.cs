@@ -14,7 +14,7 @@ namespace Game.Tests
         [Fact]
         public void J20_ABonusAndAPurchase_AreRecordedWithTheirParameters()
         {
-            var game = Lobby.Enter();
+            var game = GameHarness.InLobby();
             var log = new List<string>();
             Application.LogCallback record = (text, stack, type) => log.Add(text);
             Application.logMessageReceived += record;
@@ -36,7 +36,7 @@ namespace Game.Tests
         [Fact]
         public void J20_AnAdIsShownByItsRules_AndAnAdOfferGrantsItsReward()
         {
-            var game = Lobby.Enter();
+            var game = GameHarness.InLobby();
             var ads = Singleton<AdvertisementManager>.Instance;
             // Off mobile no AdColony ad is loaded, so a show is only recorded, by the rules.
             var adOffer = new OfferItemConfiguration { AdvertisingOffer = true, Reward = new RewardItem { Coins = 25 } };

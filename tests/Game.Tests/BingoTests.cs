@@ -17,40 +17,13 @@ namespace Game.Tests
     public class BingoTests
     {
         /// <summary>
-        /// What a round's spots, chests, collection items and level-up read from the game
-        /// configuration (boosters' qualities and lottery, achievements, slot lobby and bets),
-        /// where FakeFetcher's common configuration leaves it out.
-        /// </summary>
-        private static void FillGameConfiguration(Assets.Scripts.Game.ApiModels.Data.GameConfigurationData configuration)
-        {
-            configuration.BoostersConfig ??= new[] { "common", "uncommon", "rare" }
-                .Select(q => new Context.Boosters.BoostersConfigData { booster_name = "free_spot_booster", booster_quality = q + "_quality_booster" }).ToList();
-            configuration.BoostersByGoldenBagLottery ??= new List<Context.BoostersByGoldenBag.BoostersByGoldenBagLotteryData>
-            {
-                new Context.BoostersByGoldenBag.BoostersByGoldenBagLotteryData { booster_name = "free_spot_booster", chance_to_earn = 1 }
-            };
-            configuration.AchievementData ??= new List<Assets.Scripts.Game.ApiModels.Data.AchievementConfigType>();
-            configuration.SlotmachineLobby ??= new List<Slotmachine.Loby.Models.LobbyConfigItem>();
-            configuration.Bets ??= new List<Slotmachine.Loby.Models.BetConfigItem> { new Slotmachine.Loby.Models.BetConfigItem { Value = 1 } };
-        }
-
-        /// <summary>
         /// A guest in a room of the lobby: the configuration applied as GameLogic.GoToLobby
         /// applies it, then the room's configuration and island as GameLogic.CreateBingo gets them
         /// (its bucket download aside).
         /// </summary>
         internal static GameLogic EnterRoom()
         {
-            var game = GameHarness.NewDevice();
-            GameHarness.Run(game.AppFetcher.RegisterGuest());
-            GameHarness.Run(game.AppFetcher.GetGameConfiguration());
-            FillGameConfiguration(game.AppFetcher.GameConfiguration);
-            GameHarness.Run(Assets.Scripts.Game.Slot.Slot.SetUp());
-            ContextLogic.GameConfiguration = game.AppFetcher.GameConfiguration;
-            game.PlayerStorage.ApplyGameConfiguration(game.AppFetcher.GameConfiguration);
-            game.PlayerStorage.ApplyPlayer(game.AppFetcher.PlayerData);
-            GameHarness.Run(game.PlayerStorage.Restore());
-
+            var game = GameHarness.InLobby();
             string alias = game.AppFetcher.GameConfiguration.BingoLobby[0].Alias;
             ContextLogic.IslandConfiguration = GameHarness.Run(game.AppFetcher.GetBingoConfiguration(alias));
             game.BingoIsland = game.BingoRoomsManager.GetBingoIsland(game.BingoPausableTime.MillisecondsTimeStamp());

@@ -12,7 +12,7 @@ namespace Game.Tests
         [Fact]
         public void J09_TheHourlyBonus_IsCollectedOnce_UntilItsFourHoursPass()
         {
-            var storage = Lobby.Enter().PlayerStorage;
+            var storage = GameHarness.InLobby().PlayerStorage;
 
             Assert.True(storage.GetHourlyBonus());
             storage.CollectHourlyBonus(new RewardItem { Coins = 10 });
@@ -27,7 +27,7 @@ namespace Game.Tests
         [Fact]
         public void J09_RatingTheGame_IsRewardedOncePerVersion()
         {
-            var storage = Lobby.Enter().PlayerStorage;
+            var storage = GameHarness.InLobby().PlayerStorage;
 
             storage.SaveRate(5);
             storage.SaveRate(4);

@@ -20,19 +20,18 @@ namespace Game.Tests
     public class CollectionsTests
     {
         private const string Common = "common_quality_collection";
-        private const string Rare = "rare_quality_collection";
 
         [Fact]
         public void J11_RoundItemsCompleteACollection_ThenSparesAreTradedAndRerolled()
         {
-            var game = WiredScene.InLobby();
+            var game = GameHarness.InLobby();
             var island = Island(game);
             var collections = game.CollectionsController;
 
             // A round's reward, as GameResultPopup applies it.
-            game.PlayerStorage.ApplyReward(new RewardItem { Collections = Items(("shell", 3), ("pearl", 2)) });
+            game.PlayerStorage.ApplyReward(new RewardItem { Collections = Items(("collection_compass", 4)) });
             Assert.False(collections.IsCollectionComplete(island.CollectionsSpawnProbability));
-            game.PlayerStorage.ApplyReward(new RewardItem { Collections = Items(("crown", 1)) });
+            game.PlayerStorage.ApplyReward(new RewardItem { Collections = Items(("collection_map", 1)) });
             Assert.True(collections.IsCollectionComplete(island.CollectionsSpawnProbability));
             Assert.Equal(3, collections.GetSpareCountByQuality(Common));
 
@@ -54,22 +53,22 @@ namespace Game.Tests
             collections.AddCollectionItemsList(got);
             Assert.Equal(533, game.PlayerStorage.CoinsBalance);
             Assert.Equal(0, collections.GetSpareCountByQuality(Common));
-            Assert.Equal(2, collections.GetCollectionAmount("crown"));
+            Assert.Equal(2, collections.GetCollectionAmount("collection_map"));
 
             // A reroll, as PawnShopPanel.OnRerollButton runs it: the items shown go back first.
             collections.DecreaseCollectionsAmount(got);
-            Assert.Equal(1, collections.GetCollectionAmount("crown"));
+            Assert.Equal(1, collections.GetCollectionAmount("collection_map"));
         }
 
         [Fact]
         public void J11_ATradeWhosePurchaseIsRefusedTakesNoSparesAndGrantsNothing()
         {
-            var game = WiredScene.InLobby();
+            var game = GameHarness.InLobby();
             Island(game);
             var failed = WiredScene.Wired<PurchaseFailedPopup>("PurchaseFailed",
                 ("tryAgainButton", WiredScene.UI<Button>()), ("supportButton", WiredScene.UI<Button>()));
             WiredScene.Popups(WiredScene.Wired<PawnShopPopup>("Popup.PawnShop"), failed);
-            game.PlayerStorage.ApplyReward(new RewardItem { Coins = -40, Collections = Items(("shell", 3), ("pearl", 2)) });
+            game.PlayerStorage.ApplyReward(new RewardItem { Coins = -40, Collections = Items(("collection_compass", 4)) });
 
             // The first trade's 10 coins are more than the 3 left, so BuyShopOffer answers false.
             // (The trade button's OnExchangeButton opens the shop on a short balance instead, so
@@ -83,23 +82,17 @@ namespace Game.Tests
             failed.OnCloseButtonPress();
             FrameLoop.RunFor(1);
             Assert.Equal(3, game.CollectionsController.GetSpareCountByQuality(Common));
-            Assert.Equal(2, game.PlayerStorage.Collections.Count);
+            Assert.Single(game.PlayerStorage.Collections);
             Assert.Equal(3, game.PlayerStorage.CoinsBalance);
         }
 
         /// <summary>
-        /// The first room with its collection and reward: FakeFetcher's rooms carry none.
+        /// The first room of the lobby, with its collection (a common compass, a rare map) and
+        /// the collection's reward, as the room's popups read it.
         /// </summary>
         private static BingoConfigurationData Island(GameLogic game)
         {
-            var island = GameHarness.Run(game.AppFetcher.GetBingoConfiguration("dev_first"));
-            island.CollectionsSpawnProbability = new List<CollectionsSpawnProbabilityData>
-            {
-                new CollectionsSpawnProbabilityData { collection_name = "shell", collection_quality = Common, probability = 0.5 },
-                new CollectionsSpawnProbabilityData { collection_name = "pearl", collection_quality = Common, probability = 0.4 },
-                new CollectionsSpawnProbabilityData { collection_name = "crown", collection_quality = Rare, probability = 0.1 }
-            };
-            island.CollectionReward = new RewardItem { Coins = 500 };
+            var island = GameHarness.Run(game.AppFetcher.GetBingoConfiguration(game.AppFetcher.GameConfiguration.BingoLobby[0].Alias));
             ContextLogic.IslandConfiguration = island;
             return island;
         }

@@ -33,7 +33,7 @@ namespace Game.Tests
         [Fact]
         public void J17_TheConsoleRunsEachCommandTyped()
         {
-            var game = WiredScene.InLobby();
+            var game = GameHarness.InLobby();
             var purchaseComplete = WiredScene.Wired<BasePopup>("PurchaseComplete");
             WiredScene.Popups(purchaseComplete);
             var fpsCounter = WiredScene.Wired<FpsCounter>("Fps");
@@ -72,7 +72,7 @@ namespace Game.Tests
         [Fact]
         public void J17_AnUnknownCommandIsAnswered_AndAMissingArgumentThrowsFromItsHandler()
         {
-            var game = WiredScene.InLobby();
+            var game = GameHarness.InLobby();
             var console = new ConsolePanel();
 
             Assert.Equal("\n> nothing 1\ncommand not found", console.Type("nothing 1"));
@@ -85,7 +85,7 @@ namespace Game.Tests
         [Fact]
         public void J17_TheValidatorReportsAFaultOfTheConfigurationInTheErrorPopupAndLog()
         {
-            var game = WiredScene.InLobby();
+            var game = GameHarness.InLobby();
             var errorPopup = WiredScene.Wired<ErrorPopup>("Popup.Error", ("TextFild", WiredScene.UI<Text>()));
             WiredScene.Popups(errorPopup);
             var log = new ErrorLog();
@@ -145,25 +145,6 @@ namespace Game.Tests
     /// </summary>
     internal static class WiredScene
     {
-        /// <summary>
-        /// A guest signed in and the game configuration applied, as GameLogic.GoToLobby does, with
-        /// the loading scene's sound host and the game scene's screens container showing a lobby
-        /// screen.
-        /// </summary>
-        public static GameLogic InLobby()
-        {
-            var game = GameHarness.NewDevice();
-            Wired<AudioGlobalManager>("AudioGlobalManager", ("AudioMixer", new AudioMixer("Background", "Voice", "Effect")));
-            Wired<ScreensContainer>("Screens").PushScreen(Wired<BaseScreen>("Screen.Lobby"));
-            GameHarness.Run(game.AppFetcher.RegisterGuest());
-            GameHarness.Run(game.AppFetcher.GetGameConfiguration());
-            ContextLogic.GameConfiguration = game.AppFetcher.GameConfiguration;
-            game.PlayerStorage.ApplyGameConfiguration(game.AppFetcher.GameConfiguration);
-            game.PlayerStorage.ApplyPlayer(game.AppFetcher.PlayerData);
-            GameHarness.Run(game.PlayerStorage.Restore());
-            return game;
-        }
-
         public static T UI<T>() where T : Component
         {
             return new GameObject(typeof(T).Name, typeof(RectTransform)).AddComponent<T>();

@@ -3,8 +3,15 @@ using System.IO;
 using System.Threading.Tasks;
 using Assets.Scripts;
 using Assets.Scripts.Game;
+using Assets.Scripts.Game.Popups;
+using Assets.Scripts.Game.Slot;
+using Context;
+using DeltaDNA;
+using TalreBex.AssetsManagment;
+using TalreBex.UI.Canvas;
 using TeldaRen;
 using UnityEngine;
+using UnityEngine.Audio;
 using Xunit;
 
 namespace Game.Tests
@@ -50,6 +57,37 @@ namespace Game.Tests
             GameLogic.Instance = new GameLogic();
             Run(GameLogic.Instance.Initialize());
             return GameLogic.Instance;
+        }
+
+        /// <summary>
+        /// A fresh device with a guest signed in and the configuration applied in
+        /// GameLogic.GoToLobby's order (its screens and bucket downloads aside), with what the
+        /// scenes hold that the services reach: the sound host with its mixer, and a screens
+        /// container showing the lobby.
+        /// </summary>
+        public static GameLogic InLobby()
+        {
+            var game = NewDevice();
+            var sound = new GameObject("AudioGlobalManager");
+            sound.SetActive(false);
+            sound.AddComponent<AudioGlobalManager>().AudioMixer = new AudioMixer("Background", "Voice", "Effect");
+            sound.SetActive(true);
+            new GameObject("ScreensContainer", typeof(RectTransform)).AddComponent<ScreensContainer>();
+            ScreensContainer.Instance.PushScreen(new GameObject("Screen.Lobby", typeof(RectTransform)).AddComponent<BaseScreen>());
+            Run(game.AppFetcher.RegisterGuest());
+            Run(game.AppFetcher.GetGameConfiguration());
+            Run(Slot.SetUp());
+            var config = game.AppFetcher.GameConfiguration;
+            game.PopupsManager = new PopupsManager(config.Popups, config.Triggers);
+            ContextLogic.GameConfiguration = config;
+            ContextLogic.InRoundBoosterOffer = config.InRoundBoosterOffer;
+            ContextLogic.ChatMassagesConfig = config.ChatMassagesConfig;
+            game.PlayerStorage.ApplyGameConfiguration(config);
+            game.PlayerStorage.ApplyPlayer(game.AppFetcher.PlayerData);
+            Run(game.PlayerStorage.Restore());
+            Singleton<AdvertisementManager>.Instance.Init();
+            Run(game.Payment.InitPayment());
+            return game;
         }
 
         /// <summary>

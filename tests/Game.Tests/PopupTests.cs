@@ -16,7 +16,7 @@ namespace Game.Tests
         [Fact]
         public void J12_LoginOpensTheStarterPack_OnceADay_UntilAFirstDeposit()
         {
-            var game = Lobby.Enter();
+            var game = GameHarness.InLobby();
             var starterPack = game.PopupsManager.PopupInstances.First(p => p.Config.Id == "101");
 
             Assert.Equal("101", Opened(game, "login"));
@@ -35,7 +35,7 @@ namespace Game.Tests
         [Fact]
         public void J12_ABalanceTrigger_OpensItsPopup_BelowItsValue_FromItsLevel_OnceASession()
         {
-            var game = Lobby.Enter();
+            var game = GameHarness.InLobby();
 
             Assert.Null(Opened(game, "bingoCreditsBelowX"));
             game.PlayerStorage.DecreaseBingoCredits(20);

@@ -15,31 +15,10 @@ using RewardItem = Assets.Scripts.Game.ApiModels.Data.RewardItem;
 namespace Game.Tests
 {
     /// <summary>
-    /// The lobby as GameLogic.GoToLobby sets it up once the configuration is in, without its
-    /// screens: a guest (43 coins, 23 bingo credits) registered, the configuration applied, ads and
-    /// billing started. A bare screen stands for the lobby screen: the analytics read the screen
-    /// shown.
+    /// The shop's offers as the payment lists them.
     /// </summary>
     internal static class Lobby
     {
-        public static GameLogic Enter()
-        {
-            var game = GameHarness.NewDevice();
-            new GameObject("ScreensContainer", typeof(RectTransform)).AddComponent<ScreensContainer>();
-            ScreensContainer.Instance.PushScreen(new GameObject("LobbyScreen").AddComponent<BaseUI>());
-            GameHarness.Run(game.AppFetcher.RegisterGuest());
-            GameHarness.Run(game.AppFetcher.GetGameConfiguration());
-            var config = game.AppFetcher.GameConfiguration;
-            game.PopupsManager = new PopupsManager(config.Popups, config.Triggers);
-            ContextLogic.GameConfiguration = config;
-            game.PlayerStorage.ApplyGameConfiguration(config);
-            game.PlayerStorage.ApplyPlayer(game.AppFetcher.PlayerData);
-            GameHarness.Run(game.PlayerStorage.Restore());
-            Singleton<AdvertisementManager>.Instance.Init();
-            GameHarness.Run(game.Payment.InitPayment());
-            return game;
-        }
-
         public static OfferItemConfiguration Offer(GameLogic game, string bundleId)
         {
             return game.Payment.GetProductById(bundleId);
@@ -54,7 +33,7 @@ namespace Game.Tests
         [Fact]
         public void J08_ACoinPricedOffer_DeductsItsPrice_AndGrantsItsReward()
         {
-            var game = Lobby.Enter();
+            var game = GameHarness.InLobby();
             game.PlayerStorage.ApplyReward(new RewardItem { Coins = 100 });
 
             // Offer "21" costs 100 coins and gives 5 bingo credits.
@@ -68,7 +47,7 @@ namespace Game.Tests
         [Fact]
         public void J08_ACoinPricedOffer_IsRefusedOnTooLittleBalance()
         {
-            var game = Lobby.Enter();
+            var game = GameHarness.InLobby();
 
             // 43 coins are too few for 100: nothing changes and the game turns to its
             // "PurchaseFailed" popup, which only a scene holds.
@@ -81,7 +60,7 @@ namespace Game.Tests
         [Fact]
         public void J08_ARealMoneyOffer_FailsUnpaid_AndGrantsNothing()
         {
-            var game = Lobby.Enter();
+            var game = GameHarness.InLobby();
             var fetcher = (FakeFetcher)GameApp.Fetcher;
 
             // Offer "3" sells 500 coins for real money; the store stand-in leaves it unpaid.
@@ -97,7 +76,7 @@ namespace Game.Tests
         [Fact]
         public void J08_APaidPurchase_IsGrantedOnce_WhenItsReceiptNamesTheProduct()
         {
-            var game = Lobby.Enter();
+            var game = GameHarness.InLobby();
             var fetcher = (FakeFetcher)GameApp.Fetcher;
 
             FakeStore.PayNextPurchase(Receipt(new { orderId = "GPA.1" }));

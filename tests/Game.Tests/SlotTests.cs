@@ -20,19 +20,11 @@ namespace Game.Tests
     public class SlotTests
     {
         /// <summary>
-        /// A guest with the game configuration applied as GameLogic.GoToLobby applies it, and the
-        /// lobby's machine loaded as Slot.GoToSlot loads it.
+        /// A guest in the lobby, and the lobby's machine loaded as Slot.GoToSlot loads it.
         /// </summary>
         internal static GameLogic LoadMachine()
         {
-            var game = GameHarness.NewDevice();
-            GameHarness.Run(game.AppFetcher.RegisterGuest());
-            GameHarness.Run(game.AppFetcher.GetGameConfiguration());
-            GameHarness.Run(Slot.SetUp());
-            ContextLogic.GameConfiguration = game.AppFetcher.GameConfiguration;
-            game.PlayerStorage.ApplyGameConfiguration(game.AppFetcher.GameConfiguration);
-            game.PlayerStorage.ApplyPlayer(game.AppFetcher.PlayerData);
-            GameHarness.Run(game.PlayerStorage.Restore());
+            var game = GameHarness.InLobby();
             var controller = game.SlotmachineController;
             GameHarness.Run(controller.LoadSlotmachine(controller.Lobby[0], new DownloadBucketProgress()));
             return game;

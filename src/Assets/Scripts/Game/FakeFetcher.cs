@@ -891,6 +891,22 @@ namespace Assets.Scripts.Game
                                     TimeBetweenAds = 3600,
                                     AdsDayCount = 1
                                 }
+                            },
+                            // Spot and chest rewards name a booster quality; the golden bag
+                            // lottery draws a booster of that quality.
+                            BoostersConfig = new List<Context.Boosters.BoostersConfigData>
+                            {
+                                new Context.Boosters.BoostersConfigData { booster_name = BoostersKeys.Keys[0], booster_quality = "common_quality_booster" },
+                                new Context.Boosters.BoostersConfigData { booster_name = BoostersKeys.Keys[2], booster_quality = "common_quality_booster" },
+                                new Context.Boosters.BoostersConfigData { booster_name = BoostersKeys.Keys[4], booster_quality = "uncommon_quality_booster" },
+                                new Context.Boosters.BoostersConfigData { booster_name = BoostersKeys.Keys[3], booster_quality = "rare_quality_booster" }
+                            },
+                            BoostersByGoldenBagLottery = new List<Context.BoostersByGoldenBag.BoostersByGoldenBagLotteryData>
+                            {
+                                new Context.BoostersByGoldenBag.BoostersByGoldenBagLotteryData { booster_name = BoostersKeys.Keys[0], chance_to_earn = 0.4 },
+                                new Context.BoostersByGoldenBag.BoostersByGoldenBagLotteryData { booster_name = BoostersKeys.Keys[2], chance_to_earn = 0.3 },
+                                new Context.BoostersByGoldenBag.BoostersByGoldenBagLotteryData { booster_name = BoostersKeys.Keys[4], chance_to_earn = 0.2 },
+                                new Context.BoostersByGoldenBag.BoostersByGoldenBagLotteryData { booster_name = BoostersKeys.Keys[3], chance_to_earn = 0.1 }
                             }
                         }
                     } as TOutput;
@@ -1566,6 +1582,8 @@ namespace Assets.Scripts.Game
                                     probability = 0.3
                                 }
                             },
+                            // Granted once, when every item of the collection is owned.
+                            CollectionReward = new RewardItem { Coins = 500 },
                             ChestConfig = new Context.TreasureChest.ChestConfigData
                             {
                                 // Every chest type of ChestTypeLottery pays coins and a common
