@@ -32,17 +32,23 @@ namespace Host
                 LogProviderType = "UnityLogProvider"
             });
 
-            FrameLoop.Post(() =>
-            {
-                var sound = new GameObject("AudioGlobalManager");
-                sound.SetActive(false);
-                sound.AddComponent<AudioGlobalManager>().AudioMixer = new AudioMixer("Background", "Voice", "Effect");
-                sound.SetActive(true);
-                new GameObject("LoadingCanvas").AddComponent<LoadingCanvas>();
-            });
+            FrameLoop.Post(OpenLoadingScene);
             FrameLoop.RunFor(3);
             Console.WriteLine("The loading scene waits for its screen containers, which are not in the repository.");
             return 0;
+        }
+
+        /// <summary>
+        /// What the loading scene holds: the sound host with its mixer, then the LoadingCanvas,
+        /// whose Start runs on the next frame.
+        /// </summary>
+        public static void OpenLoadingScene()
+        {
+            var sound = new GameObject("AudioGlobalManager");
+            sound.SetActive(false);
+            sound.AddComponent<AudioGlobalManager>().AudioMixer = new AudioMixer("Background", "Voice", "Effect");
+            sound.SetActive(true);
+            new GameObject("LoadingCanvas").AddComponent<LoadingCanvas>();
         }
     }
 }

@@ -13,7 +13,6 @@ using TalreBex.Fetcher;
 using TalreBex.UI.Canvas;
 using TeldaRen;
 using UnityEngine;
-using UnityEngine.Audio;
 using Xunit;
 
 namespace Game.Tests
@@ -38,14 +37,7 @@ namespace Game.Tests
             GameStorage.PlayerPrefsStorager.SaveDataSync(new TimeOffsetData { ClientOffsetMilliseconds = "7000" }, "TimeOffsetData");
             GameStorage.PlayerPrefsStorager.SaveDataSync(new MaintenanceData { Description = "kept" }, "MaintenanceData");
 
-            FrameLoop.Post(() =>
-            {
-                var sound = new GameObject("AudioGlobalManager");
-                sound.SetActive(false);
-                sound.AddComponent<AudioGlobalManager>().AudioMixer = new AudioMixer("Background", "Voice", "Effect");
-                sound.SetActive(true);
-                new GameObject("LoadingCanvas").AddComponent<LoadingCanvas>();
-            });
+            FrameLoop.Post(Host.Program.OpenLoadingScene);
             FrameLoop.RunFor(2);
 
             Assert.Equal(SystemInfo.deviceUniqueIdentifier, GameApp.DeviceUDID);
