@@ -67,10 +67,17 @@ namespace UnityEngine
             Debug.Log("Application.OpenURL: " + url);
         }
 
-        /// <summary>Sets the quit flag that ends the frame loop and sends OnApplicationQuit.</summary>
+        /// <summary>
+        /// Sets the quit flag that ends the frame loop and sends OnApplicationPause(true), then
+        /// OnApplicationQuit, as a device does when the app is closed.
+        /// </summary>
         public static void Quit()
         {
             FrameLoop.Quit = true;
+            foreach (var behaviour in FrameLoop.Behaviours())
+            {
+                behaviour.Send("OnApplicationPause", true);
+            }
             foreach (var behaviour in FrameLoop.Behaviours())
             {
                 behaviour.Send("OnApplicationQuit");
