@@ -10,7 +10,7 @@ namespace SpicyPixel.Threading.Tasks
     /// <summary>Runs tasks on the Unity main thread, at the next frame (or at once when already there and asked to inline).</summary>
     public sealed class UnityTaskScheduler : TaskScheduler
     {
-        public static readonly UnityTaskScheduler Default = new UnityTaskScheduler();
+        public static new readonly UnityTaskScheduler Default = new UnityTaskScheduler();
 
         private UnityTaskScheduler()
         {

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's Application and RuntimePlatform (the engine is not here): a desktop
 // player whose data folders the host or a test chooses; Quit stops the frame loop.
-using System;
 using System.IO;
 
 namespace UnityEngine

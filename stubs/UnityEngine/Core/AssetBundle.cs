@@ -6,10 +6,6 @@ namespace UnityEngine
     /// <summary>A downloaded archive of assets (none can be opened here).</summary>
     public class AssetBundle : Object
     {
-        private AssetBundle()
-        {
-        }
-
         public bool Contains(string name)
         {
             return false;
@@ -42,10 +38,6 @@ namespace UnityEngine
     /// <summary>The list of bundles and their hashes.</summary>
     public class AssetBundleManifest : Object
     {
-        private AssetBundleManifest()
-        {
-        }
-
         public string[] GetAllAssetBundles()
         {
             return new string[0];

@@ -6,10 +6,6 @@ namespace UnityEngine
     /// <summary>A load in progress (here always finished).</summary>
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone
-        {
-            get { return true; }
-        }
     }
 
     /// <summary>An asynchronous Resources.Load.</summary>

@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine's Component and Behaviour (the engine is not here): a part of a
 // GameObject, reaching its siblings, children and parents as Unity's lookups do.
-using System;
-
 namespace UnityEngine
 {
     /// <summary>A part attached to a GameObject.</summary>

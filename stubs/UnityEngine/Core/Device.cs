@@ -127,14 +127,5 @@ namespace UnityEngine
                 return max <= min ? min : random.Next(min, max);
             }
         }
-
-        /// <summary>Both ends inclusive.</summary>
-        public static float Range(float min, float max)
-        {
-            lock (random)
-            {
-                return min + (float)random.NextDouble() * (max - min);
-            }
-        }
     }
 }

@@ -185,11 +185,6 @@ namespace UnityEngine
             return all.Where(g => !g.IsDestroyed && g.transform.parent == null).ToList();
         }
 
-        internal static IEnumerable<GameObject> All()
-        {
-            return all.ToList();
-        }
-
         /// <summary>Awake (once) and OnEnable for every behaviour that has become active, parents first.</summary>
         internal void ActivateHierarchy()
         {

@@ -6,12 +6,6 @@ namespace UnityEngine
     /// <summary>The Transform of a UI element.</summary>
     public sealed class RectTransform : Transform
     {
-        public enum Axis
-        {
-            Horizontal,
-            Vertical
-        }
-
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
@@ -80,21 +74,6 @@ namespace UnityEngine
                 sizeDelta += offset;
                 anchoredPosition += new Vector2(offset.x * pivot.x, offset.y * pivot.y);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var parentSize = ParentRect.size;
-            var delta = sizeDelta;
-            if (axis == Axis.Horizontal)
-            {
-                delta.x = size - parentSize.x * (anchorMax.x - anchorMin.x);
-            }
-            else
-            {
-                delta.y = size - parentSize.y * (anchorMax.y - anchorMin.y);
-            }
-            sizeDelta = delta;
         }
 
         public void GetWorldCorners(Vector3[] corners)

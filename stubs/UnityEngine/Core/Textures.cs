@@ -62,7 +62,6 @@ namespace UnityEngine
     /// <summary>How a sprite's mesh is built.</summary>
     public enum SpriteMeshType
     {
-        FullRect,
         Tight
     }
 

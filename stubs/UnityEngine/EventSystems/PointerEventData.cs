@@ -20,6 +20,5 @@ namespace UnityEngine.EventSystems
     /// <summary>Implemented by components that take clicks.</summary>
     public interface IPointerClickHandler
     {
-        void OnPointerClick(PointerEventData eventData);
     }
 }

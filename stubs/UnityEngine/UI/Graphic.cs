@@ -24,7 +24,6 @@ namespace UnityEngine.UI
         /// <summary>How the sprite fills the rectangle.</summary>
         public enum Type
         {
-            Simple,
             Sliced,
             Tiled
         }
@@ -104,14 +103,12 @@ namespace UnityEngine
     /// <summary>What text does at the rectangle's sides.</summary>
     public enum HorizontalWrapMode
     {
-        Wrap,
         Overflow
     }
 
     /// <summary>What text does below the rectangle.</summary>
     public enum VerticalWrapMode
     {
-        Truncate,
         Overflow
     }
 }

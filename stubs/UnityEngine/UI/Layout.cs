@@ -8,7 +8,6 @@ namespace UnityEngine.UI
         /// <summary>How an axis is sized.</summary>
         public enum FitMode
         {
-            Unconstrained,
             PreferredSize
         }
 

@@ -99,7 +99,6 @@ namespace UnityEngine.UI
         /// <summary>Which characters may be typed.</summary>
         public enum CharacterValidation
         {
-            None,
             Integer,
             Decimal
         }
