@@ -7,6 +7,7 @@ using UnityEngine;
 
 namespace AdColony
 {
+    /// <summary>Options of the SDK.</summary>
     public class AppOptions
     {
         public string UserId { get; set; }
@@ -14,21 +15,18 @@ namespace AdColony
         public AdOrientationType AdOrientation { get; set; }
     }
 
-    /// <summary>
-    /// Options of one ad request.
-    /// </summary>
+    /// <summary>Options of one ad request.</summary>
     public class AdOptions
     {
     }
 
+    /// <summary>An ad zone.</summary>
     public class Zone
     {
         public string Identifier { get; set; }
     }
 
-    /// <summary>
-    /// A filled interstitial ad; the stand-in never fills one.
-    /// </summary>
+    /// <summary>A filled interstitial ad; the stand-in never fills one.</summary>
     public class InterstitialAd
     {
         public string Id { get; set; }
@@ -38,9 +36,7 @@ namespace AdColony
         public bool Expired { get; set; }
     }
 
-    /// <summary>
-    /// The SDK's entry points and events. Its events are raised at once.
-    /// </summary>
+    /// <summary>The SDK's entry points and events. Its events are raised at once.</summary>
     public static class Ads
     {
         public static event Action<List<Zone>> OnConfigurationCompleted;

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-/// <summary>
-/// The plugin's calls, logged.
-/// </summary>
+/// <summary>The plugin's calls, logged.</summary>
 public static class AppsFlyer
 {
     public static void init(string devKey)

@@ -11,10 +11,13 @@ using Object = UnityEngine.Object;
 
 namespace DG.Tweening
 {
+    /// <summary>A callback of a tween.</summary>
     public delegate void TweenCallback();
 
+    /// <summary>Reads the tweened value.</summary>
     public delegate T DOGetter<out T>();
 
+    /// <summary>Writes the tweened value.</summary>
     public delegate void DOSetter<in T>(T pNewValue);
 
     /// <summary>Ease curves (OutQuad is the tweeners' default, Linear the sequences').</summary>

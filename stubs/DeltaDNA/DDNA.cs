@@ -9,9 +9,7 @@ using UnityEngine;
 
 namespace DeltaDNA
 {
-    /// <summary>
-    /// A MonoBehaviour that exists once: Instance finds it or creates it on its own GameObject.
-    /// </summary>
+    /// <summary>A MonoBehaviour that exists once: Instance finds it or creates it on its own GameObject.</summary>
     public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
         private static T instance;
@@ -33,17 +31,13 @@ namespace DeltaDNA
             }
         }
 
-        /// <summary>
-        /// Called when the object is destroyed; the next Instance makes a new one.
-        /// </summary>
+        /// <summary>Called when the object is destroyed; the next Instance makes a new one.</summary>
         public virtual void OnDestroy()
         {
         }
     }
 
-    /// <summary>
-    /// The SDK's entry point.
-    /// </summary>
+    /// <summary>The SDK's entry point.</summary>
     public class DDNA : Singleton<DDNA>
     {
         public Settings Settings { get; } = new Settings();
@@ -58,9 +52,7 @@ namespace DeltaDNA
 
         public string UserID { get; set; }
 
-        /// <summary>
-        /// Always null: push registration never succeeds here.
-        /// </summary>
+        /// <summary>Always null: push registration never succeeds here.</summary>
         public string PushNotificationToken
         {
             get { return null; }
@@ -89,6 +81,7 @@ namespace DeltaDNA
         }
     }
 
+    /// <summary>The SDK's settings.</summary>
     public class Settings
     {
         public bool OnFirstRunSendNewPlayerEvent { get; set; }
@@ -99,24 +92,18 @@ namespace DeltaDNA
 
         public bool DebugMode { get; set; }
 
-        /// <summary>
-        /// Five minutes, the SDK's usual session timeout.
-        /// </summary>
+        /// <summary>Five minutes, the SDK's usual session timeout.</summary>
         public int SessionTimeoutSeconds { get; set; } = 5 * 60;
     }
 
-    /// <summary>
-    /// Push notifications of one platform. There is no push service here, so registering fails.
-    /// </summary>
+    /// <summary>Push notifications of one platform. There is no push service here, so registering fails.</summary>
     public class Notifications
     {
         public event Action<string> OnDidRegisterForPushNotifications;
 
         public event Action<string> OnDidFailToRegisterForPushNotifications;
 
-        /// <summary>
-        /// The deep link of the push notification that opened the game; none here.
-        /// </summary>
+        /// <summary>The deep link of the push notification that opened the game; none here.</summary>
         public string PushDeeplinkData { get; set; }
 
         public void RegisterForPushNotifications(bool secondary = false)
@@ -125,9 +112,7 @@ namespace DeltaDNA
         }
     }
 
-    /// <summary>
-    /// Named values; nested Params, Products and lists are written into the log as JSON.
-    /// </summary>
+    /// <summary>Named values; nested Params, Products and lists are written into the log as JSON.</summary>
     public class Params
     {
         [JsonExtensionData]
@@ -140,9 +125,7 @@ namespace DeltaDNA
         }
     }
 
-    /// <summary>
-    /// Currencies and items spent or received.
-    /// </summary>
+    /// <summary>Currencies and items spent or received.</summary>
     public class Product : Params
     {
         public void SetRealCurrency(string type, int amount)
@@ -170,9 +153,7 @@ namespace DeltaDNA
         }
     }
 
-    /// <summary>
-    /// An event with its parameters, for DDNA.RecordEvent.
-    /// </summary>
+    /// <summary>An event with its parameters, for DDNA.RecordEvent.</summary>
     public class GameEvent
     {
         internal readonly string name;
@@ -190,9 +171,7 @@ namespace DeltaDNA
         }
     }
 
-    /// <summary>
-    /// Facts about this device, from .NET. Country and manufacturer are not known here.
-    /// </summary>
+    /// <summary>Facts about this device, from .NET. Country and manufacturer are not known here.</summary>
     public static class ClientInfo
     {
         public static string DeviceName

@@ -6,14 +6,13 @@ using UnityEngine;
 
 namespace Facebook.Unity
 {
+    /// <summary>Methods of a graph call.</summary>
     public enum HttpMethod
     {
         GET
     }
 
-    /// <summary>
-    /// A signed-in user's access token.
-    /// </summary>
+    /// <summary>A signed-in user's access token.</summary>
     public class AccessToken
     {
         public static AccessToken CurrentAccessToken { get; internal set; }
@@ -21,6 +20,7 @@ namespace Facebook.Unity
         public string TokenString { get; internal set; }
     }
 
+    /// <summary>The answer to a call.</summary>
     public interface IResult
     {
         string Error { get; }
@@ -30,11 +30,13 @@ namespace Facebook.Unity
         IDictionary<string, object> ResultDictionary { get; }
     }
 
+    /// <summary>The answer to a log-in.</summary>
     public interface ILoginResult : IResult
     {
         AccessToken AccessToken { get; }
     }
 
+    /// <summary>The answer to a graph call.</summary>
     public interface IGraphResult : IResult
     {
     }
@@ -50,9 +52,7 @@ namespace Facebook.Unity
         public AccessToken AccessToken { get; set; }
     }
 
-    /// <summary>
-    /// The SDK's entry points. Callbacks are called at once.
-    /// </summary>
+    /// <summary>The SDK's entry points. Callbacks are called at once.</summary>
     public static class FB
     {
         public static bool IsInitialized { get; private set; }

@@ -2,9 +2,7 @@
 // rating page is opened as a URL.
 using UnityEngine;
 
-/// <summary>
-/// Android-only calls of the native plugins.
-/// </summary>
+/// <summary>Android-only calls of the native plugins.</summary>
 public static class MNAndroidNative
 {
     public static void RedirectStoreRatingPage(string url)

@@ -3,9 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Schedules and cancels the device's local notifications.
-/// </summary>
+/// <summary>Schedules and cancels the device's local notifications.</summary>
 public class UM_NotificationController
 {
     private readonly List<string> scheduled = new List<string>();

@@ -1,9 +1,7 @@
 // Stand-in for UniClipboard (the system clipboard is not here): the text is kept in memory.
 namespace UniClipboard
 {
-    /// <summary>
-    /// The clipboard; it holds its text in memory.
-    /// </summary>
+    /// <summary>The clipboard; it holds its text in memory.</summary>
     public class UniClipboard
     {
         private static readonly IBoard board = new MemoryBoard();

@@ -9,16 +9,19 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.Purchasing
 {
+    /// <summary>Kinds of product.</summary>
     public enum ProductType
     {
         Consumable
     }
 
+    /// <summary>What ProcessPurchase answers.</summary>
     public enum PurchaseProcessingResult
     {
         Complete
     }
 
+    /// <summary>Why a purchase failed.</summary>
     public enum PurchaseFailureReason
     {
         PaymentDeclined,
@@ -26,26 +29,24 @@ namespace UnityEngine.Purchasing
         UserCancelled
     }
 
-    /// <summary>
-    /// No value: the stand-in never fails to initialise.
-    /// </summary>
+    /// <summary>No value: the stand-in never fails to initialise.</summary>
     public enum InitializationFailureReason
     {
     }
 
+    /// <summary>The App Store, by name.</summary>
     public static class AppleAppStore
     {
         public const string Name = "AppleAppStore";
     }
 
+    /// <summary>Google Play, by name.</summary>
     public static class GooglePlay
     {
         public const string Name = "GooglePlay";
     }
 
-    /// <summary>
-    /// A product's id in each store, by store name.
-    /// </summary>
+    /// <summary>A product's id in each store, by store name.</summary>
     public class IDs : IEnumerable<KeyValuePair<string, string>>
     {
         private readonly Dictionary<string, string> ids = new Dictionary<string, string>();
@@ -66,9 +67,7 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    /// <summary>
-    /// The one purchasing module here: the fake store.
-    /// </summary>
+    /// <summary>The one purchasing module here: the fake store.</summary>
     public class StandardPurchasingModule
     {
         public static StandardPurchasingModule Instance()
@@ -77,9 +76,7 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    /// <summary>
-    /// Collects the products to register with the store.
-    /// </summary>
+    /// <summary>Collects the products to register with the store.</summary>
     public class ConfigurationBuilder
     {
         internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
@@ -96,6 +93,7 @@ namespace UnityEngine.Purchasing
         }
     }
 
+    /// <summary>A product's id, in the game and in the store.</summary>
     public class ProductDefinition
     {
         public ProductDefinition(string id, string storeSpecificId)
@@ -109,9 +107,7 @@ namespace UnityEngine.Purchasing
         public string storeSpecificId { get; }
     }
 
-    /// <summary>
-    /// A store product; it holds a receipt only after a purchase a test paid for.
-    /// </summary>
+    /// <summary>A store product; it holds a receipt only after a purchase a test paid for.</summary>
     public class Product
     {
         internal Product(ProductDefinition definition)
@@ -141,6 +137,7 @@ namespace UnityEngine.Purchasing
         }
     }
 
+    /// <summary>The store's products.</summary>
     public class ProductCollection
     {
         internal ProductCollection(Product[] all)
@@ -156,6 +153,7 @@ namespace UnityEngine.Purchasing
         }
     }
 
+    /// <summary>A purchase to process.</summary>
     public class PurchaseEventArgs
     {
         internal PurchaseEventArgs(Product purchasedProduct)
@@ -166,9 +164,7 @@ namespace UnityEngine.Purchasing
         public Product purchasedProduct { get; }
     }
 
-    /// <summary>
-    /// What the game implements to hear from the store.
-    /// </summary>
+    /// <summary>What the game implements to hear from the store.</summary>
     public interface IStoreListener
     {
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
@@ -178,6 +174,7 @@ namespace UnityEngine.Purchasing
         void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason);
     }
 
+    /// <summary>The store as the game uses it.</summary>
     public interface IStoreController
     {
         ProductCollection products { get; }
@@ -187,21 +184,22 @@ namespace UnityEngine.Purchasing
         void ConfirmPendingPurchase(Product product);
     }
 
+    /// <summary>Hands out the store-specific extensions.</summary>
     public interface IExtensionProvider
     {
         T GetExtension<T>() where T : class;
     }
 
+    /// <summary>The App Store's extension.</summary>
     public interface IAppleExtensions
     {
         void RestoreTransactions(Action<bool> callback);
     }
 
+    /// <summary>Starts the store.</summary>
     public static class UnityPurchasing
     {
-        /// <summary>
-        /// Hands the listener a fake store holding the builder's products.
-        /// </summary>
+        /// <summary>Hands the listener a fake store holding the builder's products.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var store = new FakeStore(listener, builder.products.Select(d => new Product(d)).ToArray());
@@ -257,9 +255,7 @@ namespace UnityEngine.Purchasing
             this.listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
 
-        /// <summary>
-        /// Nothing is pending in the fake store.
-        /// </summary>
+        /// <summary>Nothing is pending in the fake store.</summary>
         public void ConfirmPendingPurchase(Product product)
         {
         }
@@ -269,18 +265,14 @@ namespace UnityEngine.Purchasing
             return this as T;
         }
 
-        /// <summary>
-        /// Nothing was ever bought here, so there is nothing to restore.
-        /// </summary>
+        /// <summary>Nothing was ever bought here, so there is nothing to restore.</summary>
         public void RestoreTransactions(Action<bool> callback)
         {
             callback(true);
         }
     }
 
-    /// <summary>
-    /// The product catalog of the editor; none is shipped here, so it is empty.
-    /// </summary>
+    /// <summary>The product catalog of the editor; none is shipped here, so it is empty.</summary>
     public class ProductCatalog
     {
         public ICollection<ProductCatalogItem> allProducts { get; } = new List<ProductCatalogItem>();
@@ -291,6 +283,7 @@ namespace UnityEngine.Purchasing
         }
     }
 
+    /// <summary>A product of the catalog.</summary>
     public class ProductCatalogItem
     {
     }

@@ -19,6 +19,7 @@ namespace UnityEngine
     {
         private static string dataFolder;
 
+        /// <summary>A listener of the log.</summary>
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         public static event LogCallback logMessageReceived;
