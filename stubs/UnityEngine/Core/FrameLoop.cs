@@ -185,35 +185,6 @@ namespace UnityEngine
             {
                 FrameLoop.Post(() => d(state));
             }
-
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (OnMainThread)
-                {
-                    d(state);
-                    return;
-                }
-                using (var done = new ManualResetEventSlim())
-                {
-                    FrameLoop.Post(() =>
-                    {
-                        try
-                        {
-                            d(state);
-                        }
-                        finally
-                        {
-                            done.Set();
-                        }
-                    });
-                    done.Wait();
-                }
-            }
-
-            public override SynchronizationContext CreateCopy()
-            {
-                return this;
-            }
         }
     }
 }
