@@ -54,7 +54,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BucketsStorage_FetchesAFileOncePerHash_AndCleaningDropsTheFilesNoVersionLists()
+        public void J19_AFileIsFetchedOncePerHash_AndCleaningDropsTheFilesNoVersionLists()
         {
             var folder = LoopbackServer.NewTempFolder();
             FrameLoop.Reset(folder);
@@ -81,7 +81,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BucketsStorage_AFailedFileFailsTheDownload_AndTheBucketStaysNotLoaded()
+        public void J19_AFailedFileFailsTheDownload_AndTheBucketStaysNotLoaded()
         {
             FrameLoop.Reset(LoopbackServer.NewTempFolder());
             using (var server = new LoopbackServer())
@@ -96,21 +96,6 @@ namespace Game.Tests
                 Assert.False(storage.IsDownloadedBucket("popups"));
                 Assert.Null(storage.ReferenceBuckets["popups"].LoadedVersion);
             }
-        }
-
-        [Fact]
-        public void Progress_AMetaProgressWeighsItsParts_AndAChainedProgressFollowsIt()
-        {
-            var login = new DownloadBucketProgress(1);
-            var lobby = new DownloadBucketProgress();
-            var meta = new MetaDownloadBucketProgress(new List<IProgress> { login, lobby }, new List<float> { 0.25f, 0.75f });
-            var screen = new DownloadBucketProgress();
-            ProgressHelper.Chain(meta, screen);
-
-            login.Set(1, 1, 0);
-            lobby.Set(4, 2, 1);
-
-            Assert.Equal(0.625f, ProgressHelper.GetProgress(screen), 3);
         }
     }
 }

@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The server sends some lottery tables as one CSV text inside the JSON reply; the fetcher's
+    /// J06: the server sends a room's lottery tables as CSV text inside the JSON reply; the fetcher's
     /// converter, set up as LoadingCanvas does, reads them into lists.
     /// </summary>
     public class CsvConverterTests
@@ -19,7 +19,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CsvConverter_ReadsACsvListFieldOfAServerReply()
+        public void J06_CsvConverter_ReadsACsvListFieldOfAServerReply()
         {
             var convertor = new JsonNetConvertor();
             var csvConverter = new CsvConverter();

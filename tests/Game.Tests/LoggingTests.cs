@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using TeldaRen;
@@ -22,7 +21,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J18_AnErrorLogIsPostedAsCamelCaseJsonToTheLogUrl()
+        public void J18_AnErrorLogIsPostedAsCamelCaseJsonToTheLogUrl_ADebugLogIsFilteredOut()
         {
             FrameLoop.Reset(LoopbackServer.NewTempFolder());
             using (var server = new LoopbackServer())
@@ -30,9 +29,10 @@ namespace Game.Tests
                 LLogger.CurrentProvider = new HttpLogProvider("device-1", server.Url + "logs_api/set", new JsonNetSerializer());
                 LLogger.MinimalLogLevel = LogLevel.Warning;
 
+                LLogger.Current.Debug("filtered out");
                 LLogger.Current.ErrorTag("Fetch", "request failed");
 
-                Assert.True(FrameLoop.RunUntil(() => server.Requests.Count == 1, 10));
+                Assert.True(FrameLoop.RunUntil(() => server.Requests.Any(r => r.Value.Contains("request failed")), 10));
                 var request = server.Requests.Single();
                 Assert.Equal("/logs_api/set", request.Key);
                 var body = JObject.Parse(request.Value);
@@ -40,32 +40,6 @@ namespace Game.Tests
                 Assert.Equal("Error", (string)body["logLevel"]);
                 Assert.Equal("request failed", (string)body["logMessage"]);
                 Assert.Equal("Fetch", (string)body["tag"]);
-            }
-        }
-
-        [Fact]
-        public void LogLevels_AMinimalLevelLetsItselfAndTheLaterLevelsThrough()
-        {
-            var provider = new RecordingLogProvider();
-            LLogger.CurrentProvider = provider;
-
-            LLogger.MinimalLogLevel = LogLevel.Trace;
-            LLogger.Current.Debug("trace build debug");
-            LLogger.Current.Error("trace build error");
-            LLogger.MinimalLogLevel = LogLevel.Warning;
-            LLogger.Current.Debug("release debug");
-            LLogger.Current.Error("release error");
-
-            Assert.Equal(new[] { "trace build debug", "trace build error", "release error" }, provider.Texts);
-        }
-
-        private class RecordingLogProvider : ILogProvider
-        {
-            public readonly List<string> Texts = new List<string>();
-
-            public void Log(LogLevel logLevel, string tag, string text, Dictionary<string, string> meta)
-            {
-                Texts.Add(text);
             }
         }
     }

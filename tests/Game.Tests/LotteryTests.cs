@@ -6,12 +6,12 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The server's probability tables are drawn as weighted lotteries (here a card's result).
+    /// J06: the server's probability tables are drawn as weighted lotteries (here a card's result).
     /// </summary>
     public class LotteryTests
     {
         [Fact]
-        public void CardResultLottery_DrawsByWeight_AndNeverAnExcludedOrWeightlessOption()
+        public void J06_CardResultLottery_DrawsByWeight_AndNeverAnExcludedOrWeightlessOption()
         {
             var options = new List<CardResultLotteryData>
             {

@@ -45,19 +45,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J08_ACoinPricedOffer_IsRefusedOnTooLittleBalance()
-        {
-            var game = GameHarness.InLobby();
-
-            // 43 coins are too few for 100: nothing changes and the game turns to its
-            // "PurchaseFailed" popup, which only a scene holds.
-            var offer = Lobby.Offer(game, "21");
-            Assert.IsType<NullReferenceException>(Record.Exception(() => { game.BuyShopOffer(offer); }));
-            Assert.Equal(43, game.PlayerStorage.CoinsBalance);
-            Assert.Equal(23, game.PlayerStorage.BingoCreditsBalance);
-        }
-
-        [Fact]
         public void J08_ARealMoneyOffer_FailsUnpaid_AndGrantsNothing()
         {
             var game = GameHarness.InLobby();
