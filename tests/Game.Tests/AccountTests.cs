@@ -26,9 +26,8 @@ namespace Game.Tests
             Assert.True(GameLogic.IsLogged);
             Assert.Equal("Player_Guest", game.AppFetcher.PlayerData.Nickname);
 
-            GameHarness.Restart();
             var server = new RecordingServer();
-            game = StartOn(server);
+            game = GameHarness.Restart(server);
             Assert.False(GameLogic.IsLogged);
             GameHarness.Run(game.AutoLogin());
             Assert.True(GameLogic.IsLogged);
@@ -72,7 +71,7 @@ namespace Game.Tests
             GameHarness.Run(game.AppFetcher.GetGameConfiguration());
             Assert.Equal(2, game.AppFetcher.GameConfiguration.Version);
 
-            var player = EnterLobby(game);
+            var player = GameHarness.EnterLobby(game).PlayerStorage;
             Assert.Equal(1, player.Level);
             Assert.Empty(player.BingoUnlockController.NewUnlockedItems);
             GainExperience(player, 150);
@@ -83,9 +82,8 @@ namespace Game.Tests
         [Fact]
         public void J14_AMessageToSupportIsSentWithTheDeviceData()
         {
-            GameHarness.NewDevice();
             var server = new RecordingServer();
-            var game = StartOn(server);
+            var game = GameHarness.NewDevice(server);
             GameHarness.Run(game.AppFetcher.RegisterGuest());
             GameHarness.Run(game.AppFetcher.ContactUs("player@example.com", "The ball was not called"));
 
@@ -101,12 +99,11 @@ namespace Game.Tests
         [Fact]
         public void J16_UnsyncedChangesAreSent_AndLevelUpsSurviveARestart()
         {
-            GameHarness.NewDevice();
             var server = new RecordingServer();
-            var game = StartOn(server);
+            var game = GameHarness.NewDevice(server);
             GameHarness.Run(game.AppFetcher.RegisterGuest());
             GameHarness.Run(game.AppFetcher.GetGameConfiguration());
-            var player = EnterLobby(game);
+            var player = GameHarness.EnterLobby(game).PlayerStorage;
             GameHarness.Run(player.Save());
             Assert.DoesNotContain(server.Requests, r => r.Url == "/players_api/set_data");
 
@@ -121,19 +118,7 @@ namespace Game.Tests
             game = GameHarness.Restart();
             GameHarness.Run(game.AutoLogin());
             GameHarness.Run(game.AppFetcher.GetGameConfiguration());
-            Assert.Equal(new[] { 2 }, EnterLobby(game).LevelController.LelelUpItems.Select(i => i.Level));
-        }
-
-        /// <summary>
-        /// What GoToLobby does with the configuration and the player before the lobby opens.
-        /// </summary>
-        private static PlayerStorage EnterLobby(GameLogic game)
-        {
-            Context.ContextLogic.GameConfiguration = game.AppFetcher.GameConfiguration;
-            game.PlayerStorage.ApplyGameConfiguration(game.AppFetcher.GameConfiguration);
-            game.PlayerStorage.ApplyPlayer(game.AppFetcher.PlayerData);
-            GameHarness.Run(game.PlayerStorage.Restore());
-            return game.PlayerStorage;
+            Assert.Equal(new[] { 2 }, GameHarness.EnterLobby(game).PlayerStorage.LevelController.LelelUpItems.Select(i => i.Level));
         }
 
         /// <summary>
@@ -144,17 +129,6 @@ namespace Game.Tests
         {
             player.LevelController.AddExperience(experience);
             player.NotifyStatsChanged();
-        }
-
-        /// <summary>
-        /// A new GameLogic on this device whose server is the given one.
-        /// </summary>
-        private static GameLogic StartOn(IFetcher server)
-        {
-            GameApp.Fetcher = server;
-            GameLogic.Instance = new GameLogic();
-            GameHarness.Run(GameLogic.Instance.Initialize());
-            return GameLogic.Instance;
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Linq;
 using Assets.Scripts.UI.Sound;
 using TalreBex.AssetsManagment;
 using UnityEngine;
-using UnityEngine.Audio;
 using Xunit;
 using AudioType = TalreBex.AssetsManagment.AudioType;
 
@@ -22,10 +21,7 @@ namespace Game.Tests
             FrameLoop.Reset(Path.Combine(folder, "device"));
             Directory.CreateDirectory(Path.Combine(folder, "Resources", "Sounds"));
             File.WriteAllBytes(Path.Combine(folder, "Resources", "Sounds", "LobbyBackground.mp3"), new byte[1]);
-            var host = new GameObject("AudioGlobalManager");
-            host.SetActive(false);
-            host.AddComponent<AudioGlobalManager>().AudioMixer = new AudioMixer("Background", "Voice", "Effect");
-            host.SetActive(true);
+            var host = GameHarness.SoundHost();
             var settings = new SoundSettings();
             settings.Get(SoundKeys.Lobby_LobbyBackground).Path = "Assets/Resources/Sounds/LobbyBackground.mp3";
             new GameObject("SoundManger").AddComponent<SoundManger>().SoundSettings = settings;

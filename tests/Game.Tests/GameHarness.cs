@@ -8,6 +8,7 @@ using Assets.Scripts.Game.Slot;
 using Context;
 using DeltaDNA;
 using TalreBex.AssetsManagment;
+using TalreBex.Fetcher;
 using TalreBex.UI.Canvas;
 using TeldaRen;
 using UnityEngine;
@@ -28,23 +29,24 @@ namespace Game.Tests
         /// <summary>
         /// A fresh device: empty data folder, engine reset, services initialised, a new GameLogic.
         /// </summary>
-        public static GameLogic NewDevice()
+        public static GameLogic NewDevice(IFetcher server = null)
         {
             foreach (var entry in Directory.GetFileSystemEntries(DeviceFolder))
             {
                 if (Directory.Exists(entry)) Directory.Delete(entry, true); else File.Delete(entry);
             }
-            return Restart();
+            return Restart(server);
         }
 
         /// <summary>
-        /// The app started again on the same device: the data folder is kept.
+        /// The app started again on the same device: the data folder is kept. The server is the
+        /// game's FakeFetcher unless another is given.
         /// </summary>
-        public static GameLogic Restart()
+        public static GameLogic Restart(IFetcher server = null)
         {
             FrameLoop.Reset(DeviceFolder);
             GameApp.Init(null, null);
-            GameApp.Fetcher = new FakeFetcher();
+            GameApp.Fetcher = server ?? new FakeFetcher();
             LLogger.CurrentProvider = new ConsoleLogProvider();
             LLogger.MinimalLogLevel = LogLevel.Warning;
             LLogger.Init();
@@ -60,22 +62,26 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A fresh device with a guest signed in and the configuration applied in
-        /// GameLogic.GoToLobby's order (its screens and bucket downloads aside), with what the
-        /// scenes hold that the services reach: the sound host with its mixer, and a screens
-        /// container showing the lobby.
+        /// A fresh device with a guest signed in and in the lobby, with what the scenes hold that
+        /// the services reach: the sound host, and a screens container showing the lobby.
         /// </summary>
         public static GameLogic InLobby()
         {
             var game = NewDevice();
-            var sound = new GameObject("AudioGlobalManager");
-            sound.SetActive(false);
-            sound.AddComponent<AudioGlobalManager>().AudioMixer = new AudioMixer("Background", "Voice", "Effect");
-            sound.SetActive(true);
+            SoundHost();
             new GameObject("ScreensContainer", typeof(RectTransform)).AddComponent<ScreensContainer>();
             ScreensContainer.Instance.PushScreen(new GameObject("Screen.Lobby", typeof(RectTransform)).AddComponent<BaseScreen>());
             Run(game.AppFetcher.RegisterGuest());
             Run(game.AppFetcher.GetGameConfiguration());
+            return EnterLobby(game);
+        }
+
+        /// <summary>
+        /// The configuration got applied in GameLogic.GoToLobby's order (its screens and bucket
+        /// downloads aside): slots, popups, context, the player restored, ads and billing.
+        /// </summary>
+        public static GameLogic EnterLobby(GameLogic game)
+        {
             Run(Slot.SetUp());
             var config = game.AppFetcher.GameConfiguration;
             game.PopupsManager = new PopupsManager(config.Popups, config.Triggers);
@@ -88,6 +94,18 @@ namespace Game.Tests
             Singleton<AdvertisementManager>.Instance.Init();
             Run(game.Payment.InitPayment());
             return game;
+        }
+
+        /// <summary>
+        /// The scene's sound host: AudioGlobalManager with its mixer's groups.
+        /// </summary>
+        public static GameObject SoundHost()
+        {
+            var sound = new GameObject("AudioGlobalManager");
+            sound.SetActive(false);
+            sound.AddComponent<AudioGlobalManager>().AudioMixer = new AudioMixer("Background", "Voice", "Effect");
+            sound.SetActive(true);
+            return sound;
         }
 
         /// <summary>
