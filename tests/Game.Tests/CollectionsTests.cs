@@ -24,8 +24,8 @@ namespace Game.Tests
         [Fact]
         public void J11_RoundItemsCompleteACollection_ThenSparesAreTradedAndRerolled()
         {
-            var game = GameHarness.InLobby();
-            var island = Island(game);
+            var game = BingoTests.EnterRoom();
+            var island = ContextLogic.IslandConfiguration;
             var collections = game.CollectionsController;
 
             // A round's reward, as GameResultPopup applies it.
@@ -63,8 +63,7 @@ namespace Game.Tests
         [Fact]
         public void J11_ATradeWhosePurchaseIsRefusedTakesNoSparesAndGrantsNothing()
         {
-            var game = GameHarness.InLobby();
-            Island(game);
+            var game = BingoTests.EnterRoom();
             var failed = WiredScene.Wired<PurchaseFailedPopup>("PurchaseFailed",
                 ("tryAgainButton", WiredScene.UI<Button>()), ("supportButton", WiredScene.UI<Button>()));
             WiredScene.Popups(WiredScene.Wired<PawnShopPopup>("Popup.PawnShop"), failed);
@@ -84,17 +83,6 @@ namespace Game.Tests
             Assert.Equal(3, game.CollectionsController.GetSpareCountByQuality(Common));
             Assert.Single(game.PlayerStorage.Collections);
             Assert.Equal(3, game.PlayerStorage.CoinsBalance);
-        }
-
-        /// <summary>
-        /// The first room of the lobby, with its collection (a common compass, a rare map) and
-        /// the collection's reward, as the room's popups read it.
-        /// </summary>
-        private static BingoConfigurationData Island(GameLogic game)
-        {
-            var island = GameHarness.Run(game.AppFetcher.GetBingoConfiguration(game.AppFetcher.GameConfiguration.BingoLobby[0].Alias));
-            ContextLogic.IslandConfiguration = island;
-            return island;
         }
 
         private static PopupConfiguration PawnShop(GameLogic game)
