@@ -7,7 +7,6 @@ using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels;
 using Assets.Scripts.Game.ApiModels.Data;
 using TalreBex.Fetcher;
-using TalreBex.Response;
 using Xunit;
 
 namespace Game.Tests

@@ -6,13 +6,11 @@ using Assets.Scripts.UI;
 using Assets.Scripts.UI.Dev;
 using Assets.Scripts.UI.Popups;
 using Assets.Scripts.Validator;
-using Context;
 using TalreBex.AssetsManagment;
 using TalreBex.UI;
 using TalreBex.UI.Canvas;
 using TeldaRen;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
 

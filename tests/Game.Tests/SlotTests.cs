@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Game;
-using Assets.Scripts.Game.ApiModels.Data;
 using Assets.Scripts.Game.Slot;
 using Context;
 using Slotmachine;

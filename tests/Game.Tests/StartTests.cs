@@ -7,7 +7,6 @@ using Assets.Scripts;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels.Data;
 using Assets.Scripts.Game.Models;
-using Assets.Scripts.UI;
 using TalreBex.AssetsManagment;
 using TalreBex.Fetcher;
 using TalreBex.UI.Canvas;
