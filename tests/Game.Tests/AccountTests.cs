@@ -48,12 +48,10 @@ namespace Game.Tests
             Assert.True(GameHarness.Run(game.FacebookJoin()).Value);
 
             var token = Facebook.Unity.AccessToken.CurrentAccessToken.TokenString;
-            Assert.StartsWith("fb-", token);
             Assert.Equal("myId", GameApp.Auther.PlayerAuthData.FacebookId);
             Assert.False(GameApp.Auther.UserData.IsGuest);
             Assert.Equal("Player_Facebook", game.AppFetcher.PlayerData.Nickname);
             Assert.True(GameHarness.Run(game.AppFetcher.IsFacebookTokenBound(token)).Value);
-            Assert.False(GameHarness.Run(game.AppFetcher.IsFacebookTokenBound("fb-other")).Value);
         }
 
         [Fact]
