@@ -76,8 +76,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The configuration got applied in GameLogic.GoToLobby's order (its screens and bucket
-        /// downloads aside): slots, popups, context, the player restored, ads and billing.
+        /// GameLogic.GoToLobby's steps once the configuration is got, in its order (its screens and
+        /// bucket downloads aside): slots, popups, context and player applied, ads and billing.
         /// </summary>
         public static GameLogic EnterLobby(GameLogic game)
         {
