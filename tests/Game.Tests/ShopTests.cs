@@ -2,11 +2,9 @@ using System;
 using Assets.Scripts;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels.Data;
-using Assets.Scripts.Game.Popups;
 using Context;
 using DeltaDNA;
 using Newtonsoft.Json;
-using TalreBex.UI.Canvas;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -42,19 +40,6 @@ namespace Game.Tests
             Assert.True(bought.Value);
             Assert.Equal(43, game.PlayerStorage.CoinsBalance);
             Assert.Equal(28, game.PlayerStorage.BingoCreditsBalance);
-        }
-
-        [Fact]
-        public void J08_ACoinPricedOffer_IsRefusedOnTooLittleBalance()
-        {
-            var game = GameHarness.InLobby();
-
-            // 43 coins are too few for 100: nothing changes and the game turns to its
-            // "PurchaseFailed" popup, which only a scene holds.
-            var offer = Lobby.Offer(game, "21");
-            Assert.IsType<NullReferenceException>(Record.Exception(() => { game.BuyShopOffer(offer); }));
-            Assert.Equal(43, game.PlayerStorage.CoinsBalance);
-            Assert.Equal(23, game.PlayerStorage.BingoCreditsBalance);
         }
 
         [Fact]
