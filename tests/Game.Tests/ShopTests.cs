@@ -2,11 +2,13 @@ using System;
 using Assets.Scripts;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels.Data;
+using Assets.Scripts.UI.Popups;
 using Context;
 using DeltaDNA;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.UI;
 using Xunit;
 using RewardItem = Assets.Scripts.Game.ApiModels.Data.RewardItem;
 
@@ -29,7 +31,7 @@ namespace Game.Tests
     public class ShopTests
     {
         [Fact]
-        public void J08_ACoinPricedOffer_DeductsItsPrice_AndGrantsItsReward()
+        public void J08_ACoinPricedOffer_DeductsItsPriceAndGrantsItsReward_AndIsRefusedOnTooLittleBalance()
         {
             var game = GameHarness.InLobby();
             game.PlayerStorage.ApplyReward(new RewardItem { Coins = 100 });
@@ -38,6 +40,18 @@ namespace Game.Tests
             var bought = GameHarness.Run(game.BuyShopOffer(Lobby.Offer(game, "21"), null, true));
 
             Assert.True(bought.Value);
+            Assert.Equal(43, game.PlayerStorage.CoinsBalance);
+            Assert.Equal(28, game.PlayerStorage.BingoCreditsBalance);
+
+            // A second one is refused on the 43 coins left: the "PurchaseFailed" popup shows and
+            // nothing changes.
+            var failed = WiredScene.Wired<PurchaseFailedPopup>("PurchaseFailed",
+                ("tryAgainButton", WiredScene.UI<Button>()), ("supportButton", WiredScene.UI<Button>()));
+            WiredScene.Popups(failed);
+            var refused = game.BuyShopOffer(Lobby.Offer(game, "21"), null, true);
+            Assert.True(FrameLoop.RunUntil(() => failed.gameObject.activeSelf, 5));
+            failed.OnCloseButtonPress();
+            Assert.False(GameHarness.Run(refused).Value);
             Assert.Equal(43, game.PlayerStorage.CoinsBalance);
             Assert.Equal(28, game.PlayerStorage.BingoCreditsBalance);
         }
