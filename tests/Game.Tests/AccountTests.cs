@@ -7,6 +7,8 @@ using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels;
 using Assets.Scripts.Game.ApiModels.Data;
 using TalreBex.Fetcher;
+using TalreBex.UI.Canvas;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -41,7 +43,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J04_AGuestJoinsFacebook_AndItsTokenIsThenBound()
+        public void J04_AGuestJoinsFacebook_AndAnotherGuestOnTheBoundTokenIsAskedToMerge()
         {
             var game = GameHarness.NewDevice();
             GameHarness.Run(game.AppFetcher.RegisterGuest());
@@ -52,6 +54,17 @@ namespace Game.Tests
             Assert.False(GameApp.Auther.UserData.IsGuest);
             Assert.Equal("Player_Facebook", game.AppFetcher.PlayerData.Nickname);
             Assert.True(GameHarness.Run(game.AppFetcher.IsFacebookTokenBound(token)).Value);
+
+            // Another guest on the token now bound is asked to merge; declining keeps the guest.
+            GameHarness.Run(game.AppFetcher.Logoff());
+            GameHarness.Run(game.AppFetcher.RegisterGuest());
+            var merge = WiredScene.Wired<BasePopup>("Popup.ConfirmAccountMerge");
+            WiredScene.Popups(merge);
+            var declined = game.ContinueFacebookRegistration(token);
+            Assert.True(FrameLoop.RunUntil(() => merge.ShowState == ShowStateType.Visible, 5));
+            merge.OnCancelButtonPress();
+            Assert.False(GameHarness.Run(declined).Value);
+            Assert.True(GameApp.Auther.UserData.IsGuest);
         }
 
         [Fact]

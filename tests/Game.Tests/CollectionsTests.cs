@@ -77,7 +77,7 @@ namespace Game.Tests
             typeof(PawnShopItem).GetField("currentOffer", hidden).SetValue(item, PawnShop(game).OfferList[0]);
             typeof(PawnShopItem).GetMethod("ExchangeCollectionOffer", hidden).Invoke(item, null);
 
-            Assert.True(FrameLoop.RunUntil(() => failed.gameObject.activeSelf, 5));
+            Assert.True(FrameLoop.RunUntil(() => failed.ShowState == ShowStateType.Visible, 5));
             failed.OnCloseButtonPress();
             FrameLoop.RunFor(1);
             Assert.Equal(3, game.CollectionsController.GetSpareCountByQuality(Common));

@@ -6,6 +6,7 @@ using Assets.Scripts.UI.Popups;
 using Context;
 using DeltaDNA;
 using Newtonsoft.Json;
+using TalreBex.UI.Canvas;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -49,7 +50,7 @@ namespace Game.Tests
                 ("tryAgainButton", WiredScene.UI<Button>()), ("supportButton", WiredScene.UI<Button>()));
             WiredScene.Popups(failed);
             var refused = game.BuyShopOffer(Lobby.Offer(game, "21"), null, true);
-            Assert.True(FrameLoop.RunUntil(() => failed.gameObject.activeSelf, 5));
+            Assert.True(FrameLoop.RunUntil(() => failed.ShowState == ShowStateType.Visible, 5));
             failed.OnCloseButtonPress();
             Assert.False(GameHarness.Run(refused).Value);
             Assert.Equal(43, game.PlayerStorage.CoinsBalance);
