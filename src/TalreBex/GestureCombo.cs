@@ -1,25 +1,9 @@
 using System.Collections.Generic;
+using TalreBex.UI.Sprite;
 using UnityEngine;
 
 namespace TalreBex
 {
-    /// <summary>
-    /// One swipe: how far the finger moved, in screen pixels, and when it went down and up, in
-    /// seconds of Time.time.
-    /// </summary>
-    public class GestureEventInfo
-    {
-        public enum EGestureType
-        {
-            /// <summary>Any direction.</summary>
-            Any
-        }
-
-        public float Length;
-        public float StartTime;
-        public float EndTime;
-    }
-
     /// <summary>
     /// A secret sequence of swipes. Init puts a recorder on an object, which notes the swipes made
     /// on the screen while that object is active; IsMatch tells whether the last swipes noted

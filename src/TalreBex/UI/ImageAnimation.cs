@@ -9,7 +9,7 @@ namespace TalreBex.UI
 {
     public class ImageAnimation : MonoBehaviour
     {
-        public List<Sprite> Sprites;
+        public List<UnityEngine.Sprite> Sprites;
 
         /// <summary>
         /// смена кадров происходит с задержкой

@@ -125,9 +125,9 @@ namespace Assets.Scripts.UI.Screens
         /// </summary>
         public static TalreBex.GestureCombo PassgGestureCombo =
             new TalreBex.GestureCombo(new List<TalreBex.GestureCombo.GestureItem>() {
-                new TalreBex.GestureCombo.GestureItem() { Direction = TalreBex.GestureEventInfo.EGestureType.Any, LengthMin = 0, LengthMax = int.MaxValue, DurationMin = 0, DurationMax = 200, DurationFromPreviousMin = 0, DurationFromPreviousMax = 500 },
-                new TalreBex.GestureCombo.GestureItem() { Direction = TalreBex.GestureEventInfo.EGestureType.Any, LengthMin = 0, LengthMax = int.MaxValue, DurationMin = 0, DurationMax = 200, DurationFromPreviousMin = 0, DurationFromPreviousMax = 500 },
-                new TalreBex.GestureCombo.GestureItem() { Direction = TalreBex.GestureEventInfo.EGestureType.Any, LengthMin = 0, LengthMax = int.MaxValue, DurationMin = 0, DurationMax = 200, DurationFromPreviousMin = 0, DurationFromPreviousMax = 500 },
+                new TalreBex.GestureCombo.GestureItem() { Direction = TalreBex.UI.Sprite.GestureEventInfo.EGestureType.Any, LengthMin = 0, LengthMax = int.MaxValue, DurationMin = 0, DurationMax = 200, DurationFromPreviousMin = 0, DurationFromPreviousMax = 500 },
+                new TalreBex.GestureCombo.GestureItem() { Direction = TalreBex.UI.Sprite.GestureEventInfo.EGestureType.Any, LengthMin = 0, LengthMax = int.MaxValue, DurationMin = 0, DurationMax = 200, DurationFromPreviousMin = 0, DurationFromPreviousMax = 500 },
+                new TalreBex.GestureCombo.GestureItem() { Direction = TalreBex.UI.Sprite.GestureEventInfo.EGestureType.Any, LengthMin = 0, LengthMax = int.MaxValue, DurationMin = 0, DurationMax = 200, DurationFromPreviousMin = 0, DurationFromPreviousMax = 500 },
             });
     }
 }
