@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels.Data;
 using DeltaDNA;
 using UnityEngine;
@@ -34,30 +35,29 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J20_AnAdIsShownByItsRules_AndAnAdOfferGrantsItsReward()
+        public void J20_OnThePhone_AdsAreAskedOfAdColony_NoneIsFilled_AndNothingIsGranted()
         {
-            var game = GameHarness.InLobby();
-            var ads = Singleton<AdvertisementManager>.Instance;
-            // Off mobile no AdColony ad is loaded, so a show is only recorded, by the rules.
-            var adOffer = new OfferItemConfiguration { AdvertisingOffer = true, Reward = new RewardItem { Coins = 25 } };
+            var log = new List<string>();
+            Application.LogCallback record = (text, stack, type) => log.Add(text);
+            Application.logMessageReceived += record;
+            try
+            {
+                var game = GameHarness.InLobby();
+                var ads = Singleton<AdvertisementManager>.Instance;
+                var adOffer = new OfferItemConfiguration { AdvertisingOffer = true, Reward = new RewardItem { Coins = 25 } };
 
-            Assert.False(ads.IsAdAvailable(AdvertisementTrigger.BoosterShop));
-            Assert.False(ads.IsAdAvailable(AdvertisementTrigger.Login));
-            Assert.True(ads.IsAdAvailable(AdvertisementTrigger.CoinShop));
+                Assert.False(ads.IsAdAvailable(AdvertisementTrigger.CoinShop));
+                Assert.False(GameHarness.Run(game.BuyShopOffer(adOffer, null, true, ShopPanelType.Coins)).Value);
+                Assert.False(GameHarness.Run(ads.AdTask(AdvertisementTrigger.FreeChestButton)).Value);
+                Assert.Equal(43, game.PlayerStorage.CoinsBalance);
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+            }
 
-            Assert.True(GameHarness.Run(game.BuyShopOffer(adOffer, null, true, ShopPanelType.Coins)).Value);
-            Assert.Equal(68, game.PlayerStorage.CoinsBalance);
-            Assert.False(GameHarness.Run(game.BuyShopOffer(adOffer, null, true, ShopPanelType.Coins)).Value);
-            Assert.False(GameHarness.Run(game.BuyShopOffer(adOffer, null, true)).Value);
-
-            // Two coin shop videos a day, ten minutes apart.
-            PopupTests.ServerClockAhead(600);
-            Assert.True(GameHarness.Run(ads.AdTask(AdvertisementTrigger.CoinShop)).Value);
-            PopupTests.ServerClockAhead(600);
-            Assert.False(ads.IsAdAvailable(AdvertisementTrigger.CoinShop));
-            PopupTests.ServerClockAhead(24 * 3600);
-            Assert.True(ads.IsAdAvailable(AdvertisementTrigger.CoinShop));
-            Assert.Equal(68, game.PlayerStorage.CoinsBalance);
+            Assert.Contains("AdColony configured for " + GameApp.AdColonyAndroidAppID, log);
+            Assert.Contains("AdColony has no ad for zone " + GameApp.AdColonyAndroidVideoZoneID, log);
         }
     }
 }

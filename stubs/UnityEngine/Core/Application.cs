@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine's Application and RuntimePlatform (the engine is not here): a desktop
-// player whose data folders the host or a test chooses; Quit stops the frame loop.
+// Stand-in for UnityEngine's Application and RuntimePlatform (the engine is not here): an Android
+// player, the phone the game is built for, whose data folders the host or a test chooses; Quit
+// stops the frame loop.
 using System.IO;
 
 namespace UnityEngine
@@ -10,7 +11,6 @@ namespace UnityEngine
         OSXPlayer = 1,
         IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
         WebGLPlayer = 17
     }
 
@@ -26,7 +26,7 @@ namespace UnityEngine
 
         public static RuntimePlatform platform
         {
-            get { return RuntimePlatform.LinuxPlayer; }
+            get { return RuntimePlatform.Android; }
         }
 
         public static bool isEditor
