@@ -125,6 +125,16 @@ namespace Game.Tests
             Assert.NotEmpty(game.PlayerStorage.Collections);
             Assert.True(game.PlayerStorage.Level > 1);
             Assert.NotEmpty(game.PlayerStorage.LevelController.LelelUpItems);
+
+            // GameLogic.GoToLevelUps: each level reached brings its chest, which LevelUpPopup
+            // applies.
+            coins = game.PlayerStorage.CoinsBalance;
+            foreach (var levelUp in game.PlayerStorage.LevelController.LelelUpItems)
+            {
+                var levelChest = ContextLogic.GetTreasureChestResultByLevel(levelUp.Level);
+                game.PlayerStorage.ApplyReward(ContextLogic.GetRewardItemFromTreasureChest(levelChest.Rewards));
+            }
+            Assert.True(game.PlayerStorage.CoinsBalance > coins);
         }
 
         internal static IEnumerable<(BingoRoundLogic.CardCell Cell, int R, int C)> Cells(BingoRoundLogic.Card card)

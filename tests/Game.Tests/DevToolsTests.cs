@@ -5,6 +5,7 @@ using Assets.Scripts;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Dev;
 using Assets.Scripts.UI.Popups;
+using Assets.Scripts.UI.Sound;
 using Assets.Scripts.Validator;
 using TalreBex.AssetsManagment;
 using TalreBex.UI;
@@ -171,6 +172,17 @@ namespace Game.Tests
                 popup.transform.SetParent(container.transform);
             }
             FrameLoop.Step();
+        }
+
+        /// <summary>The scene's SoundManger, each sound key bound to its file under Resources/Sounds.</summary>
+        public static void Sounds()
+        {
+            var settings = new SoundSettings();
+            foreach (var binding in settings.DataList)
+            {
+                binding.Path = "Assets/Resources/Sounds/" + binding.Name + ".mp3";
+            }
+            new GameObject("SoundManger").AddComponent<SoundManger>().SoundSettings = settings;
         }
 
         private static FieldInfo Field(Type type, string name)

@@ -1,9 +1,15 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Assets.Scripts;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.ApiModels;
+using Assets.Scripts.Game.ApiModels.Data;
+using Assets.Scripts.UI.Popups;
+using TalreBex.UI.Canvas;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -49,6 +55,45 @@ namespace Game.Tests
 
             // A trigger the configuration lacks opens nothing.
             Assert.False(GameHarness.Run(game.PopupsManager.OpenPopups("backToLobby")).Value);
+        }
+
+        [Fact]
+        public void J12_TheStarterPacksBuyAction_ReachesItsOffer_AndThePurchaseFailsUnpaid()
+        {
+            var game = GameHarness.InLobby();
+            WiredScene.Sounds();
+            var widget = WiredScene.UI<OfferButton>();
+            var pack = WiredScene.Wired<BaseConfigurablePopup>("StarterPack", ("type", "starter_pack"), ("offerWidgets", new BaseOfferWidget[] { widget }));
+            var failed = WiredScene.Wired<PurchaseFailedPopup>("PurchaseFailed",
+                ("tryAgainButton", WiredScene.UI<Button>()), ("supportButton", WiredScene.UI<Button>()));
+            WiredScene.Popups(pack, failed, WiredScene.Wired<DejavuPopup>("Popup.Dejavu"),
+                WiredScene.Wired<WhoopsiePopup>("Popup.Whoopsie"), WiredScene.Wired<ChaChingPopup>("Popup.Chaching"));
+
+            var opening = game.PopupsManager.OpenPopups("login");
+            Assert.True(FrameLoop.RunUntil(() => pack.ShowState == ShowStateType.Visible, 5));
+            Assert.Equal("101", widget.Offer.BundleId);
+            widget.Press();
+            Assert.True(FrameLoop.RunUntil(() => failed.ShowState == ShowStateType.Visible, 5));
+            failed.OnCloseButtonPress();
+
+            Assert.False(GameHarness.Run(opening).Value);
+            Assert.Equal(2, ((FakeFetcher)GameApp.Fetcher).PaymentStatuses[1]);
+            Assert.Equal(43, game.PlayerStorage.CoinsBalance);
+        }
+
+        /// <summary>
+        /// A popup prefab's offer widget: its button runs the popup's buy handler.
+        /// </summary>
+        internal class OfferButton : BaseOfferWidget
+        {
+            public OfferItemConfiguration Offer;
+            public Action Press;
+
+            public override void Init(OfferItemConfiguration offer, Action closeAction)
+            {
+                Offer = offer;
+                Press = closeAction;
+            }
         }
 
         /// <summary>

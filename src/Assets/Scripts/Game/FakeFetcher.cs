@@ -166,6 +166,7 @@ namespace Assets.Scripts.Game
                                     {
                                         new OfferItemConfiguration
                                         {
+                                            OfferId = 101,
                                             Title = "Starter pack",
                                             PriceText = "1.99",
                                             BundleId = "101",
@@ -181,7 +182,8 @@ namespace Assets.Scripts.Game
                                         new ActionItem
                                         {
                                             ButtonText = "Buy",
-                                            ActionName = "buy"
+                                            ActionName = "buy",
+                                            ActionParameter = "101"
                                         }
                                     }
                                 },
@@ -710,6 +712,14 @@ namespace Assets.Scripts.Game
                                 },
                                 new BonusConfigItem
                                 {
+                                    Name = "facebook",
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 10
+                                    }
+                                },
+                                new BonusConfigItem
+                                {
                                     Name = "daily1",
                                     Reward = new RewardItem
                                     {
@@ -907,6 +917,46 @@ namespace Assets.Scripts.Game
                                 new Context.BoostersByGoldenBag.BoostersByGoldenBagLotteryData { booster_name = BoostersKeys.Keys[2], chance_to_earn = 0.3 },
                                 new Context.BoostersByGoldenBag.BoostersByGoldenBagLotteryData { booster_name = BoostersKeys.Keys[4], chance_to_earn = 0.2 },
                                 new Context.BoostersByGoldenBag.BoostersByGoldenBagLotteryData { booster_name = BoostersKeys.Keys[3], chance_to_earn = 0.1 }
+                            },
+                            // The hourly bonus and level-up chests are drawn from this config.
+                            ChestConfig = ChestConfig(),
+                            // Each level of LevelsConfigurations brings a better chest.
+                            RewardByLevel = new List<Context.RewardByLevel.RewardByLevelData>
+                            {
+                                new Context.RewardByLevel.RewardByLevelData { level = 1, reward = new List<Context.RewardByLevel.RewardByLevelItem> { new Context.RewardByLevel.RewardByLevelItem { treasure_chest_type = "wooden" } } },
+                                new Context.RewardByLevel.RewardByLevelData { level = 2, reward = new List<Context.RewardByLevel.RewardByLevelItem> { new Context.RewardByLevel.RewardByLevelItem { treasure_chest_type = "bronze" } } },
+                                new Context.RewardByLevel.RewardByLevelData { level = 3, reward = new List<Context.RewardByLevel.RewardByLevelItem> { new Context.RewardByLevel.RewardByLevelItem { treasure_chest_type = "silver" } } },
+                                new Context.RewardByLevel.RewardByLevelData { level = 4, reward = new List<Context.RewardByLevel.RewardByLevelItem> { new Context.RewardByLevel.RewardByLevelItem { treasure_chest_type = "gold" } } },
+                                new Context.RewardByLevel.RewardByLevelData { level = 5, reward = new List<Context.RewardByLevel.RewardByLevelItem> { new Context.RewardByLevel.RewardByLevelItem { treasure_chest_type = "rainbow" } } }
+                            },
+                            // Promo codes of push and deep links; get_freebie_data hands each
+                            // one out once.
+                            FreebiesData = new List<FreebieConfigType>
+                            {
+                                new FreebieConfigType
+                                {
+                                    PromoCode = "welcome_coins",
+                                    GiftName = "Welcome coins",
+                                    GiftType = "coins",
+                                    IsActive = true,
+                                    MaxUsages = 1,
+                                    Reward = new RewardItem
+                                    {
+                                        Coins = 100
+                                    }
+                                },
+                                new FreebieConfigType
+                                {
+                                    PromoCode = "welcome_credits",
+                                    GiftName = "Welcome credits",
+                                    GiftType = "bingoCredits",
+                                    IsActive = true,
+                                    MaxUsages = 1,
+                                    Reward = new RewardItem
+                                    {
+                                        BingoCredits = 10
+                                    }
+                                }
                             }
                         }
                     } as TOutput;
@@ -1584,31 +1634,7 @@ namespace Assets.Scripts.Game
                             },
                             // Granted once, when every item of the collection is owned.
                             CollectionReward = new RewardItem { Coins = 500 },
-                            ChestConfig = new Context.TreasureChest.ChestConfigData
-                            {
-                                // Every chest type of ChestTypeLottery pays coins and a common
-                                // collection item; better chests pay more coins.
-                                ChestTypeConfig = new List<Context.TreasureChest.ChestTypeConfigData>
-                                {
-                                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "wooden", quality = "wooden", chest_value_from = 1, chest_value_to = 1, reward = new List<string> { "coins", "collections" } },
-                                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "bronze", quality = "bronze", chest_value_from = 2, chest_value_to = 2, reward = new List<string> { "coins", "collections" } },
-                                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "silver", quality = "silver", chest_value_from = 3, chest_value_to = 3, reward = new List<string> { "coins", "collections" } },
-                                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "gold", quality = "gold", chest_value_from = 4, chest_value_to = 4, reward = new List<string> { "coins", "collections" } },
-                                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "rainbow", quality = "rainbow", chest_value_from = 5, chest_value_to = 5, reward = new List<string> { "coins", "collections" } }
-                                },
-                                ChestRewardsLottery = new Dictionary<string, List<Context.TreasureChest.TreasureChestRewardStepData>>
-                                {
-                                    {"coins", new List<Context.TreasureChest.TreasureChestRewardStepData>
-                                    {
-                                        new Context.TreasureChest.TreasureChestRewardStepData { value = 1, probability = 1, reward = new List<Context.TreasureChest.RewardData> { new Context.TreasureChest.RewardData { type = "coins", value_from = 10, value_to = 20 } } },
-                                        new Context.TreasureChest.TreasureChestRewardStepData { value = 3, probability = 1, reward = new List<Context.TreasureChest.RewardData> { new Context.TreasureChest.RewardData { type = "coins", value_from = 50, value_to = 100 } } }
-                                    }},
-                                    {"collections", new List<Context.TreasureChest.TreasureChestRewardStepData>
-                                    {
-                                        new Context.TreasureChest.TreasureChestRewardStepData { value = 0, probability = 1, reward = new List<Context.TreasureChest.RewardData> { new Context.TreasureChest.RewardData { type = "common_quality_collection", value_from = 1, value_to = 1 } } }
-                                    }}
-                                }
-                            }
+                            ChestConfig = ChestConfig()
                         }
                     } as TOutput;
                 });
@@ -2082,6 +2108,39 @@ namespace Assets.Scripts.Game
         /// The last status sent to /payments_api/update_status for each payment request id.
         /// </summary>
         public readonly Dictionary<int, int> PaymentStatuses = new Dictionary<int, int>();
+
+        /// <summary>
+        /// The chest config that the game configuration serves for every chest, and the island's
+        /// configuration for its rounds.
+        /// </summary>
+        static Context.TreasureChest.ChestConfigData ChestConfig()
+        {
+            return new Context.TreasureChest.ChestConfigData
+            {
+                // Every chest type of ChestTypeLottery pays coins and a common collection item;
+                // better chests pay more coins.
+                ChestTypeConfig = new List<Context.TreasureChest.ChestTypeConfigData>
+                {
+                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "wooden", quality = "wooden", chest_value_from = 1, chest_value_to = 1, reward = new List<string> { "coins", "collections" } },
+                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "bronze", quality = "bronze", chest_value_from = 2, chest_value_to = 2, reward = new List<string> { "coins", "collections" } },
+                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "silver", quality = "silver", chest_value_from = 3, chest_value_to = 3, reward = new List<string> { "coins", "collections" } },
+                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "gold", quality = "gold", chest_value_from = 4, chest_value_to = 4, reward = new List<string> { "coins", "collections" } },
+                    new Context.TreasureChest.ChestTypeConfigData { chest_type = "rainbow", quality = "rainbow", chest_value_from = 5, chest_value_to = 5, reward = new List<string> { "coins", "collections" } }
+                },
+                ChestRewardsLottery = new Dictionary<string, List<Context.TreasureChest.TreasureChestRewardStepData>>
+                {
+                    {"coins", new List<Context.TreasureChest.TreasureChestRewardStepData>
+                    {
+                        new Context.TreasureChest.TreasureChestRewardStepData { value = 1, probability = 1, reward = new List<Context.TreasureChest.RewardData> { new Context.TreasureChest.RewardData { type = "coins", value_from = 10, value_to = 20 } } },
+                        new Context.TreasureChest.TreasureChestRewardStepData { value = 3, probability = 1, reward = new List<Context.TreasureChest.RewardData> { new Context.TreasureChest.RewardData { type = "coins", value_from = 50, value_to = 100 } } }
+                    }},
+                    {"collections", new List<Context.TreasureChest.TreasureChestRewardStepData>
+                    {
+                        new Context.TreasureChest.TreasureChestRewardStepData { value = 0, probability = 1, reward = new List<Context.TreasureChest.RewardData> { new Context.TreasureChest.RewardData { type = "common_quality_collection", value_from = 1, value_to = 1 } } }
+                    }}
+                }
+            };
+        }
 
         /// <summary>
         /// Wraps a builder so that calling the result first blocks the current thread for the given
