@@ -94,6 +94,10 @@ namespace Bingo
                     placeCards[place] = playerCards[i];
                 }
             }
+            boosterGenerate = new BingoBoosterGenerate(round, generateResult, Patterns, restrictions, config.CardResults, playerCards, activeAffects,
+                bingoReadyInEachBall, lastWinBallNumber, context.DaubsPerBoosterSpawn, context.CooldownBallCalls, context.AntiCooldownBallCalls);
+            // The bonus spots are spread once the scripted boosters are planned: the planner takes
+            // a cell with a spot as daubed, though its ball is still to come.
             foreach (string spotType in context.GetBonusSpotSpawn(config.PlayerCardCount))
             {
                 Card card = TalreBex.Helpers.Randoms.GetRandomOption(playerCards, c => true, c => 1);
@@ -103,8 +107,6 @@ namespace Bingo
                     card.Cells[position.RowIndex, position.ColumnIndex].SpotType = spotType;
                 }
             }
-            boosterGenerate = new BingoBoosterGenerate(round, generateResult, Patterns, restrictions, config.CardResults, playerCards, activeAffects,
-                bingoReadyInEachBall, lastWinBallNumber, context.DaubsPerBoosterSpawn, context.CooldownBallCalls, context.AntiCooldownBallCalls);
         }
 
         public int CallsIntervalMilliseconds { get; private set; }
