@@ -1,10 +1,8 @@
-using System.Collections.Generic;
 using Assets.Scripts.Game;
 using Assets.Scripts.UI.Lobby;
 using Assets.Scripts.UI.Popups;
 using Context;
 using DeltaDNA;
-using TalreBex.UI;
 using TalreBex.UI.Canvas;
 using UnityEngine;
 using Xunit;
@@ -58,9 +56,8 @@ namespace Game.Tests
         {
             var game = GameHarness.InLobby();
             WiredScene.Sounds();
-            var amount = WiredScene.Wired<ImageText2>("Amount", ("symbolMapAsset", new SymbolMapAsset { Symbols = new List<SymbolBinding>() }));
             var chaChing = WiredScene.Wired<ChaChingPopup>("Popup.Chaching",
-                ("coinsRewardWidget", WiredScene.Wired<RewardPopupWidget>("Coins", ("currencyText", amount))),
+                ("coinsRewardWidget", WiredScene.Wired<RewardPopupWidget>("Coins", ("currencyText", WiredScene.Digits()))),
                 ("bcRewardWidget", WiredScene.UI<RewardPopupWidget>()), ("boostersRewardWidget", WiredScene.UI<RewardPopupWidget>()));
             var dejavu = WiredScene.Wired<DejavuPopup>("Popup.Dejavu");
             WiredScene.Popups(chaChing, dejavu);

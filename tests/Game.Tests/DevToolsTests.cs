@@ -185,6 +185,12 @@ namespace Game.Tests
             new GameObject("SoundManger").AddComponent<SoundManger>().SoundSettings = settings;
         }
 
+        /// <summary>An amount drawn in glyphs; with no glyphs bound each digit is a blank.</summary>
+        public static ImageText2 Digits()
+        {
+            return Wired<ImageText2>("Amount", ("symbolMapAsset", new SymbolMapAsset { Symbols = new List<SymbolBinding>() }));
+        }
+
         private static FieldInfo Field(Type type, string name)
         {
             for (; type != null; type = type.BaseType)

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -62,7 +61,14 @@ namespace Game.Tests
         {
             var game = GameHarness.InLobby();
             WiredScene.Sounds();
-            var widget = WiredScene.UI<OfferButton>();
+            var priceNew = WiredScene.UI<Text>();
+            var coinsView = WiredScene.UI<LayoutElement>();
+            var widget = WiredScene.Wired<StarterPackOfferWidget>("StarterPackOffer",
+                ("oldTextGo", new GameObject("OldText")), ("priceCoinGo", new GameObject("PriceCoin")),
+                ("newPriceRt", WiredScene.UI<Image>().rectTransform), ("priceWas", WiredScene.UI<Text>()), ("priceNew", priceNew),
+                ("coinsImageText", WiredScene.Digits()), ("bingoCreditsImageText", WiredScene.Digits()), ("coinsView", coinsView),
+                ("bingoCreditsView", WiredScene.UI<LayoutElement>()), ("boostersView", WiredScene.UI<LayoutElement>()),
+                ("daubAlertView", WiredScene.UI<LayoutElement>()), ("horizontalLayoutGroup", WiredScene.UI<HorizontalLayoutGroup>()));
             var pack = WiredScene.Wired<BaseConfigurablePopup>("StarterPack", ("type", "starter_pack"), ("offerWidgets", new BaseOfferWidget[] { widget }));
             var failed = WiredScene.Wired<PurchaseFailedPopup>("PurchaseFailed",
                 ("tryAgainButton", WiredScene.UI<Button>()), ("supportButton", WiredScene.UI<Button>()));
@@ -71,29 +77,15 @@ namespace Game.Tests
 
             var opening = game.PopupsManager.OpenPopups("login");
             Assert.True(FrameLoop.RunUntil(() => pack.ShowState == ShowStateType.Visible, 5));
-            Assert.Equal("101", widget.Offer.BundleId);
-            widget.Press();
+            Assert.Equal("1.99", priceNew.text);
+            Assert.True(coinsView.gameObject.activeSelf);
+            widget.OnBuyButtonPressed();
             Assert.True(FrameLoop.RunUntil(() => failed.ShowState == ShowStateType.Visible, 5));
             failed.OnCloseButtonPress();
 
             Assert.False(GameHarness.Run(opening).Value);
             Assert.Equal(2, ((FakeFetcher)GameApp.Fetcher).PaymentStatuses[1]);
             Assert.Equal(43, game.PlayerStorage.CoinsBalance);
-        }
-
-        /// <summary>
-        /// A popup prefab's offer widget: its button runs the popup's buy handler.
-        /// </summary>
-        internal class OfferButton : BaseOfferWidget
-        {
-            public OfferItemConfiguration Offer;
-            public Action Press;
-
-            public override void Init(OfferItemConfiguration offer, Action closeAction)
-            {
-                Offer = offer;
-                Press = closeAction;
-            }
         }
 
         /// <summary>

@@ -168,6 +168,7 @@ namespace Assets.Scripts.Game
                                         {
                                             OfferId = 101,
                                             Title = "Starter pack",
+                                            OldPriceText = "4.99",
                                             PriceText = "1.99",
                                             BundleId = "101",
                                             Reward = new RewardItem
