@@ -77,7 +77,7 @@ namespace DG.Tweening
         {
             foreach (var tween in tweens.Where(t => t.target == target).ToList())
             {
-                tween.Kill(complete);
+                tween.KillTween(complete);
             }
         }
 
@@ -280,12 +280,12 @@ namespace DG.Tweening
                 if (parent == null)
                 {
                     isPlaying = false;
-                    Kill(false);
+                    KillTween(false);
                 }
             }
         }
 
-        public void Kill(bool complete = false)
+        internal void KillTween(bool complete)
         {
             if (!active || parent != null)
             {

@@ -84,6 +84,15 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>Kills the tween; a null one is let be, as DOTween's safe mode does.</summary>
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t != null)
+            {
+                t.KillTween(complete);
+            }
+        }
+
         /// <summary>Plays a paused tween (new tweens already play).</summary>
         public static T Play<T>(this T t) where T : Tween
         {

@@ -1,13 +1,16 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using Assets.Scripts;
 using Assets.Scripts.Game.ApiModels.Data;
 using Assets.Scripts.UI.Popups;
 using ContextLogic = Context.ContextLogic;
 using Context.Collections;
+using TalreBex.BucketStorageUI;
 using TalreBex.UI.Canvas;
 using UnityEngine;
 using UnityEngine.UI;
+using UnitySWF.SWF;
 using Xunit;
 
 namespace Game.Tests
@@ -41,23 +44,94 @@ namespace Game.Tests
             Assert.Equal(43 + 500, game.PlayerStorage.CoinsBalance);
             Assert.True(game.PlayerStorage.HasPlayerCollectedCollectionCompleteReward(island.Alias));
 
-            // The pawn shop's first trade (3 common spares and 10 coins for a rare item), as
-            // PawnShopItem.ExchangeCollectionOffer and PawnShopPanel.AddItem run it.
-            var trade = PawnShop(game).OfferList[0];
-            Assert.True(GameHarness.Run(game.BuyShopOffer(trade, null, true)));
-            collections.DecreaseSpareCollections(trade.PawnShopGetPayItemQuality(), trade.PawnShopGetPayItemValue());
-            var got = new List<CollectionsSpawnProbabilityData>
+            // The pawn shop's first trade (3 common spares and 10 coins for a rare item), pressed on
+            // its row. The item's "_big" image is already stored, as the CDN would deliver it.
+            var image = island.Resources.Find(r => r.Name == "collection_map_big");
+            var file = Path.Combine(Application.persistentDataPath, GameLogic.BucketsStorage.GetPath(image));
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllBytes(file, new byte[] { 0x89, 0x50, 0x4E, 0x47, 13, 10, 26, 10, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 8, 0, 0, 0, 8 });
+            WiredScene.Sounds();
+            var slots = new PawnShopPanelItem[5];
+            for (int i = 0; i < slots.Length; i++)
             {
-                collections.GetRandomItemByQuality(island.CollectionsSpawnProbability, trade.PawnShopGetRecieveItemQuality())
-            };
-            collections.AddCollectionItemsList(got);
+                slots[i] = Slot();
+            }
+            var reroll = WiredScene.UI<Button>();
+            reroll.image = WiredScene.UI<Image>();
+            var collect = WiredScene.UI<Button>();
+            collect.image = WiredScene.UI<Image>();
+            var panel = WiredScene.Wired<PawnShopPanel>("PawnShopPanel",
+                ("bg", WiredScene.UI<Image>()), ("glow", WiredScene.UI<Image>()), ("ray", WiredScene.UI<Image>()),
+                ("joe", WiredScene.UI<Image>()), ("joeGotYou", WiredScene.UI<Image>()), ("items", slots),
+                ("allItems", WiredScene.UI<RectTransform>()), ("rerollButton", reroll), ("collectButton", collect),
+                ("rerollPrice", WiredScene.UI<Text>()), ("rerollPriceHolder", WiredScene.UI<RectTransform>()),
+                ("freePriceHolder", WiredScene.UI<RectTransform>()), ("globalCg", WiredScene.UI<CanvasGroup>()),
+                ("bubbleAnimations", new List<AnimationPlayer>()), ("collectionButton", WiredScene.UI<AnimationPlayer>()),
+                ("collectionButtonRt", WiredScene.UI<RectTransform>()));
+            var complete = WiredScene.Wired<BasePopup>("PurchaseComplete");
+            WiredScene.Popups(WiredScene.Wired<PawnShopPopup>("Popup.PawnShop"), complete);
+            var row = WiredScene.Wired<PawnShopItem>("Trade", ("giveImgs", Images(3)), ("getImgs", Images(3)),
+                ("giveAmount", WiredScene.UI<Text>()), ("getAmount", WiredScene.UI<Text>()), ("coinsPriceText", WiredScene.UI<Text>()),
+                ("realMoneyPriceText", WiredScene.UI<Text>()), ("bingoCreditsPriceText", WiredScene.UI<Text>()),
+                ("freePriceView", WiredScene.UI<RectTransform>()), ("coinsPriceView", WiredScene.UI<RectTransform>()),
+                ("realMoneyPriceView", WiredScene.UI<RectTransform>()), ("bingoCreditsPriceView", WiredScene.UI<RectTransform>()),
+                ("backgroundBucketImage", WiredScene.UI<Image>().gameObject.AddComponent<BucketImage>()));
+            row.Init(PawnShop(game).OfferList[0], 3, 0, 0, "pawn_shop");
+            row.OnExchangeButton();
+            var shown = Field<Text>(slots[0], "itemName");
+            Assert.True(FrameLoop.RunUntil(() => shown.text == "map", 5));
+            Assert.False(slots[1].gameObject.activeSelf);
+            Assert.Equal(8, Field<Image>(slots[0], "itemImage").sprite.texture.width);
             Assert.Equal(533, game.PlayerStorage.CoinsBalance);
             Assert.Equal(0, collections.GetSpareCountByQuality(Common));
             Assert.Equal(2, collections.GetCollectionAmount("collection_map"));
 
-            // A reroll, as PawnShopPanel.OnRerollButton runs it: the items shown go back first.
-            collections.DecreaseCollectionsAmount(got);
+            // The item is tapped to reveal it, then the reroll (the first is free, its purchase
+            // confirmed) puts it back for a new rare item.
+            var tap = Field<Button>(slots[0], "tapButton");
+            Assert.True(FrameLoop.RunUntil(() => tap.interactable, 10));
+            slots[0].OnTap();
+            Assert.True(FrameLoop.RunUntil(() => reroll.interactable, 5));
+            shown.text = null;
+            panel.OnRerollButton();
             Assert.Equal(1, collections.GetCollectionAmount("collection_map"));
+            Assert.True(FrameLoop.RunUntil(() => complete.ShowState == ShowStateType.Visible, 5));
+            complete.OnCloseButtonPress();
+            Assert.True(FrameLoop.RunUntil(() => shown.text == "map", 10));
+            Assert.Equal(2, collections.GetCollectionAmount("collection_map"));
+            Assert.Equal(533, game.PlayerStorage.CoinsBalance);
+        }
+
+        /// <summary>One of the panel's item slots, as the scene holds it.</summary>
+        private static PawnShopPanelItem Slot()
+        {
+            var slot = WiredScene.Wired<PawnShopPanelItem>("Slot", ("bubbles", new Sprite[3]), ("retrades", new Sprite[3]),
+                ("beforeTaps", new Sprite[3]), ("tapToReveals", new Sprite[3]), ("textColors", new Color[3]),
+                ("itemImage", WiredScene.UI<Image>()), ("newRibbonImage", WiredScene.UI<Image>()), ("bubble", WiredScene.UI<Image>()),
+                ("reTradeBubble", WiredScene.UI<Image>()), ("beforeTapBubble", WiredScene.UI<Image>()),
+                ("tapToReveal", WiredScene.UI<Image>()), ("newRibbon", WiredScene.UI<RectTransform>()),
+                ("glowAnimationPlayer", WiredScene.UI<AnimationPlayer>()), ("tapToRevealAnimation", WiredScene.UI<AnimationPlayer>()),
+                ("appearAnimation", WiredScene.UI<AnimationPlayer>()), ("dissapearAnimation", WiredScene.UI<AnimationPlayer>()),
+                ("animatedObjectRt", WiredScene.UI<RectTransform>()), ("itemName", WiredScene.UI<Text>()),
+                ("islandName", WiredScene.UI<Text>()), ("tapButton", WiredScene.UI<Button>()), ("cg", WiredScene.UI<CanvasGroup>()),
+                ("animatedObjectCg", WiredScene.UI<CanvasGroup>()));
+            typeof(PawnShopPanelItem).GetField("thisRt", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(slot, slot.transform);
+            return slot;
+        }
+
+        private static Image[] Images(int count)
+        {
+            var images = new Image[count];
+            for (int i = 0; i < count; i++)
+            {
+                images[i] = WiredScene.UI<Image>();
+            }
+            return images;
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
         [Fact]

@@ -55,6 +55,7 @@ namespace Game.Tests
             Run(GameApp.NotificationSettings.Init());
             Run(GameApp.Auther.Init());
             GameLogic.BucketsStorage = new TalreBex.Storage.BucketsStorage("bi2", null);
+            TalreBex.BucketStorageUI.BucketStorageManager.Instance.Init(GameLogic.BucketsStorage);
             GameLogic.Instance = new GameLogic();
             Run(GameLogic.Instance.Initialize());
             return GameLogic.Instance;

@@ -985,12 +985,28 @@ namespace Assets.Scripts.Game
                             {
                                 new ResourceItemData
                                 {
-                                    // This single background resource is returned for every room
-                                    // alias requested.
+                                    // The same resources are returned for every room alias
+                                    // requested.
                                     Hash = "37337737E06F8C2EF3C7B2CC0D42EAC2",
                                     Name = "ui_background",
                                     ContentType = "image/png",
                                     RemotePath = "https://cdn.example/staging/cartoon_city.jpg"
+                                },
+                                new ResourceItemData
+                                {
+                                    // The pawn shop and the collection popups show an item by
+                                    // its collection's "_big" image.
+                                    Hash = "5C1A7E0F3B9D2846A1E6C4F08D7B3A92",
+                                    Name = "collection_compass_big",
+                                    ContentType = "image/png",
+                                    RemotePath = "https://cdn.example/staging/collection_compass_big.png"
+                                },
+                                new ResourceItemData
+                                {
+                                    Hash = "9E4B2D71C08F5A36E2D9B1740A6C8F15",
+                                    Name = "collection_map_big",
+                                    ContentType = "image/png",
+                                    RemotePath = "https://cdn.example/staging/collection_map_big.png"
                                 }
                             },
                             BuyCardOptions = new List<BuyCardOptionData>

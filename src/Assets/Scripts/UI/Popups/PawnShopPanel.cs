@@ -673,7 +673,7 @@ namespace Assets.Scripts.UI.Popups {
 			List<BingoLobbyConfigItem> availableIsland = new List<BingoLobbyConfigItem>();
 			// Only islands whose required level the player has reached can be picked.
 			foreach (BingoLobbyConfigItem item in bingoLobbyConfig) {
-				if (item.RequiredLevels <= GameLogic.Instance.PlayerStorage.Level) {
+				if (item.RequiredLevels <= GameLogic.Instance.PlayerStorage.Level && !item.IsComingSoon) {
 					availableIsland.Add(item);
 				}
 			}
