@@ -70,9 +70,16 @@ public class AdvertisementManager: DeltaDNA.Singleton<AdvertisementManager> {
 			return false;
 		}
 
-		// A trigger with no history has never been shown, so only the level rule applies to it.
+		// A trigger with no history has never been shown, so the spacing rule does not apply to it.
 		if (!advertisingLocalData.ContainsKey(trig)) {
 			if (GameLogic.Instance.PlayerStorage.Level < data.MinimumLevel) {
+				return false;
+			}
+			if (data.AdsDayCount <= 0) {
+				return false;
+			}
+			int newTriggerDays = (int)((GameApp.TimeSyncer.SecondsTimeStamp() - GameApp.Auther.PlayerAuthData.RegistrateSecondsTimeStamp) / (24 * 60 * 60f));
+			if (newTriggerDays < data.DaysSinceInstall) {
 				return false;
 			}
 			return true;
