@@ -22,7 +22,7 @@ public class AnimateObjectHelper
 		newItem.OriginalPosition = newItem.ElementRT.anchoredPosition;
 		// Visibility is taken when Add is called, so the reset restores that state and not the
 		// later one.
-		newItem.IsVisible = newObject.activeInHierarchy;
+		newItem.IsVisible = newObject.activeSelf;
 
 		objects.Add(newItem);
 	}
