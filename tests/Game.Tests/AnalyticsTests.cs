@@ -35,6 +35,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J20_WithAnUnknownEnvironment_AnalyticsDoNotStart_AndTheBonusIsStillCollected()
+        {
+            // GameApp.Init runs once per process and sets the name, so it is changed after that.
+            GameHarness.NewDevice();
+            var environment = GameApp.EnvironmentName;
+            var log = new List<string>();
+            Application.LogCallback record = (text, stack, type) => log.Add(text);
+            Application.logMessageReceived += record;
+            try
+            {
+                GameApp.EnvironmentName = "qa";
+                var game = GameHarness.InLobby();
+                game.PlayerStorage.CollectHourlyBonus(new RewardItem { Coins = 100 });
+                Assert.Equal(143, game.PlayerStorage.CoinsBalance);
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+                GameApp.EnvironmentName = environment;
+            }
+
+            Assert.DoesNotContain(log, l => l.StartsWith("DDNA started") || l.StartsWith("DDNA event clientDevice "));
+        }
+
+        [Fact]
         public void J20_OnThePhone_AdsAreAskedOfAdColony_NoneIsFilled_AndNothingIsGranted()
         {
             var log = new List<string>();

@@ -311,6 +311,10 @@ namespace Assets.Scripts
             {
                 DeltaDNA.DDNA.Instance.StartSDK(GameApp.DDNAKeyProduction, GameApp.DDNACollectURL, GameApp.DDNAEngageURL, userID);
             }
+            else
+            {
+                return;
+            }
 
             // Push registration and the clientDevice event happen only on the single successful
             // start path. ClientDevice calls InitDDNA again, but HasStarted makes that call return
