@@ -76,7 +76,7 @@ namespace Assets.Scripts.Game
                 // Checked after "c=", and "?id=x" also holds no "c=", but a key like "pid="
                 // matches here too; pieces holding "?" are skipped so the leading "?" never
                 // becomes the media source.
-                if (Regex.IsMatch(item, "id="))
+                if (Regex.IsMatch(item, "^\\??p?id="))
                 {
                     string[] strArray2 = Regex.Split(item, "id=");
                     foreach (string str2 in strArray2)
