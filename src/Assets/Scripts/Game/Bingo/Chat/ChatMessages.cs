@@ -360,8 +360,8 @@ namespace Assets.Scripts.Game.Bingo.Chat
         }
 
         /// <summary>
-        /// Sets FromBot on the shared Message instance, so history entries queued earlier change
-        /// too.
+        /// Queues a copy of each matching Message with FromBot set, so history entries queued
+        /// earlier keep their sender.
         /// </summary>
         public void AddMessage(string message, bool isBot = true)
         {
@@ -369,8 +369,7 @@ namespace Assets.Scripts.Game.Bingo.Chat
             {
                 if (m.Text.ToLower() == message.ToLower())
                 {
-                    m.FromBot = isBot;
-                    History.Enqueue(m);
+                    History.Enqueue(new Message {Text = m.Text, Id = m.Id, Theme = m.Theme, FromBot = isBot});
                 }
             }
         }
@@ -381,8 +380,7 @@ namespace Assets.Scripts.Game.Bingo.Chat
             {
                 if (m.Id == id)
                 {
-                    m.FromBot = true;
-                    History.Enqueue(m);
+                    History.Enqueue(new Message {Text = m.Text, Id = m.Id, Theme = m.Theme, FromBot = true});
                     break;
                 }
             }
@@ -402,9 +400,8 @@ namespace Assets.Scripts.Game.Bingo.Chat
             }
             var index = UnityEngine.Random.Range(0, list.Count);
             var message = list[index];
-            message.FromBot = true;
 
-            History.Enqueue(message);
+            History.Enqueue(new Message {Text = message.Text, Id = message.Id, Theme = message.Theme, FromBot = true});
         }
     }
 
