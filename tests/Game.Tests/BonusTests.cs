@@ -61,8 +61,16 @@ namespace Game.Tests
                 ("bcRewardWidget", WiredScene.UI<RewardPopupWidget>()), ("boostersRewardWidget", WiredScene.UI<RewardPopupWidget>()));
             var dejavu = WiredScene.Wired<DejavuPopup>("Popup.Dejavu");
             WiredScene.Popups(chaChing, dejavu);
+            var freebies = game.AppFetcher.GameConfiguration.FreebiesData;
+            var welcome = freebies.Find(x => x.PromoCode == "welcome_coins");
+            freebies.Remove(welcome);
 
+            // A code the configuration does not hold yet is kept for a later check.
             DDNA.Instance.AndroidNotifications.PushDeeplinkData = "welcome_coins";
+            game.FreebiesController.CheckFreebies();
+            FrameLoop.RunFor(1);
+            Assert.Equal(43, game.PlayerStorage.CoinsBalance);
+            freebies.Add(welcome);
             game.FreebiesController.CheckFreebies();
             Assert.True(FrameLoop.RunUntil(() => chaChing.ShowState == ShowStateType.Visible, 5));
             Assert.Equal(143, game.PlayerStorage.CoinsBalance);

@@ -36,7 +36,7 @@ namespace Assets.Scripts.Game
         private readonly Func<List<FreebieConfigType>> freebiesFunc;
 
         /// <summary>
-        /// Set from the platform notification each check; takes priority over the AppsFlyer code
+        /// Set from the platform notification when one arrives; takes priority over the AppsFlyer code
         /// when both are present.
         /// </summary>
         public string DeltaPushPromocode = String.Empty;
@@ -77,14 +77,20 @@ namespace Assets.Scripts.Game
             // Get DDNA deeplink
             if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                DeltaPushPromocode = DDNA.Instance.IosNotifications.PushDeeplinkData;
+                if (!String.IsNullOrEmpty(DDNA.Instance.IosNotifications.PushDeeplinkData))
+                {
+                    DeltaPushPromocode = DDNA.Instance.IosNotifications.PushDeeplinkData;
+                }
                 // The notification value is cleared right after reading so the same push is not
                 // handled again on a later check.
                 DDNA.Instance.IosNotifications.PushDeeplinkData = String.Empty;
             }
             else if (Application.platform == RuntimePlatform.Android)
             {
-                DeltaPushPromocode = DDNA.Instance.AndroidNotifications.PushDeeplinkData;
+                if (!String.IsNullOrEmpty(DDNA.Instance.AndroidNotifications.PushDeeplinkData))
+                {
+                    DeltaPushPromocode = DDNA.Instance.AndroidNotifications.PushDeeplinkData;
+                }
                 DDNA.Instance.AndroidNotifications.PushDeeplinkData = String.Empty;
             }
 
