@@ -37,16 +37,15 @@ namespace Assets.Scripts.Game
         /// Moves the auth data from PlayerPrefs into the file-based store; runs only while the old
         /// key exists, so repeat calls do nothing.
         /// </summary>
-        public static void Migarate()
+        public static async void Migarate()
         {
             // from PlayerPrefsStorage to MultyFileKeyValueStorager
             if (PlayerPrefs.HasKey("PlayerAuthData"))
             {
                 PlayerPrefsStorager playerPrefsStorager = new PlayerPrefsStorager(GameApp.JsonConvertor);
                 PlayerAuthData playerAuthData = playerPrefsStorager.GetDataSync<PlayerAuthData>("PlayerAuthData");
-                // The save is started and not awaited, so the old key is deleted before the save
-                // finishes.
-                GameStorage.PlayerPrefsStorager.SaveData<PlayerAuthData>(playerAuthData, "PlayerAuthData");
+                // The old key is deleted only after the save finishes.
+                await GameStorage.PlayerPrefsStorager.SaveData<PlayerAuthData>(playerAuthData, "PlayerAuthData");
                 PlayerPrefs.DeleteKey("PlayerAuthData");
             }
         }
