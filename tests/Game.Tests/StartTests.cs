@@ -56,6 +56,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J01_OverridesWithTwoUsesLeft_ApplyToTwoStarts_AndNotToTheThird()
+        {
+            GameHarness.NewDevice();
+            OverrideSettings.Set(new OverrideSettings { UseLeftCount = 2, UrlList = new List<string> { "http://127.0.0.1:9/api" } });
+            var firstUrls = new List<string>();
+            for (var start = 0; start < 3; start++)
+            {
+                // Each start is a new process on the same device, so GameApp.Init runs again.
+                typeof(GameApp).GetField("_initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+                FrameLoop.Reset(GameHarness.DeviceFolder);
+                FrameLoop.Post(Host.Program.OpenLoadingScene);
+                FrameLoop.RunFor(1);
+                firstUrls.Add(GameApp.UrlList[0]);
+            }
+
+            Assert.Equal(new[] { "http://127.0.0.1:9/api", "http://127.0.0.1:9/api", "https://game-live.example/api" }, firstUrls);
+        }
+
+        [Fact]
         public void J02_TheStatusComesFromTheFirstUrlThatAnswers_WithTimeMaintenanceAndApiUrl()
         {
             GameHarness.NewDevice();

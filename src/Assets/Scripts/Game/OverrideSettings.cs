@@ -43,8 +43,7 @@ namespace Assets.Scripts.Game
             OverrideSettings settings = Storager.GetDataSync<OverrideSettings>("OverrideSettings");
             if (settings != null)
             {
-                // The decrement changes only the returned object, and the stored count is not
-                // written back.
+                // The decremented count is written back while uses remain.
                 if (settings.UseLeftCount > 0)
                 {
                     settings.UseLeftCount--;
@@ -52,6 +51,10 @@ namespace Assets.Scripts.Game
                 if (settings.UseLeftCount < 1)
                 {
                     Storager.Delete("OverrideSettings");
+                }
+                else
+                {
+                    Storager.SaveDataSync<OverrideSettings>(settings, "OverrideSettings");
                 }
             }
 
