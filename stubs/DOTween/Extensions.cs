@@ -84,6 +84,12 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>False once the tween was killed or completed, and for a null one.</summary>
+        public static bool IsActive(this Tween t)
+        {
+            return t != null && t.active;
+        }
+
         /// <summary>Kills the tween; a null one is let be, as DOTween's safe mode does.</summary>
         public static void Kill(this Tween t, bool complete = false)
         {

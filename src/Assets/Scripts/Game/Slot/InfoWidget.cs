@@ -23,6 +23,7 @@ namespace Assets.Scripts.Game.Slot
         [SerializeField] private RectTransform textRt;
 
         private int value;
+        private Sequence closeSeq;
 
         public void UpdateValue(int newValue)
         {
@@ -62,7 +63,10 @@ namespace Assets.Scripts.Game.Slot
             {
                 BounceAnimation().OnComplete(() =>
                 {
-                    CloseAnimation();
+                    if (CurrentInfo == 0)
+                    {
+                        CloseAnimation();
+                    }
                 });
             }
             else
@@ -75,6 +79,10 @@ namespace Assets.Scripts.Game.Slot
         {
             // Open starts from zero scale with transparent text; the text fades in only after the
             // header finishes scaling.
+            if (closeSeq != null && closeSeq.IsActive())
+            {
+                closeSeq.Kill();
+            }
             bgRt.localScale = Vector3.zero;
             headerRt.localScale = Vector3.zero;
             var color = valueText.color;
@@ -91,6 +99,7 @@ namespace Assets.Scripts.Game.Slot
         private void CloseAnimation()
         {
             var seq = DOTween.Sequence();
+            closeSeq = seq;
             seq.Append(valueText.DOFade(0, 0.5f));
             seq.Append(bgRt.DOScale(0, 0.5f));
             seq.Join(headerRt.DOScale(0, 0.5f));
