@@ -51,11 +51,17 @@ namespace Assets.Scripts.Game.Slot
         public void Init(string alias)
         {
             machineAlias = alias;
+            if (jackpotTween != null)
+            {
+                jackpotTween.Kill();
+                jackpotTween = null;
+            }
 
             if (JackpotController.IsJackpot(machineAlias))
             {
                 JackpotController.UpdateCurrentJackpot(machineAlias);
                 var prizeValue = JackpotController.GetWinAmountForCurrentMachine(machineAlias);
+                targetPrizeValue = prizeValue;
                 SetJackpotValue(prizeValue);
                 gameObject.SetActive(true);
             }
