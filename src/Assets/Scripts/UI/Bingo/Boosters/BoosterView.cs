@@ -123,6 +123,7 @@ namespace Assets.Scripts.UI.Bingo.Boosters
             boosterBtnBorderEffect.gameObject.SetActive(false);
             ChangeBoosterIcon(boosterGeneralIcon);
             bingoRound = null;
+            goDown = false;
         }
 
         [UsedImplicitly]
