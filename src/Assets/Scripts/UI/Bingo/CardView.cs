@@ -140,6 +140,8 @@ namespace Assets.Scripts.UI.Bingo {
 
 		public void Init(IList<BingoRoundLogic.Card> cards, BingoRoundLogic.Card current) {
 			isRoundOver = false;
+			isCardWin = false;
+			bingoClicked = false;
 			badBingoAnimation.Stop();
 			badBingoAnimation.gameObject.SetActive(false);
 			roundOverAnimation.Stop();
@@ -265,7 +267,7 @@ namespace Assets.Scripts.UI.Bingo {
 				TurnOffAnimation(bingoWinAnimation);
 				if (!miniCard.Card.IsPlayable) {
 					foreach (MiniCardView mCard in miniCards) {
-						if (mCard != null) {
+						if (mCard != null && mCard.Card != null) {
 							if (mCard.Card.IsPlayable) {
 								miniCard = mCard;
 								break;
