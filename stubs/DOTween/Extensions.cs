@@ -84,6 +84,13 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>The target that DOTween.Kill and IsTweening find the tween by.</summary>
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
+            return t;
+        }
+
         /// <summary>False once the tween was killed or completed, and for a null one.</summary>
         public static bool IsActive(this Tween t)
         {

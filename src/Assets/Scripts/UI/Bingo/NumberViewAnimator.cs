@@ -49,6 +49,7 @@ namespace Assets.Scripts.UI.Bingo {
             // This local sequence shadows the field, so TerminateTransitionAnimations does not
             // stop it; booster cleanup goes through TerminateBoosterAnimations.
             Sequence seq = DOTween.Sequence();
+            seq.SetTarget(flyBoosterGameObject);
             seq.Append(boosterRT.DOAnchorPos(iconPosition, 0.5f));
             seq.Append(boosterRT.DOScale(new Vector3(0.7f, 0.7f, 0.7f), 0.2f));
             // The icon swap starts after the 0.5s flight and 0.2s shrink, and its 0.3s duration
@@ -92,6 +93,7 @@ namespace Assets.Scripts.UI.Bingo {
             Sequence seq = DOTween.Sequence();
             // Joined tweens run together: the fade finishes in 0.15s while the scale runs the full
             // 0.5s.
+            seq.SetTarget(flyBoosterGameObject);
             seq.Join(boosterRT.DOScale(new Vector3(1, 1, 1), 0.5f));
             seq.Join(boosterImage.DOFade(1, 0.15f));
             // SetInitialized runs only if the sequence completes; a kill through
@@ -108,7 +110,7 @@ namespace Assets.Scripts.UI.Bingo {
         public void TerminateBoosterAnimations() {
             if (flyBoosterGameObject != null) {
                 // Kill by target only catches tweens whose target is this GameObject; the
-                // sequences built here are not tagged with it.
+                // booster sequences built here are tagged with it.
                 DOTween.Kill(flyBoosterGameObject);
                 GameObject.Destroy(flyBoosterGameObject);
             }
