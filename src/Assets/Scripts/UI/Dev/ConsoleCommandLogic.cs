@@ -18,13 +18,15 @@ namespace Assets.Scripts.UI.Dev
         public readonly Dictionary<string, Command> RegisteredCommands = new Dictionary<string, Command>();
 
         /// <summary>
-        /// paramCandidates and multipleArgs are accepted but not stored in the Command.
+        /// paramCandidates and multipleArgs are stored in the Command.
         /// </summary>
         public void RegisterCommand(string command, Func<string[], string> handler, string[] paramCandidates = null, bool multipleArgs = false)
         {
             var newCommand = new Command()
             {
                 Handler = handler,
+                ParamCandidates = paramCandidates,
+                MultipleArgs = multipleArgs,
             };
 
             RegisteredCommands.Add(command, newCommand);
