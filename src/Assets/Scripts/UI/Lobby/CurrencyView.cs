@@ -32,6 +32,12 @@ namespace Assets.Scripts.UI.Lobby
             buyButton.onClick.AddListener(OnBuyButtonClicked);
         }
 
+        private void OnDestroy()
+        {
+            if (GameLogic.Instance != null && GameLogic.Instance.PlayerStorage != null)
+                UnSubscribe();
+        }
+
         public void Init()
         {
 
