@@ -124,16 +124,17 @@ namespace Assets.Scripts.UI
             {
                 var mustBeActive = parentGo.transform.GetChild(parentGo.transform.childCount - 1);
                 mustBeActive.SetAsFirstSibling();
+                var anyActive = false;
 
                 for (int i = 1; i < parentGo.transform.childCount; i++)
                 {
                     var goToTurnOff = parentGo.transform.GetChild(i).gameObject;
-                    // Stops at the first inactive sibling, which ends the loop on the first pass
-                    // unless several icons are active at once.
+                    // Inactive siblings are skipped; only visible ones are faded out.
                     if (goToTurnOff.activeSelf == false)
                     {
-                        return;
+                        continue;
                     }
+                    anyActive = true;
 
                     // Turn Off
                     var imageOff = goToTurnOff.GetComponent<FastPopupIconWidget>().GetImage();
@@ -157,6 +158,12 @@ namespace Assets.Scripts.UI
                         });
                     });
 
+                }
+                // If no icon was visible, the new front icon is shown at full opacity at once.
+                if (!anyActive && !mustBeActive.gameObject.activeSelf)
+                {
+                    mustBeActive.gameObject.SetActive(true);
+                    mustBeActive.GetComponent<FastPopupIconWidget>().GetImage().color = Color.white;
                 }
             }
             // With only one icon there is nothing to rotate, so it is simply shown at full
