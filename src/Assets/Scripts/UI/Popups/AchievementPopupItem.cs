@@ -339,7 +339,7 @@ namespace Assets.Scripts.UI.Popups
                 GameLogic.Instance.AchievementsController.UpdateAllAchievementIndicators();
                 ShowMedals(GameLogic.Instance.AchievementsController.GetConfigById(id).IsTripple, true);
 
-                AnimateFlyRewards().OnComplete(() =>
+                AnimateFlyRewards().AppendCallback(() =>
                 {
                     // The reward is cleared only after the flight ends. Clicking again during the
                     // animation collects again while rewardItem is still set.
