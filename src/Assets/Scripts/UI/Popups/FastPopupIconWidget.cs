@@ -69,11 +69,11 @@ namespace Assets.Scripts.UI.Popups
                     }
 
                     int seconds = popupInstance.SecondsLeft();
-                    // Days are dropped from the format, so 90000 seconds shows as "01:00:00".
+                    // Days are folded into the hours, so 90000 seconds shows as "25:00:00".
                     TimeSpan t = TimeSpan.FromSeconds(seconds);
                     string timeStr =
                         string.Format("{0:D2}:{1:D2}:{2:D2}",
-                            t.Hours,
+                            (int)t.TotalHours,
                             t.Minutes,
                             t.Seconds);
 
