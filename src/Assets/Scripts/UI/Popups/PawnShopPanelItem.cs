@@ -101,6 +101,7 @@ namespace Assets.Scripts.UI.Popups {
 
         private Sequence wooshSequence;
         private Sequence itemSwimSequence;
+        private Sequence appearSequence;
         private Vector2 itemInitialPosition;
 
 		/// <summary>
@@ -165,6 +166,11 @@ namespace Assets.Scripts.UI.Popups {
         /// starts, so none of them can move or rescale the card afterwards.
         /// </summary>
         public void OnTap() {
+            if (appearSequence != null) {
+                appearSequence.Kill();
+                appearSequence = null;
+            }
+
             appearAnimation.Stop();
             appearAnimation.Rewind();
             appearAnimation.gameObject.SetActive(false);
@@ -264,6 +270,7 @@ namespace Assets.Scripts.UI.Popups {
             appearAnimation.gameObject.SetActive(true);
 
             var sequence = DOTween.Sequence();
+            appearSequence = sequence;
             
             sequence.InsertCallback(delay, delegate {
                 appearAnimation.Play();
