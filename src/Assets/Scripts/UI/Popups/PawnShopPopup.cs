@@ -61,8 +61,8 @@ namespace Assets.Scripts.UI.Popups {
         private PawnShopPopupTooltip tooltip;
 
         /// <summary>
-        /// One entry per created card. It is reused when its count matches the offer count and
-        /// rebuilt otherwise.
+        /// One entry per created card. It is reused when its count matches the number of
+        /// collection-exchange offers and rebuilt otherwise.
         /// </summary>
         private List<PawnShopItem> itemInstances;
 
@@ -145,7 +145,8 @@ namespace Assets.Scripts.UI.Popups {
 
             // On a count mismatch the old cards are destroyed at once, so they are gone before the
             // new ones are added to contentRt.
-            if (itemInstances != null && itemInstances.Count != offers.Count) {
+            var exchangeOffers = offers.FindAll(o => o.IsCollectionExchangeOffer);
+            if (itemInstances != null && itemInstances.Count != exchangeOffers.Count) {
                 foreach (var item in itemInstances) {
                 DestroyImmediate(item.gameObject);
                 }
@@ -173,8 +174,8 @@ namespace Assets.Scripts.UI.Popups {
                     itemInstances.Add(item);
                 }
             } else {
-                for (var i = 0; i < offers.Count; i++) {
-                    itemInstances[i].Init(offers[i], cCount, rCount, uCount, configId);
+                for (var i = 0; i < exchangeOffers.Count; i++) {
+                    itemInstances[i].Init(exchangeOffers[i], cCount, rCount, uCount, configId);
                 }
             }
         }
