@@ -67,9 +67,9 @@ namespace Assets.Scripts.UI.Popups
 
 				var secondsLeft = popupInstance.SecondsLeft();
 				var timeSpan = TimeSpan.FromSeconds(secondsLeft);
-				// The days component is dropped. 90000 seconds (25 hours) therefore displays as
-				// "01:00:00".
-				var format = string.Format("{0:D2}:{1:D2}:{2:D2}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
+				// Whole days are counted into the hours. 90000 seconds (25 hours) therefore displays as
+				// "25:00:00".
+				var format = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)timeSpan.TotalHours, timeSpan.Minutes, timeSpan.Seconds);
 				timerText.text = format;
 			}
 			else
