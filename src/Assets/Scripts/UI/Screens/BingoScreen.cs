@@ -315,6 +315,8 @@ namespace Assets.Scripts.UI.Screens
                         yield return null;
                     }
                 }
+
+                yield return null;
             }
 
             yield return new WaitForSeconds(0.5f);
