@@ -108,7 +108,7 @@ namespace Assets.Scripts.UI.Shop.Panels
             {
                 // Detaches the handler so a removed item can no longer trigger tab switches.
                 item.onBadCoinsBalanceAction = null;
-                DestroyImmediate(item);
+                DestroyImmediate(item.gameObject);
             }
             offerItemsInstances.Clear();
         }
