@@ -37,10 +37,24 @@ namespace Assets.Scripts.UI.Shop.Panels
             OnBoostersCountChanged();
         }
 
+        private bool subscribedToBalance;
+
         public void SubscribeToBalanceChange()
         {
-            // Each call adds one more handler, and nothing here removes it.
+            // A repeated call replaces the earlier handler; OnDestroy removes it.
+            GameLogic.Instance.PlayerStorage.BoostersBalanceChanged -= OnBoostersCountChanged;
             GameLogic.Instance.PlayerStorage.BoostersBalanceChanged += OnBoostersCountChanged;
+            subscribedToBalance = true;
+        }
+
+        [UsedImplicitly]
+        private void OnDestroy()
+        {
+            if (subscribedToBalance)
+            {
+                GameLogic.Instance.PlayerStorage.BoostersBalanceChanged -= OnBoostersCountChanged;
+                subscribedToBalance = false;
+            }
         }
 
         public void OnBoostersCountChanged(object e = null)
