@@ -262,7 +262,7 @@ namespace Assets.Scripts.UI.Shop.Panels
             {
                 item.onBadCoinsBalanceAction = null;
                 item.onBadCreditsBalanceAction = null;
-                DestroyImmediate(item);
+                DestroyImmediate(item.gameObject);
             }
             offerItemsInstances.Clear();
         }
