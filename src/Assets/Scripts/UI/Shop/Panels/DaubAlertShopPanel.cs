@@ -138,7 +138,7 @@ namespace Assets.Scripts.UI.Shop.Panels
             foreach (var item in offerItemsInstances)
             {
                 item.onBadCreditsBalanceAction = null;
-                DestroyImmediate(item);
+                DestroyImmediate(item.gameObject);
             }
             offerItemsInstances.Clear();
         }
