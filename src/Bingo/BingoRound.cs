@@ -342,8 +342,8 @@ namespace Bingo
         }
 
         /// <summary>
-        /// Quit runs before the reward is collected; because the logic already exists, no discard
-        /// is reported.
+        /// Quit runs before the reward is collected; once the logic exists no discard is reported.
+        /// Before that the round is discarded and the reward is empty.
         /// </summary>
         public virtual BingoRoundReward CollectRewardAndQuit(long time)
         {
@@ -353,7 +353,7 @@ namespace Bingo
             }
             Quit(time);
             //End
-            return bingoRoundLogic.CollectReward();
+            return bingoRoundLogic == null ? new BingoRoundReward() : bingoRoundLogic.CollectReward();
         }
 
         /// <summary>

@@ -137,6 +137,26 @@ namespace Game.Tests
             Assert.True(game.PlayerStorage.CoinsBalance > coins);
         }
 
+        [Fact]
+        public void J06_ARoundLeftBeforeItsStart_GivesAnEmptyReward_AndThePlayerKeepsTheirBalance()
+        {
+            var game = EnterRoom();
+            BingoRound round = game.BingoIsland.ActiveBingoRound;
+            long now = game.BingoPausableTime.MillisecondsTimeStamp();
+            round.Join(1, now);
+            Assert.True(now < round.RoundStartMilliseconds);
+
+            // BingoScreen.GameFinishedView and GameResultPopup.ApplyAllRewardsToPlayer, before the
+            // round's start.
+            int coins = game.PlayerStorage.CoinsBalance, level = game.PlayerStorage.Level;
+            var data = ContextLogic.GetBingoRewardData(round.CollectRewardAndQuit(now));
+            game.PlayerStorage.ApplyReward(data.Reward);
+            Assert.True(round.IsPlayerLeftRound);
+            Assert.Empty(data.PayoutRewards);
+            Assert.Equal(coins, game.PlayerStorage.CoinsBalance);
+            Assert.Equal(level, game.PlayerStorage.Level);
+        }
+
         internal static IEnumerable<(BingoRoundLogic.CardCell Cell, int R, int C)> Cells(BingoRoundLogic.Card card)
         {
             return Enumerable.Range(0, 25).Select(i => (card.Cells[i / 5, i % 5], i / 5, i % 5));
