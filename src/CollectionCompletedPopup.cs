@@ -44,6 +44,8 @@ public class CollectionCompletedPopup : BasePopup
 
     private RewardItem rewardData;
 
+    private bool isCollecting;
+
     #region BasePopup
 
     /// <summary>
@@ -56,6 +58,7 @@ public class CollectionCompletedPopup : BasePopup
         base.OnShowing();
 
         SetReward();
+        isCollecting = false;
 
         ray.localScale = Vector2.zero;
 
@@ -103,6 +106,12 @@ public class CollectionCompletedPopup : BasePopup
     /// </summary>
     public override void OnOkButtonPress()
     {
+        if (isCollecting)
+        {
+            return;
+        }
+        isCollecting = true;
+
         GameLogic.Instance.AchievementsController.ApplyAchievementProgress(
             1,
             AchievementKeys.ExplorationCompleteCollectionOfIslandByAlias,
