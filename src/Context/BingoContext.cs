@@ -906,14 +906,18 @@ namespace Context
             }
 
             BingoCardResultItem bingoCard = fullControl.CardResults[bingoControlItem.BingoCardsPlayed];
+            if (bingoControlItem.TreasureChestsWon + bingoCard.treasure_chests > fullControl.TreasureChestResults.Count)
+            {
+                return null;
+            }
             // Advanced at once; RoundDiscard undoes this if the round is dropped.
             bingoControlItem.BingoCardsPlayed = bingoControlItem.BingoCardsPlayed + 1;
 
             List<BingoTreasureChestResultItem> bingoTreasureChests = new List<BingoTreasureChestResultItem>();
             for (int i = 0; i < bingoCard.treasure_chests; i++)
             {
-                // Can read past the end when the card asks for more chests than remain, since only
-                // one remaining chest is checked above.
+                // Stays within the list, since the card's chest count is checked against the
+                // remaining chests above.
                 bingoTreasureChests.Add(fullControl.TreasureChestResults[bingoControlItem.TreasureChestsWon + i]);
             }
 

@@ -4,6 +4,7 @@ using System.Linq;
 using Assets.Scripts;
 using Bingo;
 using Context;
+using Context.BingFullControl;
 using TalreBex;
 using Xunit;
 
@@ -155,6 +156,29 @@ namespace Game.Tests
             Assert.Empty(data.PayoutRewards);
             Assert.Equal(coins, game.PlayerStorage.CoinsBalance);
             Assert.Equal(level, game.PlayerStorage.Level);
+        }
+
+        [Fact]
+        public void J06_AScriptedCardAskingMoreChestsThanRemain_IsLeftInTheScript_AndTheRoundStarts()
+        {
+            var game = EnterRoom();
+
+            // The room's script: as many cards as the start is tried, each asking two chests where
+            // one remains.
+            var card = new BingoCardResultItem { result = "win", place = 1, treasure_chests = 2 };
+            ContextLogic.IslandConfiguration.FullControl = new BingoFullControl
+            {
+                CardResults = Enumerable.Repeat(card, 100).ToList(),
+                TreasureChestResults = new List<BingoTreasureChestResultItem> { new BingoTreasureChestResultItem() },
+            };
+            BingoRound round = game.BingoIsland.ActiveBingoRound;
+            round.Join(1, game.BingoPausableTime.MillisecondsTimeStamp());
+            StartRound(game);
+            Assert.Single(round.CalledBalls);
+            Assert.Single(round.PlayerCards);
+            var progress = game.PlayerStorage.BingoFullControl.Single(s => s.BingoAlias == ContextLogic.IslandConfiguration.Alias);
+            Assert.Equal(0, progress.BingoCardsPlayed);
+            Assert.Equal(0, progress.TreasureChestsWon);
         }
 
         internal static IEnumerable<(BingoRoundLogic.CardCell Cell, int R, int C)> Cells(BingoRoundLogic.Card card)
