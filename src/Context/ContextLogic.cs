@@ -198,9 +198,9 @@ namespace Context
 					var result = new List<TreasureChestRewardItem>();
 					for (var i = 0; i < reward.value; i++)
 					{
-						// IslandConfiguration is read here without a null check; reaching this
-						// with no island config requires a type ending in "_quality_collection".
-						CollectionsSpawnProbabilityData collection = Assets.Scripts.Game.CollectionsController.GetRandomCollection(IslandConfiguration.CollectionsSpawnProbability,
+						// With no island config (reachable with a type ending in "_quality_collection")
+						// no collection can be drawn, so the unit is logged and lost.
+						CollectionsSpawnProbabilityData collection = IslandConfiguration == null ? null : Assets.Scripts.Game.CollectionsController.GetRandomCollection(IslandConfiguration.CollectionsSpawnProbability,
 							new List<string>{ rewardItemType });
 
 						if (collection == null)
