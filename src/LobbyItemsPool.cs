@@ -67,17 +67,19 @@ public class LobbyItemsPool : MonoBehaviour
 
     /// <summary>
     /// Only the other list is parked. The caller is expected to reparent the returned items itself.
-    /// If the slot list was never initialised, SetParentRectTransform throws on null.
+    /// If the slot list was never initialised, there is nothing to park.
     /// </summary>
     public List<RectTransform> ActivateBingoLobbyItems()
     {
-        SetParentRectTransform(slotLobbyItems, slotLobbyItemsHolder);
+        if (slotLobbyItems != null)
+            SetParentRectTransform(slotLobbyItems, slotLobbyItemsHolder);
         return bingoLobbyItems;
     }
 
     public List<RectTransform> ActivateSlotLobbyItems()
     {
-        SetParentRectTransform(bingoLobbyItems, bingoLobbyItemsHolder);
+        if (bingoLobbyItems != null)
+            SetParentRectTransform(bingoLobbyItems, bingoLobbyItemsHolder);
         return slotLobbyItems;
     }
 
