@@ -21,6 +21,7 @@ public class PawnShopPopupTooltip : MonoBehaviour
     [SerializeField] private Button tooltipButton;
 
     private Sequence arrowsJumpingSeq;
+    private Sequence showSeq;
     private Vector2[] startPositions;
     private bool isActive;
     
@@ -96,6 +97,7 @@ public class PawnShopPopupTooltip : MonoBehaviour
             startTime += 0.2f;
         }
 
+        showSeq = seq;
         seq.OnComplete(() =>
         {
             tooltipButton.interactable = true;
@@ -112,7 +114,7 @@ public class PawnShopPopupTooltip : MonoBehaviour
                 arrowsJumpingSeq.Insert(intereval, arrows[i].rectTransform.DOAnchorPosY(8, 0.3f).SetRelative(true).SetEase(Ease.Linear));
             }
 
-            // Loops forever (-1); only the Kill in OnCloseButton stops it.
+            // Loops forever (-1); only the Kill in OnCloseButton or Hide stops it.
             arrowsJumpingSeq.SetLoops(-1);
         });
     }
@@ -123,6 +125,8 @@ public class PawnShopPopupTooltip : MonoBehaviour
     /// </summary>
     public void Hide()
     {
+        showSeq.Kill(false);
+        arrowsJumpingSeq.Kill(false);
         holder.gameObject.SetActive(false);
 
         if (startPositions == null)
@@ -144,6 +148,7 @@ public class PawnShopPopupTooltip : MonoBehaviour
         // Assumes Show's completion callback has already created arrowsJumpingSeq; before that the
         // field still holds null or the previous open's sequence.
         arrowsJumpingSeq.Kill(false);
+        showSeq.Kill(false);
         fader.interactable = false;
         
         var seq = DOTween.Sequence();
