@@ -133,8 +133,8 @@ public class SelectCardAnimation : MonoBehaviour
 
 		xSeq.AppendCallback(() =>
 		{
-			// The hourglass is raised 20 units and flipped upside down here; the next tween reads
-			// the raised y and subtracts 20, landing it back at its start.
+			// The hourglass is raised 20 units and flipped upside down here; the next tween moves
+			// it from the raised y back to its start y, read when the sequence is built.
 			sandClock.anchoredPosition =
 				new Vector2(sandClock.anchoredPosition.x, sandClock.anchoredPosition.y + 20.0f);
 			sandClock.localEulerAngles = new Vector3(0, 0, 180);
@@ -148,7 +148,7 @@ public class SelectCardAnimation : MonoBehaviour
 			hintCard.gameObject.SetActive(true);
 		});
 		xSeq.Append(
-			sandClock.DOAnchorPosY(sandClock.anchoredPosition.y - 20.0f, 0.3f)
+			sandClock.DOAnchorPosY(sandClock.anchoredPosition.y, 0.3f)
 				.SetEase(Ease.Linear));
 		xSeq.Append(
 			sandClock.DOScale(new Vector3(1.0f, 0.8f, 1.0f), 0.2f)
@@ -197,6 +197,7 @@ public class SelectCardAnimation : MonoBehaviour
 		xSeq.Play().OnComplete(() =>
 		{
 			HideAfterAnimation();
+			ShowAfterAnimation();
 			if (OnCompleteCallback != null)
 			{
 				OnCompleteCallback();
