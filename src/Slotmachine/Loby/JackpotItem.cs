@@ -95,9 +95,8 @@ namespace Slotmachine.Loby
         {
             var currentTime = this.jackpotController.Timer.SecondsTimeStamp();
             var newJackpotNumber = currentTime / this.duration;
-            // Only a step of exactly one round resets state here; a bigger jump just adopts the
-            // new number and keeps the old amounts.
-            if (newJackpotNumber == this.JackpotNumber + 1)
+            // A step to any later round resets state here, however many rounds have passed.
+            if (newJackpotNumber > this.JackpotNumber)
             {
                 // An unwon round that ends is reported as won by someone else, with the amount it
                 // had reached.
