@@ -123,6 +123,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J07_Mechanic_GoAgainAfterAnExpandingWild_RepaysItsDrawnMultiplier()
+        {
+            var config = Served("cherry bar cherry", "seven expand seven", "bar cherry bar");
+            config.Symbols.Add(new SymbolItemData { Alias = "expand", Type = "expand-wild", Multiplier = 1 });
+            config.ExpandSymbols = new List<ExpandSymbolData> { new ExpandSymbolData { Alias = "x3", Probability = 1, Multiplier = 3 } };
+            config.GoagainItems = new List<GoagainItem> { new GoagainItem { MinMultiplier = 1, MaxMultiplier = 100, Probabilities = new[] { 1f } } };
+            var result = SlotmachineMechanic.FromState(config).GetNextSpinResult();
+
+            Assert.Equal(new[] { SpinResultType.Spin, SpinResultType.GoAgain }, result.Spins.Select(spin => spin.Type));
+            Assert.Equal(new[] { 30f, 30f }, result.Spins.Select(spin => spin.Reward));
+        }
+
+        [Fact]
         public void J07_Mechanic_TakeDealAndWheelOfFortuneMultiplyTheWin()
         {
             var config = Served("seven cherry cherry", "bar bar bar", "cherry seven seven");

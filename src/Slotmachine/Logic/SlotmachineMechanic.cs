@@ -186,6 +186,7 @@ namespace Slotmachine.Logic  {
                     // re-evaluates and re-pays the same symbols.
                     var lastSpin = spinResult.Spins[spinResult.Spins.Count - 1];
                     symbols = lastSpin.Symbols;
+                    expandReels = new Dictionary<int, ExpandReelData>(lastSpin.ExpandReels);
                 } else {
                     // A stacked lock left by the previous call forces this spin to draw only
                     // combinations with a stack probability and to copy the locked reels from that
