@@ -780,6 +780,7 @@ namespace Slotmachine.Tournament.Logic
                 Place1Coefficient = Place1Coefficient,
                 Place2Coefficient = Place2Coefficient,
                 Place3Coefficient = Place3Coefficient,
+                PlaceCoefficients = PlaceCoefficients,
 
                 Restriction = Mechanic.Restriction,
 
@@ -839,8 +840,8 @@ namespace Slotmachine.Tournament.Logic
 
         public static TournamentItem FromTournamentItemData(TournamentItemData tournamentItemData)
         {
-            // Place coefficients come from the saved list, which the save does not fill, so
-            // restored rewards depend on what the data holds.
+            // Place coefficients come from the saved list, so restored rewards depend on what
+            // the data holds.
             TournamentItem tournamentItem = new TournamentItem(tournamentItemData.StartTimeUtc, 
                                                         tournamentItemData.DurationSeconds, 
                                                         tournamentItemData.RangeFrom,
