@@ -227,7 +227,7 @@ using AudioType = TalreBex.AssetsManagment.AudioType;
 		}
 
 		/// <summary>
-		/// Loops run until a tap or 7 s have passed. All of them are then completed so the next
+		/// Loops run until a tap or 7 s have passed. All of them are then stopped so the next
 		/// show starts from a clean state.
 		/// </summary>
 		private IEnumerator MainCoroutine()
@@ -281,10 +281,10 @@ using AudioType = TalreBex.AssetsManagment.AudioType;
 				yield return null;
 			}
 
-			starSequence.Complete();
-			titleShineSequence.Complete();
-			raySequence.Complete();
-			coinShineSequence.Complete();
+			starSequence.Kill();
+			titleShineSequence.Kill();
+			raySequence.Kill();
+			coinShineSequence.Kill();
 			textTween.Complete();
 			coinFly.SetActive(false);
 		}
