@@ -230,9 +230,9 @@ using AudioType = TalreBex.AssetsManagment.AudioType;
 				yield return null;
 			}
 
-			starSequence.Complete();
-			titleShineSequence.Complete();
-			raySequence.Complete();
+			starSequence.Kill(true);
+			titleShineSequence.Kill(true);
+			raySequence.Kill(true);
 			textTween.Complete();
 		}
 
