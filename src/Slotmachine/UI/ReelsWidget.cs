@@ -1229,6 +1229,11 @@ namespace Slotmachine.UI
             Sequence sequence = DOTween.Sequence();
 
             // Payline N uses image N - 1. The image list has no entry for line 0.
+            if (paylineIndex == 0)
+            {
+                return sequence;
+            }
+
             Image paylineImage = PaylineImages[paylineIndex - 1];
 
             sequence.AppendCallback(() =>
