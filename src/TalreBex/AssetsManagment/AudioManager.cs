@@ -316,7 +316,7 @@ namespace TalreBex.AssetsManagment
             // If this clip is already playing, the call returns early so the track does not
             // restart. The check uses the clip's own name, so it only matches when that equals the
             // key given to the provider.
-            if (audioSource.isPlaying && audioSource.clip.name == audioName)
+            if (audioSource.isPlaying && audioSource.clip != null && audioSource.clip.name == audioName)
             {
                 return;
             }
