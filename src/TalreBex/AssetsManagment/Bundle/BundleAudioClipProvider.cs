@@ -60,7 +60,7 @@ namespace TalreBex.AssetsManagment.Bundle
             {
                 if (cache)
                 {
-                    this.cachedAudioClips.Add(audioName, task.Result);
+                    this.cachedAudioClips[audioName] = task.Result;
                 }
 
                 return task.Result;
