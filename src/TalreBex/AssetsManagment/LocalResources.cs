@@ -123,7 +123,7 @@ namespace TalreBex.AssetsManagment
         }
 
         /// <summary>
-        /// Reads the bytes as 32-bit big-endian floats and divides each by 2^31. This reverses the
+        /// Reads the bytes as 32-bit big-endian integers and divides each by 2^31. This reverses the
         /// input array in place on little-endian machines, and any trailing bytes that do not fill
         /// a group of 4 are ignored.
         /// </summary>
@@ -138,7 +138,7 @@ namespace TalreBex.AssetsManagment
                     Array.Reverse(array, i * 4, 4);
                 }
 
-                floatArr[i] = BitConverter.ToSingle(array, i * 4) / 0x80000000;
+                floatArr[i] = BitConverter.ToInt32(array, i * 4) / (float)0x80000000;
             }
 
             return floatArr;
