@@ -15,7 +15,7 @@ namespace TalreBex.AssetsManagment
 
 		private IEnumerator LoadCourotine(string path)
 		{
-			if (File.Exists(path))
+			if (path.Contains("://") || File.Exists(path))
 			{
 				string wwwPath = path;
 				WWW www = new WWW(wwwPath);
@@ -62,10 +62,9 @@ namespace TalreBex.AssetsManagment
 			
 			var loader = new StreamingLoader();
 			
-			// This passes the relative path, not fsPath, and the coroutine also requires
-			// File.Exists on it.
+			// This passes the full fsPath; the coroutine skips File.Exists for URL-style paths.
 			return TaskHelpersThen.OkResult(
-				UnityTaskFactory.Default.StartNew(loader.LoadCourotine(path)),
+				UnityTaskFactory.Default.StartNew(loader.LoadCourotine(fsPath)),
 				task => loader.raw);
 		}
 	}
