@@ -5,6 +5,7 @@ using TalreBex;
 using TalreBex.BucketStorageUI;
 using TalreBex.Storage;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -95,6 +96,34 @@ namespace Game.Tests
                 Assert.True(task.IsFaulted);
                 Assert.False(storage.IsDownloadedBucket("popups"));
                 Assert.Null(storage.ReferenceBuckets["popups"].LoadedVersion);
+            }
+        }
+
+        [Fact]
+        public void J19_ASecondManagerDestroysItself_AndImagesStillLeaveTheFirst()
+        {
+            FrameLoop.Reset(LoopbackServer.NewTempFolder());
+            using (var server = new LoopbackServer(new Dictionary<string, byte[]> { { "/logo.png", new byte[] { 1, 2, 3 } } }))
+            {
+                var storage = new BucketsStorage("bi2", null);
+                storage.AddBucketList(new BucketList { Version = 1, Name = "popups", Items = new List<ResourceItemData> { Item("logo", "AB12", server) } });
+                var task = storage.DownloadBucket("popups", null);
+                Assert.True(FrameLoop.RunUntil(() => task.IsCompleted, 10));
+                var manager = BucketStorageManager.Instance;
+                manager.Init(storage);
+                // The file is no decodable image, so the image is subscribed without a sprite.
+                var logo = new GameObject("Logo", typeof(RectTransform), typeof(Image)).AddComponent<BucketImage>();
+                logo.ImageName = "logo";
+                logo.BucketName = "popups";
+                logo.UpdateOnChange = true;
+                FrameLoop.Step();
+                Assert.True(manager.IsSubscribed(logo));
+
+                // A scene bringing its own manager: the copy destroys itself in Awake.
+                new GameObject("BucketStorageUI").AddComponent<BucketStorageManager>();
+                Assert.False(BucketStorageManager.IsQuitting);
+                Object.DestroyImmediate(logo.gameObject);
+                Assert.False(manager.IsSubscribed(logo));
             }
         }
     }

@@ -89,6 +89,10 @@ namespace TalreBex.BucketStorageUI
 
 		public void OnDestroy()
 		{
+			if (_instance != null && _instance != this)
+			{
+				return;
+			}
 			ReleaseAll(true);
 			_instance = null;
 		}
@@ -119,13 +123,13 @@ namespace TalreBex.BucketStorageUI
 			for (int i = 0; i < items.Count; i++)
 			{
 				var item = items[i];
-				var owners = item.Owners;
+				var owners = new List<Owner>(item.Owners);
 				for (int j = 0; j < owners.Count; j++)
 				{
 					var owner = owners[j];
 					owner.BucketImage.OnSpriteReceive(null);
 				}
-				if (permanent)
+				if (permanent && item.Sprite != null)
 				{
 					DestroyImmediate(item.Sprite.texture);
 				}
@@ -281,6 +285,10 @@ namespace TalreBex.BucketStorageUI
 		public SWF_Animation_Data GetAnimation(string itemName, string bucketName, bool saveToMemory = false)
 		{
 			var path = GetPath(itemName, bucketName);
+			if (path == null)
+			{
+				return null;
+			}
 			SWF_Animation_Data data;
 			if (loadedAnimations.ContainsKey(path))
 			{
@@ -386,6 +394,10 @@ namespace TalreBex.BucketStorageUI
 					if (poor.Owners.Count == 0)
 					{
 						spriteMemory.Remove(owner.LoadedHash);
+						if (poor.Sprite != null)
+						{
+							DestroyImmediate(poor.Sprite.texture);
+						}
 					}
 				}
 				if (path != null)
@@ -424,6 +436,7 @@ namespace TalreBex.BucketStorageUI
 		
 		public void Refresh()
 		{
+			var owners = new List<Owner>(this.owners);
 			for (int i = 0; i < owners.Count; i++)
 			{
 				var owner = owners[i];
@@ -457,6 +470,10 @@ namespace TalreBex.BucketStorageUI
 						if (poor.Owners.Count == 0)
 						{
 							spriteMemory.Remove(owner.LoadedHash);
+							if (poor.Sprite != null)
+							{
+								DestroyImmediate(poor.Sprite.texture);
+							}
 						}
 					}
 
@@ -533,7 +550,7 @@ namespace TalreBex.BucketStorageUI
 			for (int i = 0; i < managers.Length; i++)
 			{
 				var manager = managers[i];
-				var owners = manager.owners;
+				var owners = new List<Owner>(manager.owners);
 				for (int j = 0; j < owners.Count; j++)
 				{
 					var owner = owners[j];
