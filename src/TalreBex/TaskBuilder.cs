@@ -56,7 +56,7 @@ namespace TalreBex
 
             // Kill(true) completes the tween on finish, whether the task succeeded, faulted or was
             // cancelled.
-            task.ContinueWith((t) => {
+            UnityThread.Factory.ContinueWhenAll(new[] { task }, (t) => {
                 tween.Kill(true);
             });
 
