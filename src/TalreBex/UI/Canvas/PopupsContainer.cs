@@ -13,7 +13,7 @@ namespace TalreBex.UI.Canvas
     public class PopupsContainer : BaseUIContainer
     {
         public static PopupsContainer Instance { get; private set; }
-        private static readonly TaskCompletionSource<object> Tcs = new TaskCompletionSource<object>();
+        private static TaskCompletionSource<object> Tcs = new TaskCompletionSource<object>();
 
         public PopupsContainer()
         {
@@ -42,7 +42,12 @@ namespace TalreBex.UI.Canvas
         {
             base.OnDestroy();
             if (Instance == this)
+            {
                 Instance = null;
+                // The next container signals again.
+                if (Tcs.Task.IsCompleted)
+                    Tcs = new TaskCompletionSource<object>();
+            }
         }
 
         [UsedImplicitly]
@@ -59,6 +64,7 @@ namespace TalreBex.UI.Canvas
         protected override void Start()
         {
             base.Start();
+            Tcs.TrySetResult(null);
         }
 
         public static BasePopup Get(string template)
