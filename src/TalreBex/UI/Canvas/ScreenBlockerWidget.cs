@@ -189,7 +189,7 @@ namespace TalreBex.UI.Canvas
 				if (LoaderSWF != null) {
 					LoaderSWF.Stop();
 				}
-				rectTransform.SetSiblingIndex(rectTransform.childCount - 2);
+				rectTransform.SetSiblingIndex(rectTransform.parent.childCount - 2);
 			}
 		}
 
