@@ -75,6 +75,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J01_TheScreensAndPopupsAwaitedBeforeTheyExist_AreReadyOnceTheirContainersStart()
+        {
+            GameHarness.NewDevice();
+            var screens = ScreensContainer.OnReady;
+            var popups = PopupsContainer.OnReady;
+            FrameLoop.RunFor(1);
+            Assert.False(screens.IsCompleted || popups.IsCompleted);
+
+            new GameObject("ScreensContainer", typeof(RectTransform)).AddComponent<ScreensContainer>();
+            new GameObject("PopupsContainer", typeof(RectTransform)).AddComponent<PopupsContainer>();
+            FrameLoop.RunFor(1);
+
+            Assert.True(screens.IsCompleted && popups.IsCompleted);
+            // Once those containers are gone, a later start waits for new ones again.
+            FrameLoop.Reset(GameHarness.DeviceFolder);
+            Assert.False(ScreensContainer.OnReady.IsCompleted || PopupsContainer.OnReady.IsCompleted);
+        }
+
+        [Fact]
         public void J02_TheStatusComesFromTheFirstUrlThatAnswers_WithTimeMaintenanceAndApiUrl()
         {
             GameHarness.NewDevice();

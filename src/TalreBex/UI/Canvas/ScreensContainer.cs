@@ -15,7 +15,7 @@ namespace TalreBex.UI.Canvas
 	{
 		public static ScreensContainer Instance { get; private set; }
 
-		private static readonly TaskCompletionSource<object> Tcs = new TaskCompletionSource<object>();
+		private static TaskCompletionSource<object> Tcs = new TaskCompletionSource<object>();
 
 		/// <summary>
 		/// Until an instance registers, callers get the static task. After that they get the
@@ -45,6 +45,10 @@ namespace TalreBex.UI.Canvas
 			base.OnDestroy();
 			if (Instance == this) {
 				Instance = null;
+				// The next container signals again.
+				if (Tcs.Task.IsCompleted) {
+					Tcs = new TaskCompletionSource<object>();
+				}
 			}
 		}
 
@@ -52,6 +56,7 @@ namespace TalreBex.UI.Canvas
 		protected override void Start()
 		{
 			base.Start();
+			Tcs.TrySetResult(null);
 		}
 
 		public BaseUI GetCurrentScreen()
