@@ -78,9 +78,16 @@ namespace TalreBex.UI
 			if (output)
 			{
 				GameObject element = output.gameObject;
-				// Destroy is deferred to the end of the frame, so the child stays under transform
-				// until then.
-				Destroy(element);
+				// In play mode Destroy is deferred to the end of the frame, so the child stays under
+				// transform until then. Edit mode requires DestroyImmediate.
+				if (Application.isPlaying)
+				{
+					Destroy(element);
+				}
+				else
+				{
+					DestroyImmediate(element);
+				}
 			}
 		}
 
