@@ -81,7 +81,16 @@ namespace TalreBex.UI
                 // glyphs keep their order.
                 for (int i = images.Count - 1; i >= needCount; --i)
                 {
-                    Destroy(images[i].gameObject);
+                    var doomed = images[i].gameObject;
+                    doomed.transform.SetParent(null, false);
+                    if (Application.isPlaying)
+                    {
+                        Destroy(doomed);
+                    }
+                    else
+                    {
+                        DestroyImmediate(doomed);
+                    }
                     images.RemoveAt(i);
                 }
                 return;
