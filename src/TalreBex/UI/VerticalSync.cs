@@ -44,7 +44,10 @@ namespace TalreBex.UI
             if (output)
             {
                 var go = output.gameObject;
-                Destroy(go);
+                if (Application.isPlaying)
+                    Destroy(go);
+                else
+                    DestroyImmediate(go);
             }
         }
 
