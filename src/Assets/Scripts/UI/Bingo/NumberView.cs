@@ -406,6 +406,7 @@ namespace Assets.Scripts.UI.Bingo
                 // fading in over the first 0.15 s.
                 rt.localScale = new Vector3(2, 2, 2);
                 var sequence = DOTween.Sequence();
+                sequence.SetTarget(flyBoosterGameObject);
                 sequence
                     .Join(rt.DOScale(new Vector3(1, 1, 1), 0.5f))
                     .Join(img.DOFade(1, 0.15f));
@@ -459,6 +460,7 @@ namespace Assets.Scripts.UI.Bingo
                 img.sprite = sprite;
                 img.SetNativeSize();
                 var sequence = DOTween.Sequence();
+                sequence.SetTarget(flyBoosterGameObject);
                 // Timeline: 0.5 s flight from the start marker to the icon, then 0.2 s shrink to
                 // 0.7. The real icon then fades in over 0.3 s while the flying copy fades out over
                 // the same 0.3 s, about 1.0 s in all.
