@@ -47,7 +47,8 @@ namespace Assets.Scripts.UI.Popups
 
         /// <summary>
         /// Runs every frame. The countdown stays hidden until a configuration yields a popup
-        /// instance that has a timer. Hours wrap at 24, so 90000 seconds shows as 01:00:00.
+        /// instance that has a timer. Days are folded into the hours, so 90000 seconds shows as
+        /// 25:00:00.
         /// </summary>
         private void UpdateTimer()
         {
@@ -62,7 +63,7 @@ namespace Assets.Scripts.UI.Popups
                 timerText.gameObject.SetActive(true);
                 var timer = popupInstance.SecondsLeft();
                 var timeSpan = TimeSpan.FromSeconds(timer);
-                var timerString = string.Format("{0:D2}:{1:D2}:{2:D2}", timeSpan.Hours, timeSpan.Minutes,
+                var timerString = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)timeSpan.TotalHours, timeSpan.Minutes,
                     timeSpan.Seconds);
                 timerText.text = timerString;
             }
