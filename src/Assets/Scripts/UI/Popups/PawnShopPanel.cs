@@ -84,6 +84,12 @@ namespace Assets.Scripts.UI.Popups {
 			allItems.gameObject.SetActive(false);
 		}
 
+		private void OnDestroy() {
+			if (GameLogic.Instance != null && GameLogic.Instance.PlayerStorage != null) {
+				GameLogic.Instance.PlayerStorage.StatsChanged -= OnStatsChanged;
+			}
+		}
+
 		public void SetAsLastSibling() {
 			transform.SetAsLastSibling();
 		}
@@ -331,7 +337,7 @@ namespace Assets.Scripts.UI.Popups {
 				}
 			}
 
-			resultSeq.OnComplete(() =>
+			resultSeq.AppendCallback(() =>
 			{
 				AnimateDisappearButtons(0f);
 
@@ -424,7 +430,7 @@ namespace Assets.Scripts.UI.Popups {
 
 			lastDissapearSeq = seq;
 
-			seq.OnComplete(() =>
+			seq.AppendCallback(() =>
 			{
 				lastDissapearSeq = null;
 
