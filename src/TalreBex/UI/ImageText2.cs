@@ -193,7 +193,15 @@ namespace TalreBex.UI
             public void DestroyMe()
             {
                 var row = Image.transform.parent.gameObject;
-                UnityEngine.Object.Destroy(row);
+                row.transform.SetParent(null, false);
+                if (Application.isPlaying)
+                {
+                    UnityEngine.Object.Destroy(row);
+                }
+                else
+                {
+                    UnityEngine.Object.DestroyImmediate(row);
+                }
                 Image = null;
                 LayoutElement = null;
             }
