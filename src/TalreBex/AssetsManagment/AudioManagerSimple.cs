@@ -33,9 +33,8 @@ namespace TalreBex.AssetsManagment
         }
 
         /// <summary>
-        /// Replaces every clip held. A duplicate alias makes the second Add throw. The returned
-        /// task waits on the downloads, not on the continuations that store the clips. An empty
-        /// list completes at once.
+        /// Replaces every clip held. The returned task waits on the downloads, not on the
+        /// continuations that store the clips. An empty list completes at once.
         /// </summary>
         public Task InitSounds(List<string> audioAliases, string bucketName)
         {
@@ -49,7 +48,7 @@ namespace TalreBex.AssetsManagment
                 var task = BucketStorageManager.Instance.GetAudioClip(audioKey, bucketName);
                 waitForAll[i] = task;
 
-                TaskHelpersThen.OkVoid(task, audioClip => loadedAudio.Add(audioKey, audioClip));
+                TaskHelpersThen.OkVoid(task, audioClip => loadedAudio[audioKey] = audioClip);
             }
 
             return Task.WhenAll(waitForAll);
