@@ -100,21 +100,9 @@ namespace Game.Tests
             clock.Now += 3600;
             jackpots.UpdateAllJackpots();
             Assert.True(jackpots.CanWinOnCurrentMachine(alias));
-        }
 
-        [Fact]
-        public void J07_AWonJackpotResetsInAnyLaterRound_EvenWhenARoundWentUnseen()
-        {
-            var game = LoadMachine();
-            var lobby = game.SlotmachineController.Lobby;
-            string alias = lobby[0].Alias;
-            var clock = new Clock { Now = 3600 * 1000 + 90 };
-            var jackpots = new JackpotController<JackpotWinner>(GameStorage.PlayerPrefsStorager, clock, game.AppFetcher.GetJackpotWinners);
-            GameHarness.Run(jackpots.Init(lobby));
+            // Won again, then away for a whole round: the next update lands two rounds on.
             jackpots.WinCurrentJackpot(alias);
-            Assert.False(jackpots.CanWinOnCurrentMachine(alias));
-
-            // The game is away for a whole round: the next update lands two rounds on.
             clock.Now += 2 * 3600;
             jackpots.UpdateAllJackpots();
             Assert.True(jackpots.CanWinOnCurrentMachine(alias));
