@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts;
+using Assets.Scripts.UI.Bingo.Chat;
 using Bingo;
 using Context;
 using Context.BingFullControl;
 using TalreBex;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -179,6 +182,65 @@ namespace Game.Tests
             var progress = game.PlayerStorage.BingoFullControl.Single(s => s.BingoAlias == ContextLogic.IslandConfiguration.Alias);
             Assert.Equal(0, progress.BingoCardsPlayed);
             Assert.Equal(0, progress.TreasureChestsWon);
+        }
+
+        [Fact]
+        public void J06_AfterABotBingo_ThePlayersTalkIsAnswered_InALaterRoundToo()
+        {
+            var game = EnterRoom();
+            WiredScene.Sounds();
+            // The bingo screen's chat, as its scene holds it: a choose-message button prefab and
+            // the two message bubbles.
+            var prefabButton = WiredScene.UI<Button>();
+            var prefab = WiredScene.Wired<ChooseMessageView>("ChooseMessage", ("button", prefabButton), ("text", WiredScene.UI<Text>()));
+            prefabButton.transform.SetParent(prefab.transform);
+            var received = WiredScene.UI<Text>();
+            var grid = WiredScene.UI<GridLayoutGroup>();
+            var chat = WiredScene.Wired<ChatView>("Chat", ("chatButtonClose", WiredScene.UI<Button>()), ("chatButtonOpen", WiredScene.UI<Button>()),
+                ("chooseMessageGrid", grid), ("infoPanelView", new GameObject("Info")), ("chooseMessageViewPrefab", prefab),
+                ("receivedMessageView", Bubble(received)), ("myMessageView", Bubble(WiredScene.UI<Text>())),
+                ("botViewDatas", new List<BotViewData> { new BotViewData() }));
+            chat.Init();
+
+            // Each round: its start scenario, then the middle one at the fourth ball, where a bot
+            // bingo comes. In the first round the player says nothing and the talk replies run
+            // out; in the second the player answers "TY!", and a bot answers "WOW!".
+            var wows = new List<int>();
+            for (var roundNo = 0; roundNo < 2; roundNo++)
+            {
+                BingoRound round = game.BingoIsland.ActiveBingoRound;
+                round.Join(1, game.BingoPausableTime.MillisecondsTimeStamp());
+                StartRound(game);
+                FrameLoop.Step();
+                game.BingoIsland.Update(round.RoundStartMilliseconds + 3 * round.CallsIntervalMilliseconds);
+                FrameLoop.Step();
+                chat.TriggerEvent("bot_bingo");
+                if (roundNo == 1)
+                {
+                    grid.transform.GetChild(2).GetComponentInChildren<Button>().onClick.Invoke();
+                }
+                var shown = 0;
+                received.text = string.Empty;
+                for (var frame = 0; frame < 45; frame++)
+                {
+                    FrameLoop.Step();
+                    shown += received.text == "WOW!" ? 1 : 0;
+                    received.text = string.Empty;
+                }
+                wows.Add(shown);
+                // The bots' silent lines run out; the round is played to its end and left.
+                FrameLoop.RunFor(20);
+                game.BingoIsland.Update(PlayToEnd(game, round, name => false));
+                round.CollectRewardAndQuit(game.BingoPausableTime.MillisecondsTimeStamp());
+                game.BingoIsland.Update(game.BingoPausableTime.MillisecondsTimeStamp());
+            }
+
+            Assert.Equal(new[] { 0, 1 }, wows);
+        }
+
+        private static MessageView Bubble(Text text)
+        {
+            return WiredScene.Wired<MessageView>("Bubble", ("messageText", text), ("img", WiredScene.UI<Image>()), ("border", WiredScene.UI<Outline>()));
         }
 
         internal static IEnumerable<(BingoRoundLogic.CardCell Cell, int R, int C)> Cells(BingoRoundLogic.Card card)

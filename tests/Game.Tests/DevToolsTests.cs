@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Assets.Scripts;
 using Assets.Scripts.UI;
@@ -98,6 +99,23 @@ namespace Game.Tests
             Assert.Equal(report, log.Errors[0]);
             Assert.Contains("GameConfiguration.LevelsConfigurations[2].Level == 2 but expexted '> prev.Level'", report);
             Assert.Contains("BingoConfiguration[dev_first]:", report);
+        }
+
+        [Fact]
+        public void J17_KeysOutsideTheAllowedNamesAndASpawnWithoutACollectionName_AreReported_AndTheRoomIsStillChecked()
+        {
+            var game = GameHarness.InLobby();
+            var room = GameHarness.Run(game.AppFetcher.GetBingoConfiguration("dev_first"));
+            room.ChestConfig.ChestRewardsLottery["no_step"] = room.ChestConfig.ChestRewardsLottery.Values.First();
+            room.SpotsConfig.SpotRewardsLottery["no_spot"] = room.SpotsConfig.SpotRewardsLottery.Values.First();
+            room.CollectionsSpawnProbability[0].collection_name = null;
+
+            var report = new Validator().ValidateBingo(room, game.AppFetcher.GameConfiguration, "dev_first").ToStringDump();
+
+            Assert.Contains(".ChestConfig.ChestRewardsLottery[no_step][KEY] == no_step but expexted", report);
+            Assert.Contains(".SpotsConfig.SpotRewardsLottery[no_spot][KEY] == no_spot but expexted", report);
+            Assert.Contains(".CollectionsSpawnProbability[0]collection_name ==  but expexted 'collection_*'", report);
+            Assert.Contains(".ChestConfig.ChestTypes == null", report);
         }
 
         /// <summary>

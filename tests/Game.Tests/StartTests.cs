@@ -72,6 +72,7 @@ namespace Game.Tests
             }
 
             Assert.Equal(new[] { "http://127.0.0.1:9/api", "http://127.0.0.1:9/api", "https://game-live.example/api" }, firstUrls);
+            Assert.Equal("https://game-live.example/api/logs_api/set", GameApp.DefaultLogUrl);
         }
 
         [Fact]

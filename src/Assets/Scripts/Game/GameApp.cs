@@ -354,7 +354,7 @@ namespace Assets.Scripts.Game
             }
             else
             { // live
-                DefaultLogUrl = "http://game-dev.example/api/logs_api/set";
+                DefaultLogUrl = "https://game-live.example/api/logs_api/set";
 
                 LogProvider = new HttpLogProvider(SystemInfo.deviceUniqueIdentifier, DefaultLogUrl, Serializer);
 

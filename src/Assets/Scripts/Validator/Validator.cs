@@ -460,10 +460,11 @@ namespace Assets.Scripts.Validator
             {
                 var res = new List<ValItem>();
                 kv.Value.ValidateList().AppendContext("[VALUE]").AppentdTo(res);
-                // This lookup throws if the key is not one of the step names, because the indexer
-                // is used rather than TryGetValue; the key check above only reports the bad key
-                // and does not stop this call.
-                var stepRewardTypes = this.treasureChestRewardTypesByStepName[kv.Key];
+                // A key that is not one of the step names is reported by the key check above, and
+                // its rewards are not checked.
+                List<string> stepRewardTypes;
+                if (!this.treasureChestRewardTypesByStepName.TryGetValue(kv.Key, out stepRewardTypes))
+                    return res;
 
                 kv.Value.ValidateListItem(true, (item) =>
                 {
@@ -678,9 +679,11 @@ namespace Assets.Scripts.Validator
                 {
                     var res = new List<ValItem>();
                     kv.Value.ValidateList().AppendContext("[Value]").AppentdTo(res);
-                    // The indexer throws for a key outside spotSpawnNames, because the key check
-                    // above only records an error and does not stop this delegate from running.
-                    var rewardTypes = this.spotRewardTypesBySpawnNames[kv.Key];
+                    // A key outside spotSpawnNames is reported by the key check above, and its
+                    // rewards are not checked.
+                    List<string> rewardTypes;
+                    if (!this.spotRewardTypesBySpawnNames.TryGetValue(kv.Key, out rewardTypes))
+                        return res;
                     
                     kv.Value.ValidateListItem(true, (item) =>
                     {
@@ -751,7 +754,7 @@ namespace Assets.Scripts.Validator
             
             bingo.CollectionsSpawnProbability
                 .ValidateListField("collection_name", "collection_*",
-                    p => p.collection_name, (value) => value.StartsWith("collection_"))
+                    p => p.collection_name, (value) => value != null && value.StartsWith("collection_"))
                 .AppendContext(".CollectionsSpawnProbability").AppentdTo(result);
             
             ValidateRewardItem(bingo.CollectionReward).AppendContext(".CollectionReward").AppentdTo(result);

@@ -454,6 +454,15 @@ namespace Assets.Scripts.Game.Bingo.Chat
         public string Trigger{get; set;}
         public System.Collections.Generic.List<ChaBotReplyConfiguration> BotReply{get; set;}
         public int WinnerReplyMessageID { get; set; }
+
+        /// <summary>
+        /// A copy for the chat's pending replies, so counting its Delay down leaves the
+        /// configuration as it is for later rounds.
+        /// </summary>
+        public ChatScenarioReplyConfiguration Copy()
+        {
+            return (ChatScenarioReplyConfiguration) MemberwiseClone();
+        }
     }
 
     public class ChaBotReplyConfiguration

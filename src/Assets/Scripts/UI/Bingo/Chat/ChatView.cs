@@ -117,8 +117,7 @@ namespace Assets.Scripts.UI.Bingo.Chat
             {
                 if (reply.RemoveAfterDelay)
                 {
-                    // Counts Delay down on the shared reply object, so a reused configuration
-                    // entry keeps its lowered delay.
+                    // Counts Delay down on the pending copy; the configuration keeps its delay.
                     reply.Delay -= Time.deltaTime;
 
                     if (reply.Delay <= 0)
@@ -195,7 +194,7 @@ namespace Assets.Scripts.UI.Bingo.Chat
                     {
                         foreach (var next in reply.Reply)
                         {
-                            replys.Add(next);
+                            replys.Add(next.Copy());
                         }
                     }
                     
@@ -298,7 +297,7 @@ namespace Assets.Scripts.UI.Bingo.Chat
                         if(currentTriggerDelay > 0 && currentTrigger != string.Empty && currentTrigger == eventName)
                             continue;
 
-                        replys.Add(reply);
+                        replys.Add(reply.Copy());
 
                         currentTrigger      = eventName;
                         // With several matching replies, the last one's Delay wins.
@@ -418,7 +417,7 @@ namespace Assets.Scripts.UI.Bingo.Chat
                 // Event-conditioned replies wait for TriggerEvent instead of starting at once.
                 if (!reply.EventCondition)
                 {
-                    replys.Add(reply);
+                    replys.Add(reply.Copy());
                 }
             }
         }
